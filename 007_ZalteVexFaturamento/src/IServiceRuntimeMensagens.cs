@@ -1,0 +1,7 @@
+namespace ZalteVex.Faturamento
+{
+    public interface IServiceRuntimeMensagens
+    {
+        void onSendMessage(string message);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalteVex.Faturamento
+{
+    public interface IServiceRuntimeStatus
+    {
+        void onChangeStatus(bool newValue);
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZalteVex.Integracao
+{
+    /// <summary>
+    /// Where the processed data came from.
+    /// </summary>
+    public enum OrigemDeDados
+    {
+        Integracao, Caixa, ServidorLoja, Api
+    }
+}
