@@ -330,7 +330,7 @@ namespace ZalteVex.CentralGerenciamento
                     string motivo = string.Empty;
                     // The network check comes first. If it fails, every meter shows "Sem Conexão"
                     // with the reason, and no tables are touched.
-                    if (definicao.Atualizador.CaixaRespondeNaRede(ref motivo))
+                    if (definicao.Atualizador.CaixaRespondeNaRede(out motivo))
                     {
                         definicao.Atualizador.AtualizarTabelas((DateTime)parametros[1]);
 
@@ -401,7 +401,7 @@ namespace ZalteVex.CentralGerenciamento
                     string motivo = string.Empty;
                     definicao.IniciarAtualizacao();
                     Thread.Sleep(10000);
-                    if (definicao.Apresentacao.Atualizador.CaixaRespondeNaRede(ref motivo))
+                    if (definicao.Apresentacao.Atualizador.CaixaRespondeNaRede(out motivo))
                     {
                         // Tables are pulled one after another. An exception in any of them skips
                         // the rest and ends in FinalizarAtualizacao(ex).
@@ -575,7 +575,7 @@ namespace ZalteVex.CentralGerenciamento
             }
             _registro.AcoesCustomizadas = acoes.ToString();
             if (variavelAuxiliar != _registro.AcoesCustomizadas)
-                _registro.Salvar();
+                _registro.SalvarConfiguracoes();
         }
         /// <summary>
         /// Lista de ações para a criação dos botões customizados
@@ -679,7 +679,7 @@ namespace ZalteVex.CentralGerenciamento
                         // '.'.
                         var nome = link.Nome.Split('_')[0];
                        var v = nome.Split('.');
-                        if (v.Length >= 3)
+                        if (v.Length >= 4)
                         {
                             try
                             {

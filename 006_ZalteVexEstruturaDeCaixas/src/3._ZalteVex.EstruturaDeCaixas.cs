@@ -1,7 +1,6 @@
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Persistencia;
 using ZalteVex.Persistencia.Oracle;
-using ZalteVex.Repositorios;
 using ZalteVex.Utilidades.Conversores;
 using System;
 using System.ComponentModel;

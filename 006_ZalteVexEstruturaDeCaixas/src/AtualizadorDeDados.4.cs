@@ -35,7 +35,7 @@ namespace ZalteVex.EstruturaDeCaixas
                 {
                     item.Exportado = "N";
                     item.Dtexportacao = null;
-                    PersistenciaRemota.Persistir(TipoPersistencia.Atualizar, item);
+                    PersistenciaRemota.Persistir(TipoPersistencia.Alterar, item);
                 }
             }
 
@@ -62,7 +62,7 @@ namespace ZalteVex.EstruturaDeCaixas
                 {
                     // Unlike vouchers, the export date is left as it is here.
                     item.Exportado = "N";
-                    PersistenciaRemota.Persistir(TipoPersistencia.Atualizar, item);
+                    PersistenciaRemota.Persistir(TipoPersistencia.Alterar, item);
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace ZalteVex.EstruturaDeCaixas
                 // "N" marks the central row as not exported, so it is sent again.
                 cadastro.Exportado = "N";
 
-                PersistenciaRemota.Persistir(TipoPersistencia.Atualizacao, cadastro);
+                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, cadastro);
             }
         }
 
@@ -45,7 +45,7 @@ namespace ZalteVex.EstruturaDeCaixas
             {
                 cadastro.Exportado = "N";
 
-                PersistenciaRemota.Persistir(TipoPersistencia.Atualizacao, cadastro);
+                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, cadastro);
             }
         }
 

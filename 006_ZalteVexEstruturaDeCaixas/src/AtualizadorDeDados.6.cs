@@ -41,7 +41,7 @@ namespace ZalteVex.EstruturaDeCaixas
             {
                 psped.Exportado = "A";
                 psped.Contingenciaservidor = "S";
-                PersistenciaRemota.Persistir(TipoPersistencia.Atualizar, psped);
+                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, psped);
             }
         }
 
@@ -100,7 +100,7 @@ namespace ZalteVex.EstruturaDeCaixas
             foreach (var recFatura in recebimentosCaixa)
             {
                 recFatura.Exportado = "N";
-                PersistenciaRemota.Persistir(TipoPersistencia.Atualizar, recFatura);
+                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, recFatura);
             }
         }
 

@@ -75,7 +75,7 @@ namespace ZalteVex.EstruturaDeCaixas
                 recarga.Exportado = "N";
                 recarga.Dtexportacao = null;
 
-                PersistenciaRemota.Persistir(TipoPersistencia.Atualizar, recarga);
+                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, recarga);
             }
         }
     }

@@ -5,7 +5,6 @@ using System.Text;
 using ZalteVex.Definicoes;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Persistencia;
-using ZalteVex.Utilidades.Extensoes;
 
 namespace ZalteVex.EstruturaDeCaixas
 {
@@ -65,7 +64,7 @@ namespace ZalteVex.EstruturaDeCaixas
                         // be exported again.
                         i.Dtexportacao = null;
                         i.Exportado = "N";
-                        PersistenciaRemota.Persistir(TipoPersistencia.Atualizar, i);
+                        PersistenciaRemota.Persistir(TipoPersistencia.Alterar, i);
                     });
                 }
             }
@@ -75,7 +74,7 @@ namespace ZalteVex.EstruturaDeCaixas
             {
                 gift.Exportado = "N";
                 gift.Dtexportacao = null;
-                PersistenciaRemota.Persistir(TipoPersistencia.Atualizar, gift);
+                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, gift);
             }
         }
 

@@ -9,11 +9,6 @@ namespace ZalteVex.EstruturaDeCaixas
 {
    public partial class AtualizadorDeDados
    {
-      /// <summary>
-      /// Signature shared by the per-record-type update steps, each run for a single date.
-      /// </summary>
-      private delegate void MetodoAtualizacao (DateTime data);
-
       private static Boolean comparaPedidos (ParDePedidos<PCPEDCECF, PCPEDCECF> p)
       {
          // A record counts as present on both sides only when all three keys agree: ticket number,

@@ -1,7 +1,6 @@
 using ZalteVex.Definicoes.Servidor;
 using ZalteVex.Entidades;
 using ZalteVex.Entidades.Caixa;
-using ZalteVex.Entidades.Caixa.LMC;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Persistencia;
 using ZalteVex.Persistencia.Oracle;

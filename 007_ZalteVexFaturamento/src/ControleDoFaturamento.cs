@@ -116,11 +116,11 @@ namespace ZalteVex.Faturamento
             // register nothing.
             switch (_registro.TipoDeServidor)
             {
-                case TipoDeServidor.BancoDados:
-                case TipoDeServidor.Geral:
+                case TipoDeServidor.Compatibilidade:
+                case TipoDeServidor.ServidorUnico:
                     ProcessadorDePacotes.Instancia.RegistrarFabricador(MonitoramentoDiretorio.Instancia);
                     break;
-                case TipoDeServidor.Integração:
+                case TipoDeServidor.Integracao:
                     ProcessadorDePacotes.Instancia.RegistrarFabricador(ObterProcessadorDePacotesDaIntegracao());
                     break;
             }
@@ -128,7 +128,7 @@ namespace ZalteVex.Faturamento
             ProcessadorDePacotes.Instancia.Reiniciar += Processador_Instancia_Reiniciar;
             // Only non-internal processing modes send packages to a separate AppDomain or process,
             // and only they start the remote queue.
-            if (_registro.Faturamento.TipoDeProcessamento != TipoDeProcessamento.Interno)
+            if (_registro.Faturamento.TipoDeProcessamento != TipoDeProcessamento.Thread)
             {
                 ProcessadorDePacotes.Instancia.ProcessarExternamente += Instancia_ProcessarExternamente;
                 ProcessadorRemoto.IniciarEnfileirador();
@@ -170,7 +170,7 @@ namespace ZalteVex.Faturamento
                 case TipoDeProcessamento.AppDomain:
                     ExecutarPorAppDomain(parametro);
                     break;
-                case TipoDeProcessamento.ProcessoExterno:
+                case TipoDeProcessamento.Aplicacao:
                     ExecutarPorAplicacao(parametro);
                     break;
             }
@@ -220,7 +220,7 @@ namespace ZalteVex.Faturamento
 
         private void IniciaServidorSincroRemota()
         {
-            if (_registro.TipoDeServidor == TipoDeServidor.BancoDados)
+            if (_registro.TipoDeServidor == TipoDeServidor.Compatibilidade)
             {
                 thrdServSincro = new System.Threading.Thread(ServidorSincroRemota.IniciarServSincroRemota);
                 thrdServSincro.Start();
@@ -229,7 +229,7 @@ namespace ZalteVex.Faturamento
 
         private void FinalizaServidorSincroRemota()
         {
-            if ((_registro.TipoDeServidor == TipoDeServidor.BancoDados) && (thrdServSincro != null) && (thrdServSincro.IsAlive))
+            if ((_registro.TipoDeServidor == TipoDeServidor.Compatibilidade) && (thrdServSincro != null) && (thrdServSincro.IsAlive))
             {
                 try
                 {

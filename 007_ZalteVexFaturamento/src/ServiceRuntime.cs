@@ -64,7 +64,7 @@ namespace ZalteVex.Faturamento
 
         public void Iniciar()
         {
-            if (_registro.Faturamento.TipoDeProcessamento != TipoDeProcessamento.In_Proc_AppDomain)
+            if (_registro.Faturamento.TipoDeProcessamento != TipoDeProcessamento.Thread)
             {
                 ProcessadorDePacotes.Instancia.ProcessarExternamente += Instancia_ProcessarExternamente;
                 ZalteVex.Integracao.ProcessadorRemoto.IniciarEnfileirador();
@@ -92,11 +92,11 @@ namespace ZalteVex.Faturamento
 
             switch (_registro.TipoDeServidor)
             {
-                case TipoDeServidor.Hibrido:
-                case TipoDeServidor.Puro:
+                case TipoDeServidor.Compatibilidade:
+                case TipoDeServidor.ServidorUnico:
                     ProcessadorDePacotes.Instancia.RegistrarFabricador(MonitoramentoDiretorio.Instancia);
                     break;
-                case TipoDeServidor.Integrado:
+                case TipoDeServidor.Integracao:
                     ProcessadorDePacotes.Instancia.RegistrarFabricador(ObterProcessadorDePacotesDaIntegracao());
                     break;
             }
@@ -124,10 +124,10 @@ namespace ZalteVex.Faturamento
 
             switch (_registro.Faturamento.TipoDeProcessamento)
             {
-                case TipoDeProcessamento.Out_proc_AppDomain:
+                case TipoDeProcessamento.AppDomain:
                     ExecutarPorAppDomain(parametro);
                     break;
-                case TipoDeProcessamento.Out_proc_Aplicacao:
+                case TipoDeProcessamento.Aplicacao:
                     ExecutarPorAplicacao(parametro);
                     break;
             }
@@ -169,7 +169,7 @@ namespace ZalteVex.Faturamento
         private void IniciaServidorSincroRemota()
         {
             //só inicia se for servidor híbrido
-            if (_registro.TipoDeServidor == TipoDeServidor.Hibrido)
+            if (_registro.TipoDeServidor == TipoDeServidor.Compatibilidade)
             {
                 thrdServSincro = new Thread(new ThreadStart(ServidorSincroRemota.IniciarServSincroRemota));
                 thrdServSincro.Start();
@@ -181,7 +181,7 @@ namespace ZalteVex.Faturamento
         private void FinalizaServidorSincroRemota()
         {
             //só finaliza se for servidor híbrido
-            if (_registro.TipoDeServidor == TipoDeServidor.Hibrido && thrdServSincro != null && thrdServSincro.IsAlive)
+            if (_registro.TipoDeServidor == TipoDeServidor.Compatibilidade && thrdServSincro != null && thrdServSincro.IsAlive)
             {
                 try
                 {

@@ -38,7 +38,7 @@ namespace ZalteVex.GerenciadorDownload
                         webClient.DownloadFileCompleted += Completed;
                         webClient.DownloadProgressChanged += ProgressChanged;
 
-                        Uri uri = !urlAddress.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ? new Uri("http://" + urlAddress) : new Uri(urlAddress);
+                        Uri uri = !urlAddress.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !urlAddress.StartsWith("https://", StringComparison.OrdinalIgnoreCase) ? new Uri("http://" + urlAddress) : new Uri(urlAddress);
 
                         webClient.DownloadFileAsync(uri, location);
                     }
@@ -74,6 +74,9 @@ namespace ZalteVex.GerenciadorDownload
                 {
                     if (e.Error != null)
                     {
+                        // A failed download can leave an empty file behind; it must not be unpacked or staged.
+                        File.Delete(PastaDestino);
+                        MessageBox.Show(String.Format("Não foi possivel realizar o download. {0} {1}", Environment.NewLine, e.Error.Message), "Atenção!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         this.Close();
                     }
 

@@ -191,7 +191,7 @@ namespace ZalteVex.GerenciadorDownload
             {
                 var links = ObterLinkParaDownload(arquivo);
                 lstArquivosDownload.DisplayMember = "Nome";
-                lstArquivosDownload.DataSource = links.Where(l => l.Tipo == TipoInformacao.Arquivo && !l.Nome.Contains("2097") && !l.Nome.Contains("Faturamento") && !l.Nome.Contains("2092")).ToList();
+                lstArquivosDownload.DataSource = links.Where(l => l.Tipo == TipoLink.Arquivo && !l.Nome.Contains("2097") && !l.Nome.Contains("Faturamento") && !l.Nome.Contains("2092")).ToList();
             }
             catch (UriFormatException)
             {
@@ -208,7 +208,7 @@ namespace ZalteVex.GerenciadorDownload
             // The folder view keeps only names containing "2075", while a single file's view keeps
             // every file except the three excluded patterns, so the two views can list different
             // entries.
-            lstArquivosDownload.DataSource = links.Where(l => l.Tipo == TipoInformacao.Arquivo && l.Nome.Contains("2075")).ToList();
+            lstArquivosDownload.DataSource = links.Where(l => l.Tipo == TipoLink.Arquivo && l.Nome.Contains("2075")).ToList();
         }
 
         /// <summary>
@@ -346,6 +346,7 @@ namespace ZalteVex.GerenciadorDownload
                         else
                         {
                             MessageBox.Show("É necessário selecionar um item para download!", "Atenção!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            return;
                         }
                     }
                 }
@@ -490,14 +491,18 @@ namespace ZalteVex.GerenciadorDownload
             }
 
             AtualizaStatus("Movendo arquivos temporários..");
-            // Every zip in listaArquivos must by now sit directly in pastaDestino: downloads were
+            // Every zip in listaArquivos sits by now directly in pastaDestino: downloads were
             // saved there by EfetuarDownloadeExtrairArquivos, and a chosen local zip was moved
-            // there above. Only the zips are staged in INSTALLCAIXA, and the unpacked files are
-            // not touched here.
+            // there above; only a failed download is not there, and it is skipped. Only the zips
+            // are staged in INSTALLCAIXA, and the unpacked files are not touched here.
             foreach (var item in listaArquivos)
             {
                 var nomeArquivo = Path.GetFileName(item);
                 var caminhoOrigem = Path.Combine(pastaDestino, nomeArquivo);
+                if (!File.Exists(caminhoOrigem))
+                {
+                    continue;
+                }
                 var pastaDestinoInstall = Path.Combine(pastaDestino, "INSTALLCAIXA");
                 var caminhoDestinoInstall = Path.Combine(pastaDestinoInstall, nomeArquivo);
                 if (!Directory.Exists(pastaDestinoInstall))

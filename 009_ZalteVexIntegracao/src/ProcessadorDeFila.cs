@@ -75,7 +75,11 @@ namespace ZalteVex.Integracao
                 HostName = _registro.Faturamento.EnderecoFila.Trim(),
                 UserName = _registro.Faturamento.UsuarioFila.Trim(),
                 Password = _registro.Faturamento.SenhaFila.Trim(),
-                Port = Convert.ToInt32(_registro.Faturamento.PortaFila)
+                Port = Convert.ToInt32(_registro.Faturamento.PortaFila),
+                // Without the client's own reconnection (on by default since RabbitMQ.Client 6),
+                // as FinalizarProcessadores expects: its Abort after Close then does nothing
+                // instead of throwing.
+                AutomaticRecoveryEnabled = false
             };
         }
 
@@ -287,7 +291,7 @@ namespace ZalteVex.Integracao
                             Tipo = fila
                         };
 
-                        persistencia.Persistir(TipoPersistencia.INSERIR, log);
+                        persistencia.Persistir(TipoPersistencia.Inserir, log);
 
                         persistencia.FinalizarTransacao();
                     }   

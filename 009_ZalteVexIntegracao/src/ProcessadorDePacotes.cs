@@ -15,11 +15,9 @@ using ZalteVex.Utilidades;
 using ZalteVex.Persistencia;
 using ZalteVex.Persistencia.Oracle;
 
-using ZalteVex.Integracao.Xml;
 using ZalteVex.Integracao.Importadores;
 using ZalteVex.Integracao.Validadores;
 
-using ZalteVex.Definicoes.Caixa;
 using ZalteVex.Definicoes.Servidor;
 using ZalteVex.Comunicacao;
 using ZalteVex.Comunicacao.Monitoramento;
@@ -171,7 +169,7 @@ namespace ZalteVex.Integracao
         private void IniciarMonitarmentoArquivos()
         {
             MonitoramentoDiretorio ArquivosProcessados = new MonitoramentoDiretorio("");
-            ArquivosProcessados.ArquivoRecebido += new Monitoramento.ArquivoRecebidoEventHandler(OnArquivoRecebido);
+            ArquivosProcessados.ArquivoRecebido += new ArquivoRecebidoEventHandler(OnArquivoRecebido);
 
             ArquivosProcessados.IniciarEventoMonitoramento();
         }

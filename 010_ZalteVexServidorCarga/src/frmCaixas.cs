@@ -50,7 +50,7 @@ namespace ZalteVex.ServidorCarga
             {
                 // Only a store (Loja) server passes its filial code and region number; any other
                 // server type passes an empty code and 0.
-                this._gerenciador = new GerenciadorDeCarga(this._registro, this._registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.Loja ? this._registro.ServidorDeLoja.CodigoDaFilial : string.Empty, this._registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.Loja ? this._registro.ServidorDeLoja.NumeroDaRegiao : 0);
+                this._gerenciador = new GerenciadorDeCarga(this._registro, this._registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.ServidorDeLoja ? this._registro.ServidorDeLoja.CodigoDaFilial : string.Empty, this._registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.ServidorDeLoja ? this._registro.ServidorDeLoja.NumeroDaRegiao : 0);
                 this._gerenciador.StatusModificado += new AtualizarStatusEventHandler(this._gerenciador_StatusModificado);
                 // The table schema is loaded before the registry because
                 // CarregarInformacoesDoRegistro fills full-load schedules from
@@ -563,7 +563,7 @@ namespace ZalteVex.ServidorCarga
             // The server-load button and "update server first" option exist only on a store (Loja)
             // server. On other servers the option always reads unchecked.
             this.toolbtnExecutarCargaServidor.Visible =
-                this.ckbAtualizarServidorAntesDaCarga.Visible = _registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.Loja;
+                this.ckbAtualizarServidorAntesDaCarga.Visible = _registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.ServidorDeLoja;
 
             this.ckbAtualizarServidorAntesDaCarga.Checked =
                 this.ckbAtualizarServidorAntesDaCarga.Visible &&
@@ -644,12 +644,12 @@ namespace ZalteVex.ServidorCarga
             this._registro.ServidorDeCarga.AtualizarServidorAntesDaCarga = this.ckbAtualizarServidorAntesDaCarga.Checked;
             this._registro.ServidorDeCarga.CargaAutomaticaAtiva = this.ckbAtivarCargaAutomatica.Checked;
 
-            // Groups and schedules are set before Salvar writes the registry. The send menus are
-            // rebuilt afterwards from the tree.
+            // Groups and schedules are set before SalvarConfiguracoes writes the settings file (the
+            // one read at start). The send menus are rebuilt afterwards from the tree.
             this._registro.ServidorDeCarga.DefinirGruposDeCarga(this.GerarRegistroDeGruposDeCarga());
             this._registro.ServidorDeCarga.DefinirHorariosCargaAutomaticaDeGrupo(this.GerarHorariosCargaAutomaticaDeGrupo());
 
-            this._registro.Salvar();
+            this._registro.SalvarConfiguracoes();
 
             this.GerarMenuDeEnvioDeGrupoDeCarga();
         }
@@ -684,7 +684,7 @@ namespace ZalteVex.ServidorCarga
         /// </summary>
         private void AtualizarBancoLocal()
         {
-            if (_registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.Loja)
+            if (_registro.TipoDeServidor == ZalteVex.Definicoes.Servidor.TipoDeServidor.ServidorDeLoja)
             {
                 if (!_gerenciador.ManipuladorLocal.DBLinkValido(_registro.ServidorDeLoja.ObterStringDeIdentificacao()))
                 {

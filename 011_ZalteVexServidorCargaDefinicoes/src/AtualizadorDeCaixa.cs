@@ -55,7 +55,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
         private void DefinirGerenciador()
         {
             // Outside a store server the manager gets an empty store code and region 0.
-            _gerenciador = new GerenciadorDeCarga(_registro, _registro.TipoDeServidor == TipoDeServidor.Loja ? _registro.ServidorDeLoja.CodigoDaFilial : string.Empty, _registro.TipoDeServidor == TipoDeServidor.Loja ? _registro.ServidorDeLoja.NumeroDaRegiao : 0);
+            _gerenciador = new GerenciadorDeCarga(_registro, _registro.TipoDeServidor == TipoDeServidor.ServidorDeLoja ? _registro.ServidorDeLoja.CodigoDaFilial : string.Empty, _registro.TipoDeServidor == TipoDeServidor.ServidorDeLoja ? _registro.ServidorDeLoja.NumeroDaRegiao : 0);
             _gerenciador.StatusModificado += _gerenciador_StatusModificado;
 
             // Terminal details must be loaded before both arrays below are built from the
@@ -200,13 +200,13 @@ namespace ZalteVex.ServidorCarga.Definicoes
         {
             // Short-circuit evaluation means the local handler is used only on a store server. Any
             // other server type returns false.
-            return _registro.TipoDeServidor == TipoDeServidor.Loja && _gerenciador.ManipuladorLocal.CriarDBLink(_registro.BancoDeDados.ObterStringDeIdentificacao(), _registro.BancoDeDados.Usuario, _registro.BancoDeDados.Senha);
+            return _registro.TipoDeServidor == TipoDeServidor.ServidorDeLoja && _gerenciador.ManipuladorLocal.CriarDBLink(_registro.BancoDeDados.ObterStringDeIdentificacao(), _registro.BancoDeDados.Usuario, _registro.BancoDeDados.Senha);
         }
 
         public void EnviarCargaTotalServidorDeLoja()
         {
             // On any other server type the call silently does nothing.
-            if (_registro.TipoDeServidor == TipoDeServidor.Loja)
+            if (_registro.TipoDeServidor == TipoDeServidor.ServidorDeLoja)
             {
                 _gerenciador.ManipuladorLocal.ExecutarCarga(_gerenciador.Tabelas, true);
             }
@@ -214,7 +214,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
         public void EnviarCargaParcialServidorDeLoja(string nomeDoGrupo)
         {
-            if (_registro.TipoDeServidor == TipoDeServidor.Loja)
+            if (_registro.TipoDeServidor == TipoDeServidor.ServidorDeLoja)
             {
                 var grupos = _registro.ServidorDeCarga.GruposDeCarga;
                 var grupo = grupos.Where(gp => gp.Nome == nomeDoGrupo).FirstOrDefault();

@@ -103,7 +103,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
                 ",PCFWREPOSITORIO,PCFWLOGDEBUG,PCCESTEXCECAO,PCCESTCST,PCCESTPRODUTO,PCCEST,PCPRODCIAP,PCVERSAOBD";
 
             foreach (var tab in tabelas.Split(','))
-                _tabelas.Add(new Tabela(TipoDaTabela.TabelaSimples) { Nome = tab, Selecionada = true });
+                _tabelas.Add(new Tabela(TipoDaTabela.Tabela) { Nome = tab, Selecionada = true });
         }
 
 

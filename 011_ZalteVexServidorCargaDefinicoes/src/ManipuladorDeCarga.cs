@@ -1,5 +1,4 @@
 using ZalteVex.Definicoes.BancoDeDados;
-using ZalteVex.EstruturaDeCaixas;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Persistencia;
 using ZalteVex.Persistencia.Oracle;

@@ -13,6 +13,7 @@ using System.Data;
 using System.IO;
 using ZalteVex.FaturamentoRemoto.Dominio;
 using ZalteVex.Integracao;
+using ZalteVex.Utilidades;
 
 namespace ZalteVex.SincronizacaoRemota
 {
@@ -64,7 +65,7 @@ namespace ZalteVex.SincronizacaoRemota
                             return;
                         }
 
-                        var comandoSolicitado = Serializador.DeserializeObjeto<Comando>(data);
+                        var comandoSolicitado = Serializador.Deserializar<Comando>(data);
 
                         List<StatusCaixa> statusCaixa;
 
@@ -98,7 +99,7 @@ namespace ZalteVex.SincronizacaoRemota
                         }
 
                         var writerStream = new StreamWriter(streamCliente);
-                        writerStream.WriteLine(Serializador.SerializarObjeto(statusCaixa));
+                        writerStream.WriteLine(Serializador.Serializar(statusCaixa));
                         writerStream.Flush();
                     }
                 }

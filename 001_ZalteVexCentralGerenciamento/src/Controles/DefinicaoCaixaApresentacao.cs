@@ -71,7 +71,7 @@ namespace ZalteVex.CentralGerenciamento.Controles
             set
             {
                 if(_caixa.ucValidaPdv != null)
-                    _caixa.ucValidaPdv.Exibir = false;
+                    _caixa.ucValidaPdv.Exibir = value;
             }
             get { return _caixa.ucValidaPdv == null ? false : _caixa.ucValidaPdv.Exibir; }
            

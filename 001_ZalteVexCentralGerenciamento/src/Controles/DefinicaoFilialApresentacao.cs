@@ -48,7 +48,7 @@ namespace ZalteVex.CentralGerenciamento.Controles
         /// </summary>
         private void ValidarTipoDeServidor()
         {
-            if (Tipo == TipoDeFilial.Local)
+            if (Tipo == TipoDeFilial.Loja)
             {
                 AdicionarPropriedade("Endereco");
                 AdicionarPropriedade("NomeDoServico");
@@ -99,6 +99,7 @@ namespace ZalteVex.CentralGerenciamento.Controles
         }
         private void AdicionarPropriedade(string nome)
         {
+            _publicProperties.Remove(nome);
             _publicProperties.Add(new Propriedade(nome, "Informações da filial"));
         }
 

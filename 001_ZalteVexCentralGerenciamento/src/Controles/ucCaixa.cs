@@ -114,6 +114,17 @@ namespace ZalteVex.CentralGerenciamento.Controles
         }
 
         /// <summary>
+        /// The mirror on the monitoring panel is shown only while its checkout is in alert (below the
+        /// branch's lowest allowed percentage) and the branch shows its checkouts there.
+        /// </summary>
+        public override void AlterarEstadoVisual(bool emAlerta)
+        {
+            base.AlterarEstadoVisual(emAlerta);
+            if (!_permiteExplorar)
+                this.ExecutarNaTela(() => Visible = emAlerta && _definicaoCaixa.Filial.ExibirCaixasNoMonitoramento);
+        }
+
+        /// <summary>
         /// With criarDefinicao false, the definition stays null, and the caller must assign one
         /// before any member reads Definicao. ObterEspelhamento does this.
         /// </summary>

@@ -345,14 +345,14 @@ namespace ZalteVex.Definicoes.Servidor
 
 			ServidorDeLoja = new ServidorDeLoja
 			(
-				CodigoDaFilial: ObterValorDaChave<string>(registro, "CodigoDaFilial", string.Empty, RegistryValueKind.String),
-				NumeroDaRegiao: ObterValorDaChave<int>(registro, "NumeroDaRegiao", default(int), RegistryValueKind.DWord),
-				EnderecoServidor: ObterValorDaChave<string>(registro, "EnderecoServidor", string.Empty, RegistryValueKind.String),
-				NomeServicoServidor: ObterValorDaChave<string>(registro, "NomeServicoServidor", string.Empty, RegistryValueKind.String),
-				UsuarioServidor: ObterValorDaChave<string>(registro, "UsuarioServidor", string.Empty, RegistryValueKind.String),
-				StringDeConexao: (ObterValorDaChave<string>(registro, "StringDeConexao", string.Empty, RegistryValueKind.String) ?? string.Empty).ToString(),
-				SenhaServidor: Encoding.ASCII.GetString(Convert.FromBase64String(ObterValorDaChave<string>(registro, "SenhaServidor", string.Empty, RegistryValueKind.String))),
-				TipoServico : ObterValorDaChave<string>(registro, "TipoServico", "SID", RegistryValueKind.String)
+				codigoDaFilial: ObterValorDaChave<string>(registro, "CodigoDaFilial", string.Empty, RegistryValueKind.String),
+				numeroDaRegiao: ObterValorDaChave<int>(registro, "NumeroDaRegiao", default(int), RegistryValueKind.DWord),
+				enderecoServidor: ObterValorDaChave<string>(registro, "EnderecoServidor", string.Empty, RegistryValueKind.String),
+				nomeServicoServidor: ObterValorDaChave<string>(registro, "NomeServicoServidor", string.Empty, RegistryValueKind.String),
+				usuarioServidor: ObterValorDaChave<string>(registro, "UsuarioServidor", string.Empty, RegistryValueKind.String),
+				stringDeConexao: (ObterValorDaChave<string>(registro, "StringDeConexao", string.Empty, RegistryValueKind.String) ?? string.Empty).ToString(),
+				senhaServidor: Encoding.ASCII.GetString(Convert.FromBase64String(ObterValorDaChave<string>(registro, "SenhaServidor", string.Empty, RegistryValueKind.String))),
+				tipoServico : ObterValorDaChave<string>(registro, "TipoServico", "SID", RegistryValueKind.String)
 			);
 
 			registro.Close();
@@ -363,11 +363,11 @@ namespace ZalteVex.Definicoes.Servidor
 			registro = registro.CreateSubKey(@"ServidorDeCarga", RegistryKeyPermissionCheck.ReadWriteSubTree);
 			ServidorDeCarga = new ServidorDeCarga
 			(
-				CargaAutomaticaAtiva: ObterValorDaChave<bool>(registro, "CargaAutomaticaAtiva", default(bool), RegistryValueKind.DWord),
-				AtualizarServidorAntesDaCarga: ObterValorDaChave<bool>(registro, "AtualizarServidorAntesDaCarga", false, RegistryValueKind.DWord),
-				HorariosCargaAutomatica: ObterValorDaChave<string>(registro, "HorariosCargaAutomatica", string.Empty, RegistryValueKind.String),
-				TabelasCargaParcial: ObterValorDaChave<string>(registro, "TabelasCargaParcial", string.Empty, RegistryValueKind.String),
-				HorariosCargaAutomaticaDeGrupo: ObterValorDaChave<string>(registro, "HorariosCargaAutomaticaDeGrupo", string.Empty, RegistryValueKind.String)
+				cargaAutomaticaAtiva: ObterValorDaChave<bool>(registro, "CargaAutomaticaAtiva", default(bool), RegistryValueKind.DWord),
+				atualizarServidorAntesDaCarga: ObterValorDaChave<bool>(registro, "AtualizarServidorAntesDaCarga", false, RegistryValueKind.DWord),
+				horariosCargaAutomatica: ObterValorDaChave<string>(registro, "HorariosCargaAutomatica", string.Empty, RegistryValueKind.String),
+				tabelasCargaParcial: ObterValorDaChave<string>(registro, "TabelasCargaParcial", string.Empty, RegistryValueKind.String),
+				horariosCargaAutomaticaDeGrupo: ObterValorDaChave<string>(registro, "HorariosCargaAutomaticaDeGrupo", string.Empty, RegistryValueKind.String)
 			);
 
 			registro.Close();
@@ -378,14 +378,14 @@ namespace ZalteVex.Definicoes.Servidor
 			registro = registro.CreateSubKey(@"FaturamentosSimultaneos", RegistryKeyPermissionCheck.ReadWriteSubTree);
 			FaturamentosSimultaneos = new ZalteVex.Definicoes.FaturamentosSimultaneos
 			(
-				VendaNF: ObterValorDaChave<int>(registro, "VendaNf", default(int), RegistryValueKind.DWord),
-				Venda: ObterValorDaChave<int>(registro, "Venda", default(int), RegistryValueKind.DWord),
-				Complemento_cancelamento: ObterValorDaChave<int>(registro, "Complemento_cancelamento", default(int), RegistryValueKind.DWord),
-				Recarga: ObterValorDaChave<int>(registro, "Recarga", default(int), RegistryValueKind.DWord),
-				Giftcard: ObterValorDaChave<int>(registro, "Giftcard", default(int), RegistryValueKind.DWord),
-				RecebimentoFatura: ObterValorDaChave<int>(registro, "Recebimentofatura", default(int), RegistryValueKind.DWord),
-				Complemento: ObterValorDaChave<int>(registro, "Complemento", default(int), RegistryValueKind.DWord),
-				Orcamentos: ObterValorDaChave<int>(registro, "Orcamentos", default(int), RegistryValueKind.DWord)
+				vendaNf: ObterValorDaChave<int>(registro, "VendaNf", default(int), RegistryValueKind.DWord),
+				venda: ObterValorDaChave<int>(registro, "Venda", default(int), RegistryValueKind.DWord),
+				complemento_cancelamento: ObterValorDaChave<int>(registro, "Complemento_cancelamento", default(int), RegistryValueKind.DWord),
+				recarga: ObterValorDaChave<int>(registro, "Recarga", default(int), RegistryValueKind.DWord),
+				giftcard: ObterValorDaChave<int>(registro, "Giftcard", default(int), RegistryValueKind.DWord),
+				recebimentofatura: ObterValorDaChave<int>(registro, "Recebimentofatura", default(int), RegistryValueKind.DWord),
+				complemento: ObterValorDaChave<int>(registro, "Complemento", default(int), RegistryValueKind.DWord),
+				orcamentos: ObterValorDaChave<int>(registro, "Orcamentos", default(int), RegistryValueKind.DWord)
 			);
 		}
 
@@ -394,22 +394,22 @@ namespace ZalteVex.Definicoes.Servidor
 			registro = registro.CreateSubKey(@"Faturamento", RegistryKeyPermissionCheck.ReadWriteSubTree);
 			Faturamento = new Faturamento
 			(
-				FaturamentosSimultaneos: ObterValorDaChave<int>(registro, "FaturamentosSimultaneos", 10, RegistryValueKind.DWord),
-				TipoDeProcessamento: ObterValorDaChave<int>(registro, "TipoDeProcessamento", default(int), RegistryValueKind.DWord),
-				DllIntegracao: ObterValorDaChave<string>(registro, "DllIntegracao", string.Empty, RegistryValueKind.String),
-				ClasseDoProcessador: ObterValorDaChave<string>(registro, "ClasseDoProcessador", string.Empty, RegistryValueKind.String),
-				MarcoZero: ObterValorDaChave<string>(registro, "MarcoZero", "7,0", RegistryValueKind.String),
-				ExibirPendencias: ObterValorDaChave<string>(registro, "ExibirPendencias", "N", RegistryValueKind.DWord),
-				MonitorarLog: ObterValorDaChave<bool>(registro, "MonitorarLog", default(bool), RegistryValueKind.DWord),
-				IgnorarPrecisaoDosCampos: ObterValorDaChave<bool>(registro, "IgnorarPrecisaoDosCampos", default(bool), RegistryValueKind.DWord),
-				FaturamentoLimitado: ObterValorDaChave<bool>(registro, "FaturamentoLimitado", true, RegistryValueKind.DWord),
-				EnderecoFila: ObterValorDaChave<string>(registro, "EnderecoFila", string.Empty, RegistryValueKind.String),
-				UsuarioFila: ObterValorDaChave<string>(registro, "UsuarioFila", string.Empty, RegistryValueKind.String),
-				SenhaFila: ObterValorDaChave<string>(registro, "SenhaFila", string.Empty, RegistryValueKind.String),
-				PortaFila: ObterValorDaChave<string>(registro, "PortaFila", "5672", RegistryValueKind.String),
-				QtdDiaslog: ObterValorDaChave<string>(registro, "QtdDiasLog", string.Empty, RegistryValueKind.String),
-				RecepcaoJson: ObterValorDaChave<bool>(registro, "RecepcaoJson", default(bool), RegistryValueKind.DWord),
-				ProcessamentoServico: ObterValorDaChave<bool>(registro, "ProcessamentoServico", default(bool), RegistryValueKind.DWord)
+				faturamentosSimultaneos: ObterValorDaChave<int>(registro, "FaturamentosSimultaneos", 10, RegistryValueKind.DWord),
+				tipoDeProcessamento: ObterValorDaChave<int>(registro, "TipoDeProcessamento", default(int), RegistryValueKind.DWord),
+				dllIntegracao: ObterValorDaChave<string>(registro, "DllIntegracao", string.Empty, RegistryValueKind.String),
+				classeDoProcessador: ObterValorDaChave<string>(registro, "ClasseDoProcessador", string.Empty, RegistryValueKind.String),
+				marcoZero: ObterValorDaChave<string>(registro, "MarcoZero", "7,0", RegistryValueKind.String),
+				exibirPendencias: ObterValorDaChave<string>(registro, "ExibirPendencias", "N", RegistryValueKind.DWord),
+				monitorarLog: ObterValorDaChave<bool>(registro, "MonitorarLog", default(bool), RegistryValueKind.DWord),
+				ignorarPrecisaoDosCampos: ObterValorDaChave<bool>(registro, "IgnorarPrecisaoDosCampos", default(bool), RegistryValueKind.DWord),
+				faturamentoLimitado: ObterValorDaChave<bool>(registro, "FaturamentoLimitado", true, RegistryValueKind.DWord),
+				ipFila: ObterValorDaChave<string>(registro, "EnderecoFila", string.Empty, RegistryValueKind.String),
+				usuario: ObterValorDaChave<string>(registro, "UsuarioFila", string.Empty, RegistryValueKind.String),
+				senha: ObterValorDaChave<string>(registro, "SenhaFila", string.Empty, RegistryValueKind.String),
+				porta: ObterValorDaChave<string>(registro, "PortaFila", "5672", RegistryValueKind.String),
+				qtdDiasLog: ObterValorDaChave<string>(registro, "QtdDiasLog", string.Empty, RegistryValueKind.String),
+				recepcaoJson: ObterValorDaChave<bool>(registro, "RecepcaoJson", default(bool), RegistryValueKind.DWord),
+				processamentoServico: ObterValorDaChave<bool>(registro, "ProcessamentoServico", default(bool), RegistryValueKind.DWord)
 			);
 		}
 
@@ -418,8 +418,8 @@ namespace ZalteVex.Definicoes.Servidor
 			registro = registro.CreateSubKey(@"SincronizacaoAutomatica", RegistryKeyPermissionCheck.ReadWriteSubTree);
 			SincronizacaoAutomatica = new SincronizacaoAutomatica
 			(
-				MinutosEntreSincronizacao: ObterValorDaChave<int>(registro, "MinutosEntreSincronizacao", 60, RegistryValueKind.DWord),
-				GerarLog: ObterValorDaChave<bool>(registro, "GerarLog", default(bool), RegistryValueKind.DWord)
+				minutosEntreSincronizacao: ObterValorDaChave<int>(registro, "MinutosEntreSincronizacao", 60, RegistryValueKind.DWord),
+				gerarLog: ObterValorDaChave<bool>(registro, "GerarLog", default(bool), RegistryValueKind.DWord)
 			);
 		}
 
@@ -429,12 +429,12 @@ namespace ZalteVex.Definicoes.Servidor
 
 			Auditoria = new Auditoria
 			 (
-				AuditoriaAtiva: ObterValorDaChave<bool>(registro, "AuditoriaAtiva", default(bool), RegistryValueKind.DWord),
-				HorarioAuditoria: ObterValorDaChave<string>(registro, "HorarioAuditoria", "09:00", RegistryValueKind.String),
-				DestinatariosEmail: ObterValorDaChave<string>(registro, "DestinatariosEmail", string.Empty, RegistryValueKind.String),
-				UsuarioSO: ObterValorDaChave<string>(registro, "UsuarioSO", string.Empty, RegistryValueKind.String),
-				SenhaUsuarioSO: Encoding.ASCII.GetString(Convert.FromBase64String(ObterValorDaChave<string>(registro, "SenhaUsuarioSO", string.Empty, RegistryValueKind.String))),
-				TimeOutParaValidarConexao: ObterValorDaChave<int>(registro, "TimeOutParaValidarConexao", 3000, RegistryValueKind.DWord),
+				auditoriaAtiva: ObterValorDaChave<bool>(registro, "AuditoriaAtiva", default(bool), RegistryValueKind.DWord),
+				horarioAuditoria: ObterValorDaChave<string>(registro, "HorarioAuditoria", "09:00", RegistryValueKind.String),
+				destinatariosEmail: ObterValorDaChave<string>(registro, "DestinatariosEmail", string.Empty, RegistryValueKind.String),
+				usuarioSO: ObterValorDaChave<string>(registro, "UsuarioSO", string.Empty, RegistryValueKind.String),
+				senhaUsuarioSO: Encoding.ASCII.GetString(Convert.FromBase64String(ObterValorDaChave<string>(registro, "SenhaUsuarioSO", string.Empty, RegistryValueKind.String))),
+				timeOutParaValidarConexao: ObterValorDaChave<int>(registro, "TimeOutParaValidarConexao", 3000, RegistryValueKind.DWord),
 				ExibirLogCaixa: ObterValorDaChave<bool>(registro, "ExibirLogCaixa", false, RegistryValueKind.DWord)
 			 );
 			registro.Close();
@@ -446,7 +446,7 @@ namespace ZalteVex.Definicoes.Servidor
 
 			WinthorAnyWhere = new WinthorAnyWhere
 			(
-				UsuarioWinthor: ObterValorDaChave<string>(registro, "UsuarioWinthor", string.Empty, RegistryValueKind.String)
+				usuarioWinthor: ObterValorDaChave<string>(registro, "UsuarioWinthor", string.Empty, RegistryValueKind.String)
 			);
 			registro.Close();
 		}
@@ -715,10 +715,10 @@ namespace ZalteVex.Definicoes.Servidor
 			{
 				numerador = new Numerador
 				(
-					Tabela: tabela,
-					ValorInicial: ObterValorDaChave<decimal>(registro, "ValorInicial", 0, RegistryValueKind.DWord),
-					ValorAtual: ObterValorDaChave<decimal>(registro, "ValorAtual", 0, RegistryValueKind.DWord),
-					ValorFinal: ObterValorDaChave<decimal>(registro, "ValorFinal", 0, RegistryValueKind.DWord)
+					tabela: tabela,
+					valorInicial: ObterValorDaChave<decimal>(registro, "ValorInicial", 0, RegistryValueKind.DWord),
+					valorAtual: ObterValorDaChave<decimal>(registro, "ValorAtual", 0, RegistryValueKind.DWord),
+					valorFinal: ObterValorDaChave<decimal>(registro, "ValorFinal", 0, RegistryValueKind.DWord)
 				);
 
 				if (numerador.ObterHash() != ObterValorDaChave<string>(registro, "Hash", string.Empty, RegistryValueKind.String))

@@ -25,7 +25,7 @@ namespace ZalteVex.Definicoes.Servidor
 
         /// <summary>
         /// Both arrays are built on first read and cached. Assigning the string properties
-        /// afterwards does not rebuild them.
+        /// afterwards does not rebuild them; the Definir methods clear them.
         /// </summary>
         private GruposDeCarga[] _gruposDeCarga;
         private AgendamentoDeCarga[] _agendamentosDeCarga;
@@ -119,9 +119,9 @@ namespace ZalteVex.Definicoes.Servidor
 
             }
 
-            // The cached _gruposDeCarga is not cleared, so GruposDeCarga keeps returning the
-            // previous parse.
+            // The cached _gruposDeCarga is cleared, so GruposDeCarga parses the new text.
             TabelasCargaParcial = grupoDefinicao;
+            _gruposDeCarga = null;
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace ZalteVex.Definicoes.Servidor
                     }
                     else if (String.IsNullOrEmpty(valores[0]))
                     {
-                        listaAgendamentos.Add(new AgendamentoDeCarga(new GruposDeCarga(null), valores[1]));
+                        listaAgendamentos.Add(new AgendamentoDeCarga(new GruposDeCarga(), valores[1]));
                     }
                 }
             }
@@ -183,6 +183,7 @@ namespace ZalteVex.Definicoes.Servidor
             }
 
             HorariosCargaAutomaticaDeGrupo = agenda;
+            _agendamentosDeCarga = null;
         }
     }
 }

@@ -80,10 +80,12 @@ namespace ZalteVex.Integracao.Importadores
                             {
                                 excecaoOriginal = excecaoOriginal.InnerException;
                             }
-                            // Only these two Oracle errors lead to a second read; any other error
-                            // is rethrown, and a second failure propagates.
+                            // Only these two Oracle errors (missing or exhausted sequence) lead to
+                            // recreating the sequence and a second read; any other error is
+                            // rethrown, and a second failure propagates.
                             if (excecaoOriginal.Message.Contains("ORA-02289") || excecaoOriginal.Message.Contains("ORA-08004"))
                             {
+                                CriarSequence(persistencia, nomeDaSequence, entidade, expressao);
                                 proximoNumero = persistencia.ObterNumeroSequencial(nomeDaSequence);
                             }
                             else

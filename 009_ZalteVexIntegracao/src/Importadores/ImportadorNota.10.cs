@@ -1,31 +1,14 @@
 using ZalteVex.Entidades;
 using ZalteVex.Entidades.Caixa;
-using ZalteVex.Entidades.Caixa.TEF;
 using ZalteVex.Entidades.Winthor;
-using ZalteVex.Entidades.Winthor.Planoserv;
-using ZalteVex.Integracao.Importadores.ImportadorPreVenda;
-using ZalteVex.Integracao.LogExecutor;
 using ZalteVex.Persistencia;
 using ZalteVex.Persistencia.Oracle;
 using ZalteVex.Utilidades;
-using ZalteVex.Utilidades.TEF;
-using FluentNHibernate.Conventions;
-using NHibernate;
-using NHibernate.Criterion;
-using NHibernate.SqlCommand;
-using NHibernate.Transform;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
-using ZalteVex.Definicoes.Caixa.TEF;
 using Newtonsoft.Json.Linq;
-using ZalteVex.Integracao.Services;
 using ZalteVex.Comunicacao;
-using ZalteVex.Definicoes.Arquivos;
-using ZalteVex.Definicoes.Caixa;
-using ZalteVex.Entidades.SAT;
-using ZalteVex.Integracao.Util;
 
 namespace ZalteVex.Integracao.Importadores
 {

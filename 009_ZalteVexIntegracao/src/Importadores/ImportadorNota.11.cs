@@ -13,7 +13,7 @@ namespace ZalteVex.Integracao.Importadores
     /// Imports a self-checkout invoice into the ERP: tracks returnable containers sold at the till
     /// and fills pre-invoicing items before saving them.
     /// </summary>
-    public class ImportadorNota : ImportadorBase
+    public partial class ImportadorNota : ImportadorBase
     {
         /// <summary>
         /// Runs only when the branch parameter CONTROLAVASILHAMEFRENTECX is set and the item
@@ -67,7 +67,7 @@ namespace ZalteVex.Integracao.Importadores
                         Persistencia.Persistir(TipoPersistencia.Alterar, PedProd);
                     }
 
-                    Persistencia.Persistir(TipoPersistencia.Incluir, NovoControle);
+                    Persistencia.Persistir(TipoPersistencia.Inserir, NovoControle);
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace ZalteVex.Integracao.Importadores
                 logFat.Adicionar("FIM    - OBTER NUMTRANSVENDA");
 
                 logFat.Adicionar("INICIO - INCLUIR PCMOVPREFAT");
-                Persistencia.Persistir(TipoPersistencia.Incluir, movimentacao);
+                Persistencia.Persistir(TipoPersistencia.Inserir, movimentacao);
                 logFat.Adicionar(string.Format("OS DADOS DA PCMOVPREFAT FOI PERSISTIDO ? {0} , Numtransvenda {1}", (movimentacao != null), movimentacao.Numtransvenda.ToString()));
                 logFat.Adicionar("FIM    - INCLUIR PCMOVPREFAT");
 

@@ -1,14 +1,9 @@
 using ZalteVex.Definicoes;
 using ZalteVex.Entidades;
 using ZalteVex.Entidades.Caixa;
-using ZalteVex.Entidades.Enums;
 using ZalteVex.Entidades.Winthor;
-using ZalteVex.Entidades.Winthor.Fake;
 using ZalteVex.Entidades.Winthor.Procedures;
-using ZalteVex.Entidades.Winthor.Procedures.FISCAL_SOBRECARGA;
-using ZalteVex.Entidades.Winthor.Procedures.PCK_API_FATURAMENTO;
-using ZalteVex.Entidades.Winthor.Procedures.PRECO;
-using ZalteVex.Integracao.Diversos;
+using ZalteVex.Entidades.Winthor.Procedures.FISCAL;
 using ZalteVex.Persistencia;
 using ZalteVex.Utilidades;
 using System;
@@ -42,7 +37,7 @@ namespace ZalteVex.Integracao.Importadores
             if (complemento.Numseqorig != null && complemento.Numseqorig <= 0 && complemento.Numseqorig != null)
                 complemento.Numseqorig = null;
 
-            Persistencia.Persistir(TipoPersistencia.Incluir, (IEntidade)complemento);
+            Persistencia.Persistir(TipoPersistencia.Inserir, (IEntidade)complemento);
             logFat.Adicionar(
                 string.Format(
                     "OS DADOS DA PCMOVCOMPLEPREFAT FOI PERSISTIDO ? {0} , Numtransvenda {1}",

@@ -5,9 +5,7 @@ namespace ZalteVex.Integracao.Importadores
     using System.Linq;
     using ZalteVex.Entidades.Caixa;
     using ZalteVex.Entidades.Winthor;
-    using ZalteVex.Integracao.Regras;
     using ZalteVex.Persistencia;
-    using ZalteVex.Persistencia.Winthor;
     using ZalteVex.Utilidades;
 
     public partial class ImportadorNota : ImportadorBase

@@ -1,21 +1,14 @@
 using ZalteVex.Entidades;
 using ZalteVex.Entidades.Caixa;
-using ZalteVex.Entidades.Nota;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Entidades.Winthor.Procedures;
-using ZalteVex.Entidades.Winthor.Procedures.PKG_DEVOLUCAO;
 using ZalteVex.Entidades.Winthor.Procedures.PKG_ESTOQUE;
-using ZalteVex.Entidades.Winthor.Procedures.PKGVENDA;
 using ZalteVex.Persistencia;
 using ZalteVex.Utilidades;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using ZalteVex.Comunicacao.NFe;
-using ZalteVex.Comunicacao.SAT;
-using ZalteVex.Entidades.Winthor.Procedures.PKG_NFCE;
-using ZalteVex.Entidades.Database.Enums;
 using System.Linq.Expressions;
 
 
@@ -58,8 +51,7 @@ namespace ZalteVex.Integracao.Importadores
                 throw new Exception(string.Format("Não foi possível encontrar a formula para produção: Filial {0} , Codfunccx {1}, Numpedecf {2}, Numcaixa {3}", codfilial, codfunccx, numpedecf, numCaixa));
 
             // Starts at 0 and is incremented before use, so the raw-material rows are numbered 1,
-            // 2, 3... After the loop it holds the count of raw materials, which the
-            // finished-product row reuses as its Numseq.
+            // 2, 3...
             decimal? sequencia = 0;
 
             foreach (PCFORMPROD formulaProduto in formulaPai)
@@ -225,7 +217,7 @@ namespace ZalteVex.Integracao.Importadores
 
                 // The row is inserted before the procedure runs, so VENDAS_SAIDA_PROD can find it
                 // by transaction number and product.
-                Persistencia.Persistir(TipoPersistencia.INSERIR, novaMovimentacao);
+                Persistencia.Persistir(TipoPersistencia.Inserir, novaMovimentacao);
 
                 var procedureMovEstoque = new VENDAS_SAIDA_PROD();
 
@@ -261,9 +253,6 @@ namespace ZalteVex.Integracao.Importadores
                 var queryPCEST = Persistencia.CarregarLista(new PCEST(), e => e.Codfilial == _filial.Codigo && e.Codprod == formulaPai[0].Codprodacab);
                 PCEST pcEstPai = queryPCEST.FirstOrDefault();
 
-                // This overwrites the Numseq = 1 set above. The finished-product row takes the
-                // last sequence number used by the raw materials.
-                novaMovimentacao.Numseq = sequencia;
                 novaMovimentacao.Punit = pcEstPai.Custofin;
                 novaMovimentacao.Punitcont = pcEstPai.Custofin;
                 novaMovimentacao.Custofin = pcEstPai.Custofin;
@@ -310,7 +299,7 @@ namespace ZalteVex.Integracao.Importadores
                 logFat.Adicionar("FIM    - Consultar DFSEQ_PCMOVCOMPLE");
 
                 movimentacoes.Add(novaMovimentacao);
-                Persistencia.Persistir(TipoPersistencia.INSERIR, novaMovimentacao);
+                Persistencia.Persistir(TipoPersistencia.Inserir, novaMovimentacao);
 
                 var procedureMovEstoque = new VENDAS_ENTRADA_PROD();
 

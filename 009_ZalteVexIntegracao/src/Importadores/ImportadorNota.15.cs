@@ -1,12 +1,8 @@
-using ZalteVex.Definicoes.Logs;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Entidades.Winthor.Procedures;
 using ZalteVex.Entidades.Winthor.Procedures.PKG_ESTOQUE;
-using ZalteVex.Entidades.Winthor.Procedures.VENDAS;
-using ZalteVex.Entidades.Winthor.Views;
 using ZalteVex.Persistencia;
-using ZalteVex.Persistencia.StoreProceduresEFunctions;
 using RabbitMQ.Client;
 using System;
 using System.Linq;
@@ -32,8 +28,8 @@ namespace ZalteVex.Integracao.Importadores
                 pedi.Vlcustofin = estoqueProdAcabado.Custofin ?? 0;
                 pedi.Vlcustoreal = estoqueProdAcabado.Custoreal ?? 0;
                 pedi.Vlcustorep = estoqueProdAcabado.Custorep ?? 0;
-                LogProducao("AtualizaCustoProdutoAcabadoPCMOVPREFATePCPEDI -  Persistencia.Persistir(TipoPersistencia.ALTERAR, pedi)-  Codprod: " + codprod);
-                Persistencia.Persistir(TipoPersistencia.ALTERAR, pedi);
+                LogProducao("AtualizaCustoProdutoAcabadoPCMOVPREFATePCPEDI -  Persistencia.Persistir(TipoPersistencia.Alterar, pedi)-  Codprod: " + codprod);
+                Persistencia.Persistir(TipoPersistencia.Alterar, pedi);
             }
             LogProducao("AtualizaCustoProdutoAcabadoPCMOVPREFATePCPEDI -  Ultima Linha do Metodo -  Codprod: " + codprod);
 
@@ -81,7 +77,7 @@ namespace ZalteVex.Integracao.Importadores
                     estoqueProdAcab.Custorep += (estoqueProdMp.Custorep ?? 0) * produto.Qtprodmp;
                 }
 
-                Persistencia.Persistir(TipoPersistencia.ALTERAR, estoqueProdAcab);
+                Persistencia.Persistir(TipoPersistencia.Alterar, estoqueProdAcab);
 
                 logFat.Adicionar(string.Format("INICIO - Custo do produto : {0} Alterado, Custofin: {1} CustoReal: {2}, Custoultent: {3}, Custocont: {4} , Custorep: {5}",
                                                  estoqueProdAcab.Codprod, estoqueProdAcab.Custofin, estoqueProdAcab.Custoreal,

@@ -27,10 +27,6 @@ namespace ZalteVex.Integracao.Importadores
                 _pedidoExistente = Persistencia.CarregarLista(new PCPEDC(), pcped => pcped.Numped == numPed).FirstOrDefault();
                 logFat.Adicionar("FIM    - CARREGAR LISTA PCPEDC");
 
-                // This update is issued before the null check, with the order exactly as loaded
-                // and none of the fields below changed yet.
-                Persistencia.Persistir(TipoPersistencia.Atualizar, _pedidoExistente);
-
                 if (_pedidoExistente != null)
                 {
                     _pedidoExistente.Versaofaturamento = DefinicaoPedido.Pedido.Versaofaturamento;
@@ -73,9 +69,9 @@ namespace ZalteVex.Integracao.Importadores
                     if (config != null && config.Valor == "DE" && DefinicaoPedido.Pedido.Docemissao == "NF")
                     {
                         _pedidoExistente.Dtentrega = DefinicaoPedido.Pedido.Data;
-                        Persistencia.Persistir(TipoPersistencia.Atualizar, _pedidoExistente);
+                        Persistencia.Persistir(TipoPersistencia.Alterar, _pedidoExistente);
                     }
-                    Persistencia.Persistir(TipoPersistencia.Atualizar, _pedidoExistente);
+                    Persistencia.Persistir(TipoPersistencia.Alterar, _pedidoExistente);
 
                     logFat.Adicionar("INICIO - CARREGAR LISTA PCVENDACONSUM");
                     var vendaconsum = Persistencia.CarregarLista(new PCVENDACONSUM(), c => c.Numped == _pedidoExistente.Numped).FirstOrDefault();
@@ -91,7 +87,7 @@ namespace ZalteVex.Integracao.Importadores
                             if (DefinicaoPedido.ConsumidorFinal.Where(p => p.Cgcent != null && p.Cgcent != "").Count() > 0)
                             {
                                 vendaconsum.Cgcent = DefinicaoPedido.ConsumidorFinal[0].Cgcent;
-                                Persistencia.Persistir(TipoPersistencia.Atualizar, vendaconsum);
+                                Persistencia.Persistir(TipoPersistencia.Alterar, vendaconsum);
                             }
                         }
 
@@ -122,7 +118,7 @@ namespace ZalteVex.Integracao.Importadores
                         }
                     }
 
-                    Persistencia.Persistir(TipoPersistencia.Atualizar, itemExistente);
+                    Persistencia.Persistir(TipoPersistencia.Alterar, itemExistente);
                 }
                 logFat.Adicionar("FIM    - LOOP PCPEDI");
 

@@ -80,7 +80,7 @@ namespace ZalteVex.Integracao.Importadores
             DefinicaoPedido.Pedido.Posicao = "F";
             DefinicaoPedido.Pedido.Importado = "S";
 
-            Persistencia.Persistir(TipoPersistencia.UPDATE, DefinicaoPedido.Pedido);
+            Persistencia.Persistir(TipoPersistencia.Alterar, DefinicaoPedido.Pedido);
 
             logFat.Adicionar("FIM    - AjustarPCPEDCECF");
         }
@@ -110,8 +110,8 @@ namespace ZalteVex.Integracao.Importadores
                 };
 
                 // Two PCEST sets are loaded for this branch. estExistente covers the finished
-                // products and estNovo covers all product codes. Only estExistente is passed on to
-                // the stock decrement.
+                // products, lowered by on-demand production; estNovo covers the codes the normal
+                // write-off lowers (all of them when on-demand production is off).
                 List<PCEST> estExistente = Persistencia.CarregarLista<PCEST>(new PCEST(), est => dt.codigoProdutosAcabados.Contains(est.Codprod) && est.Codfilial == _filial.Codigo);
                 List<PCEST> estNovo = Persistencia.CarregarLista<PCEST>(new PCEST(), est => dt.codigoProdutos.Contains(est.Codprod) && est.Codfilial == _filial.Codigo);
 
@@ -127,6 +127,7 @@ namespace ZalteVex.Integracao.Importadores
                 logFat.Adicionar(string.Format("THREAD ID: {0} FIM   - BLOQUEAR REGISTROS ", Thread.CurrentThread.ManagedThreadId.ToString()));
 
                 BaixarEstoqueProducaoSobDemanda(estExistente);
+                BaixarEstoqueNormal();
 
                 logFatEstoque.Adicionar(string.Format("THREAD ID: {0} FIM   - CARREGAR PRODUTOS A SEREM MOVIMENTADOS - NUMPEDECF: {1} ", Thread.CurrentThread.ManagedThreadId.ToString(), DefinicaoPedido.Pedido.Numpedecf));
                 logFat.Adicionar(string.Format("THREAD ID: {0} FIM   - CARREGAR PRODUTOS A SEREM MOVIMENTADOS - NUMPEDECF: {1} ", Thread.CurrentThread.ManagedThreadId.ToString(), DefinicaoPedido.Pedido.Numpedecf));

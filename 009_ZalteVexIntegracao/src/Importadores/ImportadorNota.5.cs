@@ -72,7 +72,7 @@ namespace ZalteVex.Integracao.Importadores
                         // The tax is recomputed on the merged base, so the per-movement tax sum
                         // from the loop is replaced here.
                         nfBase.Vlicms = decimal.Round(nfBase.Vlbase * (aliquotas.Aliquota / 100), 2);
-                        Persistencia.Persistir(TipoPersistencia.Atualizar, nfBase);
+                        Persistencia.Persistir(TipoPersistencia.Alterar, nfBase);
                     }
                     else
                     {
@@ -142,8 +142,8 @@ namespace ZalteVex.Integracao.Importadores
                         if (item.Qtunitemb.GetValueOrDefault(1) > 0)
                         {
                             // The count is in packages. For example, 24 units with 12 per package
-                            // add 2.
-                            abast.Qtvenda += item.Qtcont / item.Qtunitemb.GetValueOrDefault(1);
+                            // give 2.
+                            abast.Qtvenda = item.Qtcont / item.Qtunitemb.GetValueOrDefault(1);
 
                             Persistencia.Persistir(TipoPersistencia.Inserir, abast);
                         }
@@ -160,7 +160,7 @@ namespace ZalteVex.Integracao.Importadores
                             // missing total counts as 0.
                             pcabastemb.Qtvenda = pcabastemb.Qtvenda.GetValueOrDefault(0)
                                 + (item.Qtcont / item.Qtunitemb.GetValueOrDefault(1));
-                            Persistencia.Persistir(TipoPersistencia.Atualizar, pcabastemb);
+                            Persistencia.Persistir(TipoPersistencia.Alterar, pcabastemb);
                         }
                         else
                         {

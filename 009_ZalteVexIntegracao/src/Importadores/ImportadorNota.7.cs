@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalteVex.Entidades.Definicao;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Entidades;
@@ -9,7 +8,6 @@ using ZalteVex.Persistencia;
 using System.Data.SqlClient;
 using System.Data;
 using ZalteVex.Persistencia.Oracle;
-using ZalteVex.Entidades.Transacoes;
 using ZalteVex.Utilidades;
 using System.Runtime.Caching;
 
@@ -138,9 +136,8 @@ namespace ZalteVex.Integracao.Importadores
                     return;
             }
 
-            // Only consumers with a CPF/CNPJ or foreign ID are written; a null foreign ID passes
-            // the second test since null differs from "".
-            foreach (var consumidor in DefinicaoPedido.ConsumidorFinal.Where(p => (p.Cgcent != null && p.Cgcent != "") || p.Identificacao_estrangeiro != ""))
+            // Only consumers with a CPF/CNPJ or foreign ID are written.
+            foreach (var consumidor in DefinicaoPedido.ConsumidorFinal.Where(p => (p.Cgcent != null && p.Cgcent != "") || !string.IsNullOrEmpty(p.Identificacao_estrangeiro)))
             {
                 vendaConsumidor = new PCVENDACONSUM();
                 vendaConsumidor.BuscarSimilaridade(consumidor);

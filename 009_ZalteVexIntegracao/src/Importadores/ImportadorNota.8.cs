@@ -3,27 +3,9 @@ using ZalteVex.Definicoes;
 using ZalteVex.Entidades;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Entidades.Winthor;
-using ZalteVex.Entidades.Winthor.FacadeProcedures;
 using ZalteVex.Entidades.Winthor.Procedures.CONTROLANUMEROSERIE;
-using ZalteVex.Entidades.Winthor.Procedures.ENVIARDESCONTOTRIBUTARIOWMSD;
-using ZalteVex.Entidades.Winthor.Procedures.EXIGEAPROVACAODESPACHO;
-using ZalteVex.Entidades.Winthor.Procedures.GERAAVP;
-using ZalteVex.Entidades.Winthor.Procedures.ServicoSped;
-using ZalteVex.Entidades.Winthor.Xmls.Entrada;
-using ZalteVex.Exceptions;
-using ZalteVex.Integracao.WebService;
-using ZalteVex.Integracao.WebService.ImportadorService;
-using ZalteVex.NFCe.Integracao;
-using ZalteVex.NFCe.NotaFicalEletronica;
 using ZalteVex.Persistencia;
-using ZalteVex.Persistencia.Extensoes;
-using ZalteVex.RemessaMonitorPedido;
 using ZalteVex.Utilidades;
-using ZalteVex.Utilidades.Arquivo;
-using ZalteVex.Utilidades.XML;
-using Integracao;
-using NFe;
-using Nfce.Servico.Map;
 using System;
 using System.Linq;
 using System.Runtime.Caching;
@@ -274,7 +256,7 @@ namespace ZalteVex.Integracao.Importadores
                 // This call runs before the serial-number step. That step looks up PCMOV by
                 // movimentacao.Numtransitem, so the movement has to be included first.
                 AtualizarInformacoesDeProdutoEEstoqueEIncluir(compl, movimentacao,item.Codprod, item.Numseq, string.Empty, item.Vlitemtributos,
-                    item.Vlitemtributosestadual);
+                    item.Vlitemtributosestadual, null);
 
                 logFat.Adicionar("INICIO - CarregarLista PCPRODFILIAL");
                 var prodFilial =

@@ -1,16 +1,15 @@
 using ZalteVex.Definicoes;
-using ZalteVex.Definicoes.Caixa;
 using ZalteVex.Entidades;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Entidades.Winthor.Procedures;
-using ZalteVex.Integracao.ExtensoesEntidades;
 using ZalteVex.Persistencia;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZalteVex.Comunicacao;
 using Newtonsoft.Json;
+using PKG_ESTOQUE = ZalteVex.Entidades.Winthor.Procedures.PKG_ESTOQUE;
 
 namespace ZalteVex.Integracao.Importadores
 {

@@ -1,22 +1,14 @@
 using ZalteVex.Entidades;
 using ZalteVex.Entidades.Caixa;
-using ZalteVex.Entidades.Turno;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Entidades.Winthor.Procedures;
-using ZalteVex.Entidades.Winthor.Procedures.PC_PKG_APURACAO_IMPOSTO_01;
-using ZalteVex.Entidades.Winthor.Procedures.PC_PKG_VALIDACAO_IMPOSTO;
 using ZalteVex.Utilidades;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using ZalteVex.Utilidades.Extensions;
 using ZalteVex.Entidades.Winthor.Procedures.PC_PKG_CONTROLARSALDORCA;
-using HistoricoAlteracao = ZalteVex.Entidades.Winthor.HistoricoAlteracao;
-using ZalteVex.Entidades.Winthor.Procedures.PC_PKG_APURACAO_IMPOSTO_01.PC_APURA_PIS_COFINS;
-using ZalteVex.Entidades.Winthor.Procedures.PC_PKG_APURACAO_IMPOSTO_01.PC_FIS_APURACAO_IMPOSTOS;
-using ZalteVex.Entidades.Winthor.Procedures.PC_PKG_GERACAO_ORCAMENTO.PC_ACERTAR_VALORES;
-using ZalteVex.Entidades.Winthor.Procedures.PC_PKG_GERACAO_ORCAMENTO.PC_GERAR_PRODUTOS_ORCAMENTO;
+using ZalteVex.Persistencia;
 
 namespace ZalteVex.Integracao.Importadores
 {

@@ -136,14 +136,6 @@ namespace ZalteVex.Integracao.Importadores
                 _persistencia.Persistir(TipoPersistencia.Inserir, itemCesta);
             }
 
-            foreach (PCPEDICESTA itemCesta in _nota.ItensCesta)
-            {
-                itemCesta.Numped = _nota.Pedido.Numped;
-                itemCesta.IdentificacaoDoRegistro = string.Empty;
-
-                _persistencia.Persistir(TipoPersistencia.Inserir, itemCesta);
-            }
-
             _nota.Pedido.IdentificacaoDoRegistro = string.Empty;
             _persistencia.Persistir(TipoPersistencia.Inserir, _nota.Pedido);
 
@@ -175,7 +167,6 @@ namespace ZalteVex.Integracao.Importadores
             {
                 // The order number comes from that user's Proxnumped counter.
                 _nota.Pedido.Numped = _persistencia.ObterNumeroSequencialDeTabela(rca, usu => usu.Proxnumped);
-                throw new Exception("Teste erro num sequencial");
             }
             else
             {

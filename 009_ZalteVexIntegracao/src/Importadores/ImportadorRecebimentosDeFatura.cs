@@ -50,12 +50,12 @@ namespace ZalteVex.Integracao.Importadores
                 log.RegistrarLinha("Iniciando importação");
                 try
                 {
+                    _persistencia.IniciarTransacao();
                     var operadoraRecarga = _persistencia.CarregarLista(new PCOPERADORACEL(), p => p.Codoperrecargacel != null).ToList()
-                        .Where(op => op.Codoperrecargacel.ToString().PadRight(9, '0').Equals(definicao.Recebimento.Codoperrecargacel.GetValueOrDefault(0).ToString().PadRight(9, '0'))).FirstOrDefault();
+                        .Where(op => op.Codoperrecargacel == definicao.Recebimento.Codoperrecargacel.GetValueOrDefault(0)).FirstOrDefault();
 
                     if (operadoraRecarga != null && operadoraRecarga.Codconta.GetValueOrDefault(0) != 0 && operadoraRecarga.Codfornec.GetValueOrDefault(0) != 0)
                     {
-                        _persistencia.IniciarTransacao();
                         var recExistente = _persistencia.CarregarLista(new PCRECFATURAECF(), rec => rec.Numpedecf, rec => rec.Numpedecf == definicao.Recebimento.Numpedecf
                                                               && rec.Numcaixa == definicao.Recebimento.Numcaixa
                                                               && rec.Codfunccx == definicao.Recebimento.Codfunccx

@@ -70,7 +70,7 @@ namespace ZalteVex.Integracao.Validadores
 
                 try
                 {
-                    Persistencia.Persistir(TipoPersistencia.Insercao, estoque);
+                    Persistencia.Persistir(TipoPersistencia.Inserir, estoque);
                 }
                 catch (Exception ex)
                 {

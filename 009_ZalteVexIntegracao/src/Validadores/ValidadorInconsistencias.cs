@@ -81,7 +81,7 @@ namespace ZalteVex.Integracao.Validadores
                     if (Notificacao.Datahoraprimeiraexecucao == null)
                     {
                         Notificacao.Datahoraprimeiraexecucao = DateTime.Now;
-                        Persistencia.Persistir(TipoPersistencia.ATUALIZAR, Notificacao);
+                        Persistencia.Persistir(TipoPersistencia.Alterar, Notificacao);
                     }
 
                     // Whole days from the stored moment to today's midnight, e.g. first run

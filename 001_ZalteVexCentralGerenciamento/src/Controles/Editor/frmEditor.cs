@@ -80,3 +80,23 @@ namespace ZalteVex.CentralGerenciamento.Controles.Editor
         }
     }
 }
+namespace ZalteVex.CentralGerenciamento.Controles.Editor
+{
+    /// <summary>
+    /// Edits a checkout or branch definition in a property grid. The grid changes the object in
+    /// place; OK closes with DialogResult.OK and the caller decides what to keep.
+    /// </summary>
+    public partial class frmEditor : Form
+    {
+        public frmEditor()
+        {
+            InitializeComponent();
+        }
+
+        public object Objeto
+        {
+            get { return pgdEditor.SelectedObject; }
+            set { pgdEditor.SelectedObject = value; }
+        }
+    }
+}

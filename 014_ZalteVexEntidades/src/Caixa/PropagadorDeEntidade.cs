@@ -1,0 +1,15 @@
+using System;
+
+namespace ZalteVex.Entidades.Caixa
+{
+    /// <summary>
+    /// Lists the entity classes (tables) of this namespace, found by reflection.
+    /// </summary>
+    public static class PropagadorDeEntidade
+    {
+        public static Type[] ObterEntidades()
+        {
+            return ListaDeEntidades.DoNamespace(typeof(PropagadorDeEntidade).Namespace);
+        }
+    }
+}

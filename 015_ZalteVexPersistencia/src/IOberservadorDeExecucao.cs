@@ -1,0 +1,17 @@
+using System.Data;
+using System.Text;
+
+namespace ZalteVex.Persistencia
+{
+    /// <summary>
+    /// Receives the commands a persistence runs and its messages.
+    /// </summary>
+    public interface IOberservadorDeExecucao
+    {
+        void RegistrarComando(IDbCommand comando, IDataAdapter adaptador);
+
+        void Registrar(StringBuilder registro);
+
+        void Registrar(string registro);
+    }
+}

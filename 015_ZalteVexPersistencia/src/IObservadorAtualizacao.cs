@@ -1,0 +1,12 @@
+namespace ZalteVex.Persistencia
+{
+    /// <summary>
+    /// Receives the progress of ValidarObjetoNoBanco.
+    /// </summary>
+    public interface IObservadorAtualizacao
+    {
+        void Registrar(string texto);
+
+        void RegistrarPercetualAndamento(int parcial, int total);
+    }
+}

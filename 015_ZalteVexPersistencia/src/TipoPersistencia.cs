@@ -1,0 +1,8 @@
+namespace ZalteVex.Persistencia
+{
+    public enum TipoPersistencia
+    {
+        Inserir,
+        Alterar
+    }
+}

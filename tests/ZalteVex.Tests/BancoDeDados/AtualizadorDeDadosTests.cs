@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Oracle.ManagedDataAccess.Client;
+using Xunit;
+using ZalteVex.Definicoes.BancoDeDados;
+using ZalteVex.Entidades.Caixa;
+using ZalteVex.Entidades.Winthor;
+using ZalteVex.Persistencia;
+using ZalteVex.Persistencia.Oracle;
+using ZalteVex.Tests.Persistencia;
+
+namespace ZalteVex.Tests.BancoDeDados
+{
+    /// <summary>
+    /// 005's load engine on a checkout's database: the stand-in the test command starts at
+    /// 127.0.0.2:1521 (user CAIXA), reached with the descriptor 011 builds for a checkout.
+    /// </summary>
+    public class AtualizadorDeDadosTests : IDisposable
+    {
+        private const string Caixa =
+            "Data source=(description=(address=(protocol=tcp)(host=127.0.0.2)(port=1521))(connect_data=(service_name=XE)));User id=CAIXA;Password=CAIXA";
+
+        private readonly IPersistencia _persistencia = PersistenciaOracle.NovaInstancia(Caixa);
+
+        public AtualizadorDeDadosTests()
+        {
+            _persistencia.ValidarObjetoNoBanco(new[] { typeof(PCCARGA), typeof(PCFILIAL) }, new ObservadorDeTeste());
+            _persistencia.ExecutarScript("DELETE FROM PCCARGA");
+            _persistencia.ExecutarScript("DELETE FROM PCFILIAL");
+        }
+
+        public void Dispose()
+        {
+            _persistencia.Dispose();
+        }
+
+        private static List<Tabela> Tabelas(params string[] nomes)
+        {
+            return nomes.Select(nome => new Tabela { Nome = nome }).ToList();
+        }
+
+        private void ExecutarNoCaixa(Action<AtualizadorDeDados> carga, List<Tabela> tabelas)
+        {
+            using (var conexao = new OracleConnection(Caixa))
+            {
+                conexao.Open();
+                carga(new AtualizadorDeDados(conexao, tabelas, false, "1", 1));
+            }
+        }
+
+        [Fact]
+        public void CargaTemporariaRegistraUmaCargaPorTabelaELimpaAsPendentes()
+        {
+            var ontem = DateTime.Today.AddDays(-1);
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCCARGA { Tabelaorigem = "PCFILIAL", Tabeladestino = "PCFILIAL", Datacargatemporaria = ontem });
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCCARGA { Tabelaorigem = "PCPRODUT", Tabeladestino = "PCPRODUT", Datacargatemporaria = ontem, Datacargadefinitiva = ontem });
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCCARGA { Tabelaorigem = "PCCLIENT", Tabeladestino = "PCCLIENT", Datacargatemporaria = ontem });
+
+            ExecutarNoCaixa(atualizador => atualizador.ExecutarCargaTotalTemporaria(true), Tabelas("PCFILIAL", "PCPRODUT"));
+
+            var cargas = _persistencia.CarregarLista(new PCCARGA());
+            // The pending PCFILIAL row is gone; the finished PCPRODUT row stays, its dates cleared;
+            // each table of the load gets one new row; PCCLIENT, not in the load, is untouched.
+            Assert.Single(cargas, c => c.Tabeladestino == "PCFILIAL" && c.Datacargatemporaria == null);
+            Assert.Equal(2, cargas.Count(c => c.Tabeladestino == "PCPRODUT" && c.Datacargatemporaria == null && c.Datacargadefinitiva == null));
+            Assert.Single(cargas, c => c.Tabeladestino == "PCCLIENT" && c.Datacargatemporaria == ontem);
+            Assert.Equal(4, cargas.Count);
+        }
+
+        [Fact]
+        public void CargaTotalRecriaATabelaAPartirDaCopiaTemporaria()
+        {
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCFILIAL { Codigo = "1", Razaosocial = "MATRIZ NOVA" });
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCFILIAL { Codigo = "2", Razaosocial = "FILIAL NOVA" });
+            try { _persistencia.ExecutarScript("DROP TABLE PCFILIAL_TEMP"); } catch (OracleException) { }
+            _persistencia.ExecutarScript("CREATE TABLE PCFILIAL_TEMP AS SELECT * FROM PCFILIAL");
+            _persistencia.ExecutarScript("DELETE FROM PCFILIAL");
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCFILIAL { Codigo = "1", Razaosocial = "MATRIZ ANTIGA" });
+
+            ExecutarNoCaixa(atualizador => atualizador.ExecutarCargaTotal(), Tabelas("PCFILIAL"));
+
+            var filiais = _persistencia.CarregarLista(new PCFILIAL()).OrderBy(f => f.Codigo).ToList();
+            Assert.Equal(new[] { "MATRIZ NOVA", "FILIAL NOVA" }, filiais.Select(f => f.Razaosocial));
+            Assert.Single(_persistencia.CarregarLista<PCCARGA>(c => c.Tabeladestino == "PCFILIAL"));
+        }
+    }
+}

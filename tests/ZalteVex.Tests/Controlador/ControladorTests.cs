@@ -1,0 +1,77 @@
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Xunit;
+using ZalteVex.Tests.Comunicacao;
+
+namespace ZalteVex.Tests.Controlador
+{
+    public class ControladorTests
+    {
+        /// <summary>
+        /// Runs the launcher as a user does (cd bin; mono ZalteVex.Controlador.exe) and types the
+        /// shell commands one at a time.
+        /// </summary>
+        [Fact]
+        public void Controlador_ExecutaOsComandosDoShellEReinicia()
+        {
+            var raiz = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ControladorTests).Assembly.Location), "..", "..", ".."));
+            var inicio = new ProcessStartInfo("mono", "ZalteVex.Controlador.exe")
+            {
+                WorkingDirectory = Path.Combine(raiz, "bin"),
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            inicio.EnvironmentVariables["MONO_IOMAP"] = "all";
+            var saida = new StringBuilder();
+            using (var processo = Process.Start(inicio))
+            {
+                // Read by characters: the prompt is written without a line end.
+                new Thread(() =>
+                {
+                    var buffer = new char[1024];
+                    int lidos;
+                    while ((lidos = processo.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
+                        lock (saida) saida.Append(buffer, 0, lidos);
+                }) { IsBackground = true }.Start();
+                try
+                {
+                    string Texto() { lock (saida) return saida.ToString(); }
+                    // Each command's output is read on its own, after the previous one is cleared.
+                    void Digitar(string comando, string esperado)
+                    {
+                        lock (saida) saida.Clear();
+                        processo.StandardInput.WriteLine(comando);
+                        processo.StandardInput.Flush();
+                        Assert.True(Rede.Aguardar(() => Texto().Contains(esperado)), comando + " -> " + Texto());
+                    }
+
+                    Digitar("listar", "MODULOS");
+                    Digitar("trace", "Trace>");
+                    // Opens the trace window (on the X display test.sh provides); a failure there
+                    // would end the process.
+                    Digitar("ativar", "Trace>");
+                    Digitar("listar", "ativar -> Ativar o trace");
+                    Digitar("voltar", ">");
+                    Assert.DoesNotContain("Trace", Texto());
+                    Digitar("comandoinexistente", "\"comandoinexistente\" nao e' reconhecido como um comando interno");
+                    Digitar("reiniciar", "Reiniciando a aplicacao");
+                    // The next pass prints its prompt after the pause.
+                    Assert.True(Rede.Aguardar(() => Texto().Substring(Texto().IndexOf("Reiniciando")).Contains(">")));
+                    Digitar("listar", "ZalteVex - Controlador de modulos");
+                    processo.StandardInput.WriteLine("sair");
+                    processo.StandardInput.Flush();
+                    Assert.True(processo.WaitForExit(30000));
+                    Assert.Equal(0, processo.ExitCode);
+                }
+                finally
+                {
+                    if (!processo.HasExited)
+                        processo.Kill();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+using ZalteVex.Definicoes.Servidor;
+
+namespace ZalteVex.Tests.Definicoes
+{
+    public class RegistroTests
+    {
+        private static readonly string Arquivo =
+            Path.Combine(Path.GetDirectoryName(typeof(Registro).Assembly.Location), "ZalteVex.Configuracao.xml");
+
+        [Fact]
+        public void CarregarConfiguracoes_GravaOPadraoQuandoAusenteESalvarConfiguracoesPersiste()
+        {
+            // Other tests may rely on the settings file beside the DLL: it is put back afterwards.
+            var original = File.Exists(Arquivo) ? File.ReadAllText(Arquivo) : null;
+            try
+            {
+                File.Delete(Arquivo);
+
+                var padrao = Registro.CarregarConfiguracoes();
+                Assert.True(File.Exists(Arquivo));
+                Assert.Equal("1521", padrao.BancoDeDados.Porta);
+                Assert.Equal(8, padrao.FaturamentosSimultaneos.Venda);
+
+                var lido = Registro.CarregarConfiguracoes();
+                Assert.Equal(padrao.Identificacao, lido.Identificacao);
+
+                lido.Faturamento.EnderecoFila = "127.0.0.1";
+                lido.BancoDeDados.DefinicaoSimples = false;
+                lido.BancoDeDados.Endereco = "127.0.0.1";
+                lido.BancoDeDados.NomeDoServico = "XE";
+                lido.BancoDeDados.Usuario = "ERP";
+                lido.BancoDeDados.Senha = "erp";
+                lido.SalvarConfiguracoes();
+
+                var relido = Registro.CarregarConfiguracoes();
+                Assert.Equal("127.0.0.1", relido.Faturamento.EnderecoFila);
+                Assert.Equal(lido.Identificacao, relido.Identificacao);
+                Assert.Equal("Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=127.0.0.1)(PORT=1521)))(CONNECT_DATA=(SID=XE)));User ID=ERP;Password=erp",
+                    relido.BancoDeDados.ObterStringDeConexao());
+                // Reading the file runs the constructor that saves the defaults; the file keeps
+                // what was saved.
+                Assert.Equal("127.0.0.1", Registro.CarregarConfiguracoes().Faturamento.EnderecoFila);
+            }
+            finally
+            {
+                if (original == null)
+                    File.Delete(Arquivo);
+                else
+                    File.WriteAllText(Arquivo, original);
+            }
+        }
+
+        [Fact]
+        public void GrupoDeNumeracao_MantemOsValoresERecusaHashAdulterado()
+        {
+            var registro = Registro.GetInstance();
+            var tabela = "TESTE_" + Guid.NewGuid().ToString("N");
+
+            var numerador = registro.ObterGrupoDeNumeracao(tabela);
+            Assert.Equal(0, numerador.ValorFinal);
+            numerador.ValorInicial = 1;
+            numerador.ValorAtual = 5;
+            numerador.ValorFinal = 100;
+            registro.SalvarGrupoDeNumeracao(numerador);
+
+            var salvo = registro.ObterGrupoDeNumeracao(tabela);
+            Assert.Equal(new decimal[] { 1, 5, 100 }, new[] { salvo.ValorInicial, salvo.ValorAtual, salvo.ValorFinal });
+
+            var chave = @"Software\VALRELIN\WinThor\MOD-020\FATURAMENTO\Numeradores\" + tabela;
+            using (var registroNumerador = Registry.CurrentUser.OpenSubKey(chave, true))
+                registroNumerador.SetValue("ValorFinal", 999, RegistryValueKind.DWord);
+
+            var adulterado = registro.ObterGrupoDeNumeracao(tabela);
+            Assert.Equal(new decimal[] { 0, 0, 0 }, new[] { adulterado.ValorInicial, adulterado.ValorAtual, adulterado.ValorFinal });
+
+            Registry.CurrentUser.DeleteSubKeyTree(chave);
+        }
+    }
+}

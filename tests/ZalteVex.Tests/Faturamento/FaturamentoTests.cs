@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json;
+using RabbitMQ.Client;
+using RabbitMQ.Client.Exceptions;
+using Xunit;
+using ZalteVex.Definicoes.Servidor;
+using ZalteVex.Entidades.Caixa;
+using ZalteVex.Entidades.Winthor;
+using ZalteVex.FaturamentoRemoto.Dominio;
+using ZalteVex.Integracao;
+using ZalteVex.Persistencia;
+using ZalteVex.Tests.Integracao;
+using ZalteVex.Tests.Persistencia;
+using ZalteVex.Tests.ServidorCarga;
+using ZalteVex.Utilidades;
+using static ZalteVex.Tests.Faturamento.FaturamentoEmExecucao;
+
+namespace ZalteVex.Tests.Faturamento
+{
+    /// <summary>
+    /// The billing program's jobs through its service runtime: command pipe, sync server on 2081,
+    /// packages from the receive folder (in the thread, in another AppDomain, in a child run) and
+    /// from the RabbitMQ queues.
+    /// </summary>
+    public class FaturamentoTests : IClassFixture<FaturamentoEmExecucao>
+    {
+        private const string CartaoDesconhecido = "Não foi encontrado o cadastro do cartão de gift card com o número 999";
+        private readonly FaturamentoEmExecucao _faturamento;
+
+        public FaturamentoTests(FaturamentoEmExecucao faturamento)
+        {
+            _faturamento = faturamento;
+        }
+
+        private static EsquemaExportacao GiftCard(decimal numpedecf, string cartao)
+        {
+            var definicao = new DefinicaoGiftCard();
+            definicao.GiftCard.Add(new PCVENDAGIFTCARDECF { Numpedecf = numpedecf, Numcaixa = 1, Codfunccx = 5, Numserieequip = "ECF1", Data = DateTime.Today, Numgiftcard = cartao });
+            var esquema = new EsquemaExportacao { Numcaixa = 1 };
+            esquema.GiftCards.Add(definicao);
+            return esquema;
+        }
+
+        private bool PastasVazias()
+        {
+            return Directory.GetFiles(_faturamento.Recebimento, "*.zip").Length == 0 && Directory.GetFiles(_faturamento.Registro.DiretorioProcessar, "*.zip").Length == 0;
+        }
+
+        [Fact]
+        public void Pipe_1030DesativaE1029Ativa_EO2081RespondeOStatus()
+        {
+            using (_faturamento.PrepararCentral())
+            {
+                _faturamento.Ativar(fila: false);
+                Assert.Equal("1", PedirAoServidorDeSincronizacao("STATUS"));
+
+                EnviarComando("1030");
+                Aguardar(() => PedirAoServidorDeSincronizacao("STATUS") == "0", 30);
+
+                EnviarComando("1029");
+                Aguardar(() => PedirAoServidorDeSincronizacao("STATUS") == "1", 30);
+            }
+        }
+
+        [Fact]
+        public void Arquivo_PacoteImportadoSaiDaPastaEInconsistenteVaiParaRejeitadosComOMotivo()
+        {
+            using (var central = _faturamento.PrepararCentral())
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCCADGIFTCARD { Numgiftcard = "123" });
+                _faturamento.Registro.Faturamento.TipoDeProcessamento = TipoDeProcessamento.Thread;
+                _faturamento.Ativar(fila: false);
+
+                _faturamento.DeixarPacote("giftcard_1.zip", GiftCard(1, "123"));
+                _faturamento.DeixarPacote("giftcard_2.zip", GiftCard(2, "999"));
+                Aguardar(() => PastasVazias() && File.Exists(_faturamento.Rejeitados + "giftcard_2.log"));
+
+                Assert.Equal("123", central.CarregarLista(new PCVENDAGIFTCARDECF()).Single().Numgiftcard);
+                Assert.Equal(new[] { "giftcard_2.log", "giftcard_2.zip" }, Directory.GetFiles(_faturamento.Rejeitados).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Contains(CartaoDesconhecido, File.ReadAllText(_faturamento.Rejeitados + "giftcard_2.log"));
+            }
+        }
+
+        [Fact]
+        public void ForaDoProcesso_AppDomainImportaEAplicacaoDevolveAsInconsistencias()
+        {
+            using (var central = _faturamento.PrepararCentral())
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCCADGIFTCARD { Numgiftcard = "123" });
+                _faturamento.Ativar(fila: false);
+
+                _faturamento.Registro.Faturamento.TipoDeProcessamento = TipoDeProcessamento.AppDomain;
+                _faturamento.DeixarPacote("giftcard_3.zip", GiftCard(3, "123"));
+                Aguardar(() => PastasVazias() && CentralDeTeste.Contar<PCVENDAGIFTCARDECF>(central) == 1);
+
+                _faturamento.Registro.Faturamento.TipoDeProcessamento = TipoDeProcessamento.Aplicacao;
+                _faturamento.DeixarPacote("giftcard_4.zip", GiftCard(4, "999"));
+                Aguardar(() => PastasVazias() && File.Exists(_faturamento.Rejeitados + "giftcard_4.log"));
+
+                Assert.Equal(3m, central.CarregarLista(new PCVENDAGIFTCARDECF()).Single().Numpedecf);
+                Assert.Contains(CartaoDesconhecido, File.ReadAllText(_faturamento.Rejeitados + "giftcard_4.log"));
+            }
+        }
+
+        [Fact]
+        public void Fila_GiftCardImportadoEVendaInconsistenteDeixaPCLOGFATVAREJO()
+        {
+            using (var central = _faturamento.PrepararCentral())
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCCADGIFTCARD { Numgiftcard = "123" });
+                _faturamento.Ativar(fila: true);
+                try
+                {
+                    var fabrica = new ConnectionFactory { HostName = "127.0.0.1", UserName = "guest", Password = "guest", Port = 5672 };
+                    using (var conexao = fabrica.CreateConnection())
+                    {
+                        Publicar(conexao, "giftcard", GiftCard(5, "123"));
+                        // No branch, client, plan or product is registered: the validators refuse it.
+                        Publicar(conexao, "vendas", new EsquemaExportacao { Numcaixa = 1, PedidoExportado = true, Pedido = CentralDeTeste.Venda(80) });
+                    }
+                    Aguardar(() => CentralDeTeste.Contar<PCVENDAGIFTCARDECF>(central) == 1 && CentralDeTeste.Contar<PCLOGFATVAREJO>(central) == 1);
+
+                    var log = central.CarregarLista(new PCLOGFATVAREJO()).Single();
+                    Assert.Equal(new object[] { "vendas", 80m, 1m }, new object[] { log.Tipo, log.Numpedecf, log.Numcaixa });
+                    Assert.Contains("não existe no sistema", log.Detalhes);
+                    Assert.Equal(0, CentralDeTeste.Contar<PCPEDCECF>(central));
+                }
+                finally
+                {
+                    _faturamento.Ativar(fila: false);
+                }
+            }
+        }
+
+        /// <summary>Publishes once the billing has declared the queue.</summary>
+        private static void Publicar(IConnection conexao, string fila, EsquemaExportacao esquema)
+        {
+            Aguardar(() =>
+            {
+                using (var canal = conexao.CreateModel())
+                {
+                    try
+                    {
+                        canal.QueueDeclarePassive(fila);
+                        var propriedades = canal.CreateBasicProperties();
+                        propriedades.Persistent = true;
+                        canal.BasicPublish("", fila, propriedades, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(esquema)));
+                        return true;
+                    }
+                    catch (OperationInterruptedException)
+                    {
+                        return false;
+                    }
+                }
+            }, 30);
+        }
+
+        [Fact]
+        public void Sincronizacao2081_ComandoSincronizaOCaixaEDevolveSeuStatus()
+        {
+            using (var central = _faturamento.PrepararCentral())
+            using (var caixa = LojaDeTeste.PrepararCaixa(LojaDeTeste.CaixaUm))
+            {
+                LojaDeTeste.PrepararCentral();
+                caixa.ValidarObjetoNoBanco(new[] { typeof(PCORCAVENDAC) }, new ObservadorDeTeste());
+                caixa.ExecutarScript("DELETE FROM PCPEDCECF");
+                central.Persistir(TipoPersistencia.Inserir, VendaDoCaixa(10));
+                caixa.Persistir(TipoPersistencia.Inserir, VendaDoCaixa(10));
+                caixa.Persistir(TipoPersistencia.Inserir, VendaDoCaixa(11));
+                var comando = new Comando { Acao = TipoComando.Sincronizar, Data = DateTime.Today, iListaCaixasSincronizar = new List<int> { 1 } };
+
+                var resposta = PedirAoServidorDeSincronizacao(Serializador.Serializar(comando).Replace("\r", "").Replace("\n", ""));
+
+                var status = Serializador.Deserializar<List<StatusCaixa>>(resposta).Single();
+                Assert.Equal("1:1:1/2:50:", status.NumCaixa + ":" + status.CodFilial + ":" + status.Local + "/" + status.Remoto + ":" + status.PercentualRecebido + ":" + status.Erro);
+                // The sale the central lacks is marked on the checkout to be exported again.
+                Assert.Equal("N", caixa.CarregarLista(new PCPEDCECF()).Single(v => v.Numpedecf == 11).Exportado);
+            }
+        }
+
+        private static PCPEDCECF VendaDoCaixa(decimal numero)
+        {
+            return new PCPEDCECF { Numpedecf = numero, Codfunccx = 5, Numcaixa = 1, Numserieequip = "ECF1", Codfilial = "1", Data = DateTime.Today, Posicao = "F", Exportado = "S", Dtexportacao = DateTime.Today };
+        }
+    }
+}
