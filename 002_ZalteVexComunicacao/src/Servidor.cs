@@ -42,7 +42,7 @@ namespace ZalteVex.Comunicacao
             if (this._emExcucao)
             {
                 if (_clientes.Count > 0)
-                    foreach (var cliente in _clientes)
+                    foreach (var cliente in _clientes.ToArray())
                         cliente.Desconectar();
                 this._encerramentoSolicitado = true;
                 while (_threadProcessamento.IsAlive)
