@@ -68,7 +68,7 @@ namespace ZalteVex.EstruturaDeCaixas
 
         public void AtualizarRecarga(DateTime data)
         {
-            AtualizaInformacoes(ObterInformacoesDeTabela<PCRECARGACEL>(), rec => rec.Numcaixa == Convert.ToDecimal(_definicao.NumeroDoCaixa) && rec.Data.Date == data.Date);
+            AtualizaInformacoes(ObterInformacoesDeTabela<PCRECARGACEL>(), rec => rec.Numcaixa == Convert.ToDecimal(_definicao.NumeroDoCaixa) && rec.Data.Value.Date == data.Date);
         }
 
         public void AtualizarRecebimento(DateTime data)

@@ -103,7 +103,7 @@ namespace ZalteVex.Integracao.Importadores
 
 						PCLANC recebimento = new PCLANC();
 						recebimento.Recnum = ProxNumLanc();
-						recebimento.Dtlanc = recarga.Data;
+						recebimento.Dtlanc = recarga.Data ?? DateTime.Now.Date;
 						recebimento.Codfilial = recarga.Codfilial;
 						recebimento.Tipolanc = "C";
 						recebimento.Indice = "A";
@@ -116,15 +116,15 @@ namespace ZalteVex.Integracao.Importadores
 						recebimento.Duplic = "1";
 						// The due date is the sale date plus the carrier's Prazo in days. For
 						// example, Prazo 30 on the 1st gives the 31st.
-						recebimento.Dtvenc = recarga.Data.AddDays(Convert.ToDouble(operadora.Prazo ?? 0));
+						recebimento.Dtvenc = (recarga.Data ?? DateTime.Now.Date).AddDays(Convert.ToDouble(operadora.Prazo ?? 0));
 						// The payable is the absolute sale value less the carrier discount. For
 						// example, 20.00 with Percdesc 5 gives 19.00.
 						recebimento.Valor = Math.Abs(recarga.Valor ?? 0) * (1 - ((operadora.Percdesc ?? 0) / 100));
 						recebimento.Txperm = 0;
-						recebimento.Dtemissao = recarga.Data;
+						recebimento.Dtemissao = recarga.Data ?? DateTime.Now.Date;
 						recebimento.Nomefunc = "FATURAMENTO ZALTEVEX";
 						recebimento.Nfservico = "N";
-						recebimento.Dtcompetencia = recarga.Data;
+						recebimento.Dtcompetencia = recarga.Data ?? DateTime.Now.Date;
 						recebimento.Vliss = 0;
 						recebimento.Vlinss = 0;
 						recebimento.Vlcsrf = 0;
@@ -133,7 +133,7 @@ namespace ZalteVex.Integracao.Importadores
 
 						PCLANC debito = new PCLANC();
 						debito.Recnum = ProxNumLanc();
-						debito.Dtlanc = recarga.Data;
+						debito.Dtlanc = recarga.Data ?? DateTime.Now.Date;
 						debito.Codfilial = recarga.Codfilial;
 						debito.Tipolanc = "C";
 						debito.Indice = "A";
@@ -144,12 +144,12 @@ namespace ZalteVex.Integracao.Importadores
 						debito.Codfornec = operadora.Codfornec ?? 0;
 						debito.Numnota = recarga.Nsu ?? 0;
 						debito.Duplic = "1";
-						debito.Dtvenc = recarga.Data.AddDays(Convert.ToDouble(operadora.Prazo ?? 0));
+						debito.Dtvenc = (recarga.Data ?? DateTime.Now.Date).AddDays(Convert.ToDouble(operadora.Prazo ?? 0));
 						debito.Txperm = 0;
-						debito.Dtemissao = recarga.Data;
+						debito.Dtemissao = recarga.Data ?? DateTime.Now.Date;
 						debito.Nomefunc = "FATURAMENTO ZALTEVEX";
 						debito.Nfservico = "N";
-						debito.Dtcompetencia = recarga.Data;
+						debito.Dtcompetencia = recarga.Data ?? DateTime.Now.Date;
 						debito.Vliss = 0;
 						debito.Vlinss = 0;
 						debito.Vlcsrf = 0;
@@ -158,7 +158,7 @@ namespace ZalteVex.Integracao.Importadores
 						// filled, so it is posted as already settled.
 						debito.Valor = (recarga.Valor ?? 0) * (-1);
 						debito.Vpago = (recarga.Valor ?? 0) * (-1);
-						debito.Dtpagto = recarga.Data; ;
+						debito.Dtpagto = recarga.Data ?? DateTime.Now.Date; ;
 						_persistencia.Persistir(TipoPersistencia.Inserir, debito);
 
 						persistiu = true;

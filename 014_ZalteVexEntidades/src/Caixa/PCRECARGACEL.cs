@@ -13,7 +13,7 @@ namespace ZalteVex.Entidades.Caixa
         public decimal? Codfunccx { get; set; }
         public decimal Numcaixa { get; set; }
         public string Numserieequip { get; set; }
-        public DateTime Data { get; set; }
+        public DateTime? Data { get; set; }
         public string Exportado { get; set; }
         public DateTime? Dtexportacao { get; set; }
         public string Codfilial { get; set; }

@@ -28,26 +28,6 @@ namespace ZalteVex.Tests.GerenciadorDownload
 
         public AmbienteDeDownload()
         {
-            PastaServida = Path.Combine(Pasta, "servida", "rotina2075");
-            Directory.CreateDirectory(PastaServida);
-            CriarZip(Path.Combine(PastaServida, "ROTINA2075_A.zip"), "ROTINA2075A.dll", "conteudo A");
-            CriarZip(Path.Combine(PastaServida, "ROTINA2075_B.zip"), "ROTINA2075B.dll", "conteudo B");
-
-            _servidor = Process.Start(new ProcessStartInfo("python3", "-u -m http.server 0 --bind 127.0.0.1 --directory \"" + Path.Combine(Pasta, "servida") + "\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            });
-            _servidor.BeginErrorReadLine();
-            var porta = Regex.Match(_servidor.StandardOutput.ReadLine(), @"port (\d+)").Groups[1].Value;
-
-            File.WriteAllText(Path.Combine(Pasta, "arquivosdownload.xml"),
-                "<Listagem><Arquivos><Arquivo><Nome>Rotinas</Nome><Tipo>Diretorio</Tipo><Arquivos><Arquivo>" +
-                "<Nome>Rotina 2075</Nome><Link>http://127.0.0.1:" + porta + "/rotina2075/</Link><Tipo>Arquivo</Tipo>" +
-                "</Arquivo></Arquivos></Arquivo></Arquivos></Listagem>");
-            Environment.CurrentDirectory = Pasta;
-
             var registro = Registro.GetInstance();
             _bancoOriginal = registro.BancoDeDados;
             _recebimentoOriginal = registro.DiretorioRecebimentoArquivos;
@@ -70,6 +50,26 @@ namespace ZalteVex.Tests.GerenciadorDownload
                 persistencia.Persistir(TipoPersistencia.Inserir, new PCCAIXA { Numcaixa = 4, Codfilial = "99" });
                 persistencia.Persistir(TipoPersistencia.Inserir, new PCCAIXA { Numcaixa = 5, Codfilial = "3", Dtfim = DateTime.Today });
             }
+
+            PastaServida = Path.Combine(Pasta, "servida", "rotina2075");
+            Directory.CreateDirectory(PastaServida);
+            CriarZip(Path.Combine(PastaServida, "ROTINA2075_A.zip"), "ROTINA2075A.dll", "conteudo A");
+            CriarZip(Path.Combine(PastaServida, "ROTINA2075_B.zip"), "ROTINA2075B.dll", "conteudo B");
+
+            _servidor = Process.Start(new ProcessStartInfo("python3", "-u -m http.server 0 --bind 127.0.0.1 --directory \"" + Path.Combine(Pasta, "servida") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            _servidor.BeginErrorReadLine();
+            var porta = Regex.Match(_servidor.StandardOutput.ReadLine(), @"port (\d+)").Groups[1].Value;
+
+            File.WriteAllText(Path.Combine(Pasta, "arquivosdownload.xml"),
+                "<Listagem><Arquivos><Arquivo><Nome>Rotinas</Nome><Tipo>Diretorio</Tipo><Arquivos><Arquivo>" +
+                "<Nome>Rotina 2075</Nome><Link>http://127.0.0.1:" + porta + "/rotina2075/</Link><Tipo>Arquivo</Tipo>" +
+                "</Arquivo></Arquivos></Arquivo></Arquivos></Listagem>");
+            Environment.CurrentDirectory = Pasta;
         }
 
         /// <summary>A new empty receiving folder in the settings; returns its ATUALIZACAO folder.</summary>

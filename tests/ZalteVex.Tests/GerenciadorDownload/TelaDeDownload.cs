@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using ZalteVex.GerenciadorDownload;
 using ZalteVex.Persistencia;
@@ -15,8 +16,10 @@ namespace ZalteVex.Tests.GerenciadorDownload
     internal sealed class TelaDeDownload : IDisposable
     {
         private const BindingFlags Privado = BindingFlags.NonPublic | BindingFlags.Instance;
+        // Creating a window installs the WinForms context on the test thread; later tests get theirs back.
+        private readonly SynchronizationContext _contextoOriginal = SynchronizationContext.Current;
         private readonly frmPrincipal _tela = new frmPrincipal();
-        private readonly Timer _leitorDeMensagens = new Timer { Interval = 100 };
+        private readonly System.Windows.Forms.Timer _leitorDeMensagens = new System.Windows.Forms.Timer { Interval = 100 };
 
         public readonly List<string> Mensagens = new List<string>();
 
@@ -80,6 +83,7 @@ namespace ZalteVex.Tests.GerenciadorDownload
             Application.DoEvents();
             // The connection the window opened in DefinirPersistencia.
             PersistenciaDefinida.Persistencia.Dispose();
+            SynchronizationContext.SetSynchronizationContext(_contextoOriginal);
         }
     }
 }
