@@ -125,7 +125,7 @@ namespace ZalteVex.Integracao
             ChannelServices.RegisterChannel(clientChannel, false);
 
             var remotePaquage = (ProcessadorRemoto)Activator.GetObject(typeof (ProcessadorRemoto),
-                        string.Format("http://{0}:9250/ProcessadorRemoto", "localhost"));
+                        string.Format("http://{0}:9250/ProcessadorRemoto", IPAddress.Loopback.ToString()));
             
             return remotePaquage;
         }
