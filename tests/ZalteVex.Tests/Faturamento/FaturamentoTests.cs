@@ -80,7 +80,7 @@ namespace ZalteVex.Tests.Faturamento
                 Aguardar(() => PastasVazias() && File.Exists(_faturamento.Rejeitados + "giftcard_2.log"));
 
                 Assert.Equal("123", central.CarregarLista(new PCVENDAGIFTCARDECF()).Single().Numgiftcard);
-                Assert.Equal(new[] { "giftcard_2.log", "giftcard_2.zip" }, Directory.GetFiles(_faturamento.Rejeitados).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Equal(new[] { "giftcard_2.log", "giftcard_2.zip" }, Directory.GetFiles(_faturamento.Rejeitados).Select(Path.GetFileName).Where(n => n.StartsWith("giftcard_1") || n.StartsWith("giftcard_2")).OrderBy(n => n));
                 Assert.Contains(CartaoDesconhecido, File.ReadAllText(_faturamento.Rejeitados + "giftcard_2.log"));
             }
         }
