@@ -58,11 +58,10 @@ namespace ZalteVex.Tests.Faturamento
                 _faturamento.Ativar(fila: false);
                 Assert.Equal("1", PedirAoServidorDeSincronizacao("STATUS"));
 
-                EnviarComando("1030");
-                Aguardar(() => PedirAoServidorDeSincronizacao("STATUS") == "0", 30);
-
-                EnviarComando("1029");
-                Aguardar(() => PedirAoServidorDeSincronizacao("STATUS") == "1", 30);
+                // On Mono a line that reaches the pipe while the server still handles the previous
+                // one is dropped with its listening socket, so each command is sent until it takes.
+                Aguardar(() => { EnviarComando("1030"); return PedirAoServidorDeSincronizacao("STATUS") == "0"; }, 30);
+                Aguardar(() => { EnviarComando("1029"); return PedirAoServidorDeSincronizacao("STATUS") == "1"; }, 30);
             }
         }
 
