@@ -89,8 +89,8 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
         private void AbrirArquivoEsquemaDeCarga()
         {
-            // The load schema file is optional. If it is absent, no schema is loaded and the
-            // manager keeps whatever tables it already has.
+            // The load schema file ships with 011 and is copied beside the program by the build.
+            // If it is absent, no schema is loaded and the manager keeps whatever tables it already has.
             string caminhoDoEsquema = Path.Combine(_registro.DiretorioDeInstalacao, "carga_total.xml");
             if (File.Exists(caminhoDoEsquema))
             {

@@ -321,6 +321,7 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
 
         public void EnviarArquivo(string nomeDoArquivo)
         {
+            _envioArquivoManualResetEnvent.Reset();
             this.EnviarArquivoAsync(nomeDoArquivo);
             _envioArquivoManualResetEnvent.WaitOne();
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -37,8 +38,8 @@ namespace ZalteVex.Definicoes.Controlador
         }
 
         /// <summary>
-        /// Joins the arguments with a trailing space after each, e.g. ["a","b"] gives "a b "; the
-        /// result is not sent anywhere.
+        /// Joins the arguments with a trailing space after each, e.g. ["a","b"] gives "a b ", and
+        /// writes the line to the trace, which the trace window shows.
         /// </summary>
         private void EnviarTexto(object obj)
         {
@@ -48,6 +49,7 @@ namespace ZalteVex.Definicoes.Controlador
             {
                 texto.Append(string.Format("{0} ", item));
             }
+            Trace.WriteLine(texto.ToString());
         }
 
         public void Ativar()

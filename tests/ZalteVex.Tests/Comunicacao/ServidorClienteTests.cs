@@ -69,6 +69,10 @@ namespace ZalteVex.Tests.Comunicacao
 
                     Assert.True(Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "envio.bin"))).Wait(30000));
                     Assert.Equal(conteudo, File.ReadAllBytes(Path.Combine(pastaServidor, "envio.bin")));
+                    // A second file on the same connection waits for its own end.
+                    File.WriteAllBytes(Path.Combine(pastaOrigem, "segundo.bin"), conteudo.Take(1000).ToArray());
+                    Assert.True(Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "segundo.bin"))).Wait(30000));
+                    Assert.Equal(conteudo.Take(1000), File.ReadAllBytes(Path.Combine(pastaServidor, "segundo.bin")));
 
                     Assert.True(Task.Run(() => cliente.Processador.SolicitarArquivo("remoto.bin")).Wait(30000));
                     Assert.Equal(conteudo.Reverse().ToArray(), File.ReadAllBytes(Path.Combine(pastaCliente, "remoto.bin")));

@@ -25,6 +25,8 @@ namespace ZalteVex.Tests.Controlador
                 RedirectStandardOutput = true,
             };
             inicio.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // Mono's default trace listener echoes the trace to standard output as well.
+            inicio.EnvironmentVariables["MONO_TRACE_LISTENER"] = "Console.Out";
             var saida = new StringBuilder();
             using (var processo = Process.Start(inicio))
             {
@@ -53,6 +55,7 @@ namespace ZalteVex.Tests.Controlador
                     // Opens the trace window (on the X display test.sh provides); a failure there
                     // would end the process.
                     Digitar("ativar", "Trace>");
+                    Digitar("enviar ola mundo", "ola mundo");
                     Digitar("listar", "ativar -> Ativar o trace");
                     Digitar("voltar", ">");
                     Assert.DoesNotContain("Trace", Texto());

@@ -18,17 +18,13 @@ namespace ZalteVex.Tests.ServidorCarga
     public class AtualizadorDeCaixaTests
     {
         /// <summary>
-        /// A host installed in its own folder, whose load schema (carga_total.xml) lists the 83
-        /// tables of the window's list.
+        /// A host installed beside the build's output, with the load schema (carga_total.xml)
+        /// that 011 ships.
         /// </summary>
         private static AtualizadorDeCaixa NovoAtualizador(Registro registro)
         {
             LojaDeTeste.PrepararCentral();
-            registro.DiretorioDeInstalacao = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServidorCarga");
-            Directory.CreateDirectory(registro.DiretorioDeInstalacao);
-            var esquema = new GerenciadorDeCarga(string.Empty);
-            esquema.CarregarEsquemaDeCargaListadeTabelas();
-            Serializador.SerializarParaArquivo(esquema.Tabelas, Path.Combine(registro.DiretorioDeInstalacao, "carga_total.xml"));
+            registro.DiretorioDeInstalacao = AppDomain.CurrentDomain.BaseDirectory;
             return new AtualizadorDeCaixa(registro);
         }
 
@@ -61,6 +57,10 @@ namespace ZalteVex.Tests.ServidorCarga
                 atualizador.EnviarCargaTotal(atualizador.Caixas.Single(c => c.NumeroDoCaixa == 2));
 
                 Assert.Equal(esquema.Select(t => t.Nome).OrderBy(t => t), LojaDeTeste.TabelasDaCarga(caixa));
+                // The shipped schema lists the same tables as the load window.
+                var janela = new GerenciadorDeCarga(string.Empty);
+                janela.CarregarEsquemaDeCargaListadeTabelas();
+                Assert.Equal(janela.Tabelas.Select(t => t.Nome), esquema.Select(t => t.Nome));
                 Assert.Equal(0, caixa.ConsultaPorSQL<object>("SELECT CODIGO FROM PCVERSAOBD").Count);
             }
         }
