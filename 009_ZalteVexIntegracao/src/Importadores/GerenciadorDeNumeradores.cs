@@ -205,10 +205,10 @@ namespace ZalteVex.Integracao.Importadores
                         // reserves 60 numbers.
                         var QTD_MINIMA_NUMERADORES = persistencia.ContarRegistros<PCCAIXASFATURAMENTOAUTOSERV>(caixa => (caixa.Ativo ?? "N") == "S") * FATOR_MULTIPLICACAO;
                         // The first number handed out is ValorInicial itself, and later calls
-                        // increment up to ValorInicial + size inclusive, so a size of 60 gives 61
-                        // values.
+                        // increment up to ValorInicial + size - 1, so a size of 60 gives 60
+                        // values and the next block starts after them.
                         numerador.ValorAtual = numerador.ValorInicial = persistencia.ObterNumeroSequencialDeTabela(entidade, QTD_MINIMA_NUMERADORES, expressao);
-                        numerador.ValorFinal = numerador.ValorInicial + QTD_MINIMA_NUMERADORES;
+                        numerador.ValorFinal = numerador.ValorInicial + QTD_MINIMA_NUMERADORES - 1;
                     }
                 }
                 _registro.SalvarGrupoDeNumeracao(numerador);

@@ -41,12 +41,17 @@ namespace ZalteVex.Tests.Integracao
                     central.Persistir(TipoPersistencia.Inserir, new PCFILIAL { Codigo = "1", Proxnsu = 50 });
                     var filial = central.CarregarLista(new PCFILIAL()).Single();
 
-                    // Two active checkouts reserve 2 x 12 numbers: 50 to 74, kept in the registry.
+                    // Two active checkouts reserve 2 x 12 numbers: 50 to 73, kept in the registry.
                     Assert.Equal(50m, GerenciadorDeNumeradores.Instancia.ObterProximoNumero(filial, f => f.Proxnsu));
                     Assert.Equal(51m, GerenciadorDeNumeradores.Instancia.ObterProximoNumero(filial, f => f.Proxnsu));
                     Assert.Equal(74m, central.CarregarLista(new PCFILIAL()).Single().Proxnsu);
                     var numerador = CentralDeTeste.Registro().ObterGrupoDeNumeracao("PCFILIAL");
-                    Assert.Equal(new decimal[] { 50, 51, 74 }, new[] { numerador.ValorInicial, numerador.ValorAtual, numerador.ValorFinal });
+                    Assert.Equal(new decimal[] { 50, 51, 73 }, new[] { numerador.ValorInicial, numerador.ValorAtual, numerador.ValorFinal });
+
+                    // The next block starts at 74: no number is handed out twice.
+                    for (var numero = 52m; numero <= 75; numero++)
+                        Assert.Equal(numero, GerenciadorDeNumeradores.Instancia.ObterProximoNumero(filial, f => f.Proxnsu));
+                    Assert.Equal(98m, central.CarregarLista(new PCFILIAL()).Single().Proxnsu);
                 }
             }
             finally
