@@ -61,9 +61,9 @@ namespace ZalteVex.Integracao.Importadores
 				_persistencia.IniciarTransacao();
 
 				// All carriers with a positive code are loaded and then filtered in memory. Both
-				// codes are compared as decimal text, so a sale with no carrier code is treated as
-				// 0 and never matches.
-				PCOPERADORACEL operadora = _persistencia.CarregarLista(new PCOPERADORACEL(), oper => oper.Codoperrecargacel > 0).ToList().Where(op => { decimal num = Convert.ToDecimal(op.Codoperrecargacel); return num.ToString().Equals(definicao.Recarga.Codoperrecargacel.GetValueOrDefault(0).ToString()); }).FirstOrDefault();
+				// codes are compared as numbers, so a sale with no carrier code is treated as 0
+				// and never matches.
+				PCOPERADORACEL operadora = _persistencia.CarregarLista(new PCOPERADORACEL(), oper => oper.Codoperrecargacel > 0).ToList().Where(op => { decimal num = Convert.ToDecimal(op.Codoperrecargacel); return num == definicao.Recarga.Codoperrecargacel.GetValueOrDefault(0); }).FirstOrDefault();
 
 				// A carrier without both an account and a supplier code is skipped. Its
 				// transaction is still committed, and the method returns false.

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using Newtonsoft.Json;
 using Xunit;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Entidades.Winthor;
@@ -74,6 +75,8 @@ namespace ZalteVex.Tests.Integracao
                 definicao.Parcelas.Add(Parcela(20));
                 var esquema = new EsquemaExportacao { Numcaixa = 1 };
                 esquema.Recargas.Add(definicao);
+                // As it comes from the queue: JSON carries the carrier's code as 10.0.
+                esquema = JsonConvert.DeserializeObject<EsquemaExportacao>(JsonConvert.SerializeObject(esquema));
 
                 Assert.Equal(string.Empty, Processar(esquema).ToString());
 
