@@ -287,7 +287,7 @@ namespace ZalteVex.Integracao
                             Data = DateTime.Now,
                             Arquivo = (String)mensagem,
                             Detalhes = inconsistencias.ToString(),
-                            Numpedecf = esquema.Pedido.Pedido.Numpedecf,
+                            Numpedecf = esquema.Pedido?.Pedido.Numpedecf,
                             Tipo = fila
                         };
 

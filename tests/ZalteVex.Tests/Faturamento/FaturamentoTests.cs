@@ -106,7 +106,7 @@ namespace ZalteVex.Tests.Faturamento
         }
 
         [Fact]
-        public void Fila_GiftCardImportadoEVendaInconsistenteDeixaPCLOGFATVAREJO()
+        public void Fila_GiftCardImportadoEGiftCardEVendaInconsistentesDeixamPCLOGFATVAREJO()
         {
             using (var central = _faturamento.PrepararCentral())
             {
@@ -118,14 +118,19 @@ namespace ZalteVex.Tests.Faturamento
                     using (var conexao = fabrica.CreateConnection())
                     {
                         Publicar(conexao, "giftcard", GiftCard(5, "123"));
+                        Publicar(conexao, "giftcard", GiftCard(6, "999"));
                         // No branch, client, plan or product is registered: the validators refuse it.
                         Publicar(conexao, "vendas", new EsquemaExportacao { Numcaixa = 1, PedidoExportado = true, Pedido = CentralDeTeste.Venda(80) });
                     }
-                    Aguardar(() => CentralDeTeste.Contar<PCVENDAGIFTCARDECF>(central) == 1 && CentralDeTeste.Contar<PCLOGFATVAREJO>(central) == 1);
+                    Aguardar(() => CentralDeTeste.Contar<PCVENDAGIFTCARDECF>(central) == 1 && CentralDeTeste.Contar<PCLOGFATVAREJO>(central) == 2);
 
-                    var log = central.CarregarLista(new PCLOGFATVAREJO()).Single();
-                    Assert.Equal(new object[] { "vendas", 80m, 1m }, new object[] { log.Tipo, log.Numpedecf, log.Numcaixa });
+                    var log = central.CarregarLista(new PCLOGFATVAREJO()).Single(l => l.Tipo == "vendas");
+                    Assert.Equal(new object[] { 80m, 1m }, new object[] { log.Numpedecf, log.Numcaixa });
                     Assert.Contains("não existe no sistema", log.Detalhes);
+                    // A gift card package carries no sale, so its row has no sale number.
+                    log = central.CarregarLista(new PCLOGFATVAREJO()).Single(l => l.Tipo == "giftcard");
+                    Assert.Equal(new object[] { null, 1m }, new object[] { log.Numpedecf, log.Numcaixa });
+                    Assert.Contains(CartaoDesconhecido, log.Detalhes);
                     Assert.Equal(0, CentralDeTeste.Contar<PCPEDCECF>(central));
                 }
                 finally
