@@ -146,6 +146,13 @@ namespace ZalteVex.Faturamento
 
         private void Processador_Instancia_Reiniciar(object sender, EventArgs e)
         {
+            if (contextMenuStrip1.InvokeRequired)
+            {
+                // The restart arrives on a thread-pool thread; the tray icon is hidden on the UI thread.
+                contextMenuStrip1.BeginInvoke(new EventHandler(Processador_Instancia_Reiniciar), sender, e);
+                return;
+            }
+
             // This flag is read by FecharFaturamento to add the pre-exit wait.
             Program.Reiniciar = true;
 

@@ -314,8 +314,9 @@ namespace ZalteVex.Integracao
                     _reinicioSolicitado = true;
                     if (Reiniciar != null)
                     {
-                        // Posts the restart through the synchronization context captured here, so
-                        // Reiniciar runs on that context and not on the polling thread.
+                        // Posts the restart through an operation created on this polling thread,
+                        // which has no synchronization context, so Reiniciar runs on a thread-pool
+                        // thread; a handler that needs its own thread moves there itself.
                         _operacao = AsyncOperationManager.CreateOperation(null);
                         _operacao.Post((obj) => Reiniciar(null, null), null);
                     }
