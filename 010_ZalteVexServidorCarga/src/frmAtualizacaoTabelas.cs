@@ -35,14 +35,15 @@ namespace ZalteVex.ServidorCarga
 
         /// <summary>
         /// The server's own database holds the ERP tables and the checkout tables it receives; a
-        /// checkout database only the checkout tables. All start ticked.
+        /// checkout database the checkout tables and PCORCAVENDAC, which 001 and 012 read there.
+        /// All start ticked.
         /// </summary>
         public void ListarTabelas(bool bancoDoServidor)
         {
-            _tabelas = Entidades.Caixa.PropagadorDeEntidade.ObterEntidades().ToList();
+            _tabelas = Entidades.Caixa.PropagadorDeEntidade.ObterEntidades().Concat(new[] { typeof(Entidades.Winthor.PCORCAVENDAC) }).ToList();
             if (bancoDoServidor)
             {
-                _tabelas.InsertRange(0, Entidades.Winthor.PropagadorDeEntidade.ObterEntidades());
+                _tabelas.InsertRange(0, Entidades.Winthor.PropagadorDeEntidade.ObterEntidades().Except(_tabelas));
             }
 
             this.clbTabelas.Items.Clear();

@@ -82,7 +82,7 @@ namespace ZalteVex.Tests.CentralGerenciamento
 
         private static void PrepararBancos(string enderecoCaixaDois, PCNOTIFICACOES notificacao)
         {
-            var tabelasDoCaixa = ZalteVex.Entidades.Caixa.PropagadorDeEntidade.ObterEntidades().Concat(new[] { typeof(PCORCAVENDAC) }).ToArray();
+            var tabelasDoCaixa = LojaDeTeste.TabelasDoCaixa();
             using (var central = Limpar(LojaDeTeste.Central, tabelasDoCaixa.Concat(new[] { typeof(PCCAIXA), typeof(PCCAIXASFATURAMENTOAUTOSERV), typeof(PCSERVIDORDELOJA), typeof(PCFILIAL), typeof(PCNOTIFICACOES) }).ToArray()))
             {
                 central.Persistir(TipoPersistencia.Inserir, new PCFILIAL { Codigo = "1", Razaosocial = "LOJA 1" });

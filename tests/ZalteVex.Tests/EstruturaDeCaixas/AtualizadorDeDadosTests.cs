@@ -21,7 +21,7 @@ namespace ZalteVex.Tests.EstruturaDeCaixas
         private static IPersistencia PrepararBanco(string stringDeConexao)
         {
             var persistencia = PersistenciaOracle.NovaInstancia(stringDeConexao);
-            persistencia.ValidarObjetoNoBanco(ZalteVex.Entidades.Caixa.PropagadorDeEntidade.ObterEntidades().Concat(new[] { typeof(PCORCAVENDAC) }).ToArray(), new ObservadorDeTeste());
+            persistencia.ValidarObjetoNoBanco(LojaDeTeste.TabelasDoCaixa(), new ObservadorDeTeste());
             persistencia.ExecutarScript("DELETE FROM PCPEDCECF");
             return persistencia;
         }

@@ -165,7 +165,6 @@ namespace ZalteVex.Tests.Faturamento
             using (var caixa = LojaDeTeste.PrepararCaixa(LojaDeTeste.CaixaUm))
             {
                 LojaDeTeste.PrepararCentral();
-                caixa.ValidarObjetoNoBanco(new[] { typeof(PCORCAVENDAC) }, new ObservadorDeTeste());
                 caixa.ExecutarScript("DELETE FROM PCPEDCECF");
                 central.Persistir(TipoPersistencia.Inserir, VendaDoCaixa(10));
                 caixa.Persistir(TipoPersistencia.Inserir, VendaDoCaixa(10));

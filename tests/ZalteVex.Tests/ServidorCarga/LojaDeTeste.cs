@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ZalteVex.Definicoes.BancoDeDados;
 using ZalteVex.Definicoes.Servidor;
 using ZalteVex.Entidades.Winthor;
@@ -65,11 +67,21 @@ namespace ZalteVex.Tests.ServidorCarga
             }
         }
 
+        /// <summary>The tables 010's "Atualizar Estruturas do Banco" makes on a checkout.</summary>
+        internal static Type[] TabelasDoCaixa()
+        {
+            using (var atualizacao = new ZalteVex.ServidorCarga.frmAtualizacaoTabelas())
+            {
+                atualizacao.ListarTabelas(false);
+                return ((List<Type>)atualizacao.GetType().GetField("_tabelas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(atualizacao)).ToArray();
+            }
+        }
+
         /// <summary>A checkout's database with the checkout tables and no load requests.</summary>
         internal static IPersistencia PrepararCaixa(string endereco)
         {
             var caixa = PersistenciaOracle.NovaInstancia(Caixa(endereco));
-            caixa.ValidarObjetoNoBanco(ZalteVex.Entidades.Caixa.PropagadorDeEntidade.ObterEntidades(), new ObservadorDeTeste());
+            caixa.ValidarObjetoNoBanco(TabelasDoCaixa(), new ObservadorDeTeste());
             caixa.ExecutarScript("DELETE FROM PCCARGA");
             return caixa;
         }
