@@ -163,7 +163,7 @@ namespace ZalteVex.EstruturaDeCaixas
 
             dynamic qtdPdvAberto = PersistenciaRemota.ConsultaPorSQL<dynamic>(consulta);
             double qtdSessao = qtdPdvAberto.Count;
-            return true; 
+            return qtdSessao > 0;
         }
 
         /*Obtenção da versão da rotina atualmente marcada*/

@@ -67,6 +67,8 @@ namespace ZalteVex.Tests.CentralGerenciamento
                 // The top-up the central lacks is pending, as the setting asks.
                 Assert.True(caixaUm.Definicao.Pendencias);
                 Assert.Equal("S", ValorSalvo("ExibirPendencias"));
+                // No session of the checkout program on the checkout's database: no "PDV aberto".
+                Assert.False(caixaUm.Definicao.ValidaPdv);
                 // Below the branch's 100%, the checkout shows on the monitoring panel.
                 Campo<TabControl>(tela.Tela, "tbcFiliais").SelectedIndex = 0;
                 Assert.True(Campo<ucCaixa>(caixaUm, "_espelhamento").Visible);
