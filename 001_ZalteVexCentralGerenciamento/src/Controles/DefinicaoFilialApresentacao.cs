@@ -23,9 +23,9 @@ namespace ZalteVex.CentralGerenciamento.Controles
             AdicionarPropriedade("ExibirCaixasNoMonitoramento");
             AdicionarPropriedade("ExibirCaixasBloqueados");
 
-            // Set before the handler is attached, so this default does not trigger
-            // ValidarExibicaoNoMonitoramento.
-            MenorPercentualPermitido = 100;
+            // 100 for a branch without a stored value; set before the handler is attached, so it
+            // does not trigger ValidarExibicaoNoMonitoramento.
+            MenorPercentualPermitido = Convert.ToInt32(loja.Percentualcritico ?? 100);
             PropertyChanged += DefinicaoFilialApresentacao_PropertyChanged;
         }
 

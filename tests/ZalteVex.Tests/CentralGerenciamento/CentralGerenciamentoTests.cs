@@ -159,6 +159,9 @@ namespace ZalteVex.Tests.CentralGerenciamento
                     Assert.Equal("CAIXA UM", central.CarregarLista(new PCCAIXASFATURAMENTOAUTOSERV(), c => c.Numcaixa == 1).Single().Descricao);
                     Assert.Equal(90m, central.CarregarLista(new PCSERVIDORDELOJA()).Single().Percentualcritico);
                 }
+                // Started again, the window reads the branch's value back.
+                using (var reaberta = new frmPrincipal())
+                    Assert.Equal(90, ((ucFilial)Campo<TabControl>(reaberta, "tbcFiliais").SelectedTab.Tag).Definicao.MenorPercentualPermitido);
             }
         }
 
