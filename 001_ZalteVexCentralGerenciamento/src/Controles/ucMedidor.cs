@@ -69,6 +69,17 @@ namespace ZalteVex.CentralGerenciamento.Controles
         }
 
         /// <summary>
+        /// The parts of pnlControles get their windows with the tile's, on the window's thread, hidden
+        /// ones too: a window made later on a worker thread would belong to that short-lived thread.
+        /// </summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            foreach (Control parte in pnlControles.Controls)
+                _ = parte.Handle;
+        }
+
+        /// <summary>
         /// Place for the parts a subclass adds to pnlControles; runs once, inside the constructor.
         /// </summary>
         protected virtual void CriarOutrosComponentes()

@@ -73,6 +73,12 @@ namespace ZalteVex.Tests.CentralGerenciamento
                 Campo<TabControl>(tela.Tela, "tbcFiliais").SelectedIndex = 0;
                 Assert.True(Campo<ucCaixa>(caixaUm, "_espelhamento").Visible);
                 Assert.Equal("  Erro de\nAtualizacao", tela.Caixa(2).TextoDaBarraDeProgresso);
+
+                // A second refresh of the tile, from its own menu, finishes as well.
+                Chamar(caixaUm, "atualizarToolStripMenuItem_Click");
+                Aguardar(() => caixaUm.Definicao.EmAtualizacao);
+                Aguardar(() => Atualizado(caixaUm));
+                Assert.Equal("Recebido(s) 1 de 2", Mensagem(caixaUm));
             }
         }
 

@@ -24,8 +24,9 @@ namespace ZalteVex.Tests.CentralGerenciamento
     /// <summary>
     /// frmPrincipal opened as the program opens it, on the central stand-in (branch 1 with checkout
     /// 1 at 127.0.0.2 and checkout 2 at the given address). Checkout 1 holds today's sales 1 and 2
-    /// and yesterday's sale 3, the central only sale 1; checkout 1 also holds a top-up the central
-    /// lacks. Message boxes are read and closed; the dialogs the window opens are handed to the test.
+    /// and yesterday's sale 3, the central only sale 1; checkout 1 also holds a top-up and a
+    /// reduction the central lacks. Message boxes are read and closed; the dialogs the window opens
+    /// are handed to the test.
     /// </summary>
     internal sealed class TelaDeGerenciamento : IDisposable
     {
@@ -102,6 +103,7 @@ namespace ZalteVex.Tests.CentralGerenciamento
                 caixa.Persistir(TipoPersistencia.Inserir, Venda(2, DateTime.Today));
                 caixa.Persistir(TipoPersistencia.Inserir, Venda(3, DateTime.Today.AddDays(-1)));
                 caixa.Persistir(TipoPersistencia.Inserir, new PCRECARGACEL { Numpedecf = 2, Codfunccx = 5, Numcaixa = 1, Numserieequip = "ECF1", Data = DateTime.Today, Exportado = "S" });
+                caixa.Persistir(TipoPersistencia.Inserir, new PCCUPOMFISCALZ { Numreducaoz = 7, Numecf = 1, Codfilial = "1", Dtemissao = DateTime.Today });
             }
             Limpar(LojaDeTeste.Caixa(LojaDeTeste.CaixaDois), tabelasDoCaixa).Dispose();
         }
