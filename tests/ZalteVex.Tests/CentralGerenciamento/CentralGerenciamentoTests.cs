@@ -67,10 +67,18 @@ namespace ZalteVex.Tests.CentralGerenciamento
                 // The top-up the central lacks is pending, as the setting asks.
                 Assert.True(caixaUm.Definicao.Pendencias);
                 Assert.Equal("S", ValorSalvo("ExibirPendencias"));
+                // No session of the checkout program on the checkout's database: no "PDV aberto".
+                Assert.False(caixaUm.Definicao.ValidaPdv);
                 // Below the branch's 100%, the checkout shows on the monitoring panel.
                 Campo<TabControl>(tela.Tela, "tbcFiliais").SelectedIndex = 0;
                 Assert.True(Campo<ucCaixa>(caixaUm, "_espelhamento").Visible);
                 Assert.Equal("  Erro de\nAtualizacao", tela.Caixa(2).TextoDaBarraDeProgresso);
+
+                // A second refresh of the tile, from its own menu, finishes as well.
+                Chamar(caixaUm, "atualizarToolStripMenuItem_Click");
+                Aguardar(() => caixaUm.Definicao.EmAtualizacao);
+                Aguardar(() => Atualizado(caixaUm));
+                Assert.Equal("Recebido(s) 1 de 2", Mensagem(caixaUm));
             }
         }
 
@@ -157,6 +165,9 @@ namespace ZalteVex.Tests.CentralGerenciamento
                     Assert.Equal("CAIXA UM", central.CarregarLista(new PCCAIXASFATURAMENTOAUTOSERV(), c => c.Numcaixa == 1).Single().Descricao);
                     Assert.Equal(90m, central.CarregarLista(new PCSERVIDORDELOJA()).Single().Percentualcritico);
                 }
+                // Started again, the window reads the branch's value back.
+                using (var reaberta = new frmPrincipal())
+                    Assert.Equal(90, ((ucFilial)Campo<TabControl>(reaberta, "tbcFiliais").SelectedTab.Tag).Definicao.MenorPercentualPermitido);
             }
         }
 
