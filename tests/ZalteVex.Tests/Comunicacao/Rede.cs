@@ -23,13 +23,14 @@ namespace ZalteVex.Tests.Comunicacao
         }
 
         /// <summary>
-        /// Starts the server with no synchronization context on the test thread, as in a console
-        /// or service: xunit's own context would wait at the end of the test for the
-        /// AsyncOperations that Servidor and Cliente open and never complete.
+        /// Starts the server with a context that runs posted events at once: xunit's own context
+        /// would wait at the end of the test for the AsyncOperations that Servidor and Cliente
+        /// open and never complete, and the thread pool could run a ClienteConectado handler only
+        /// after that client's first message was read.
         /// </summary>
         public static T Iniciar<T>(T servidor) where T : Servidor
         {
-            SynchronizationContext.SetSynchronizationContext(null);
+            SynchronizationContext.SetSynchronizationContext(new ContextoImediato());
             using (var iniciado = new ManualResetEvent(false))
             {
                 servidor.Iniciado += (s, e) => iniciado.Set();
@@ -38,6 +39,14 @@ namespace ZalteVex.Tests.Comunicacao
                     throw new TimeoutException("servidor nao iniciou");
             }
             return servidor;
+        }
+
+        private class ContextoImediato : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback metodo, object estado)
+            {
+                metodo(estado);
+            }
         }
 
         public static string NovaPasta()
