@@ -23,15 +23,14 @@ namespace ZalteVex.CentralGerenciamento.Controles
             AdicionarPropriedade("ExibirCaixasNoMonitoramento");
             AdicionarPropriedade("ExibirCaixasBloqueados");
 
-            // 100 for a branch without a stored value; set before the handler is attached, so it
-            // does not trigger ValidarExibicaoNoMonitoramento.
+            // 100 for a branch without a stored value.
             MenorPercentualPermitido = Convert.ToInt32(loja.Percentualcritico ?? 100);
             PropertyChanged += DefinicaoFilialApresentacao_PropertyChanged;
         }
 
         private void DefinicaoFilialApresentacao_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "MenorPercentualPermitido")
+            if (e.PropertyName == "ExibirCaixasNoMonitoramento")
             {
                 ValidarExibicaoNoMonitoramento();
             }
@@ -68,8 +67,8 @@ namespace ZalteVex.CentralGerenciamento.Controles
         }
 
         /// <summary>
-        /// The minimum percentage is editable only while registers are shown in monitoring. No
-        /// change event is raised here.
+        /// The minimum percentage is editable only while registers are shown in monitoring. The
+        /// event is raised so the editor rebuilds its list.
         /// </summary>
         private void ValidarExibicaoNoMonitoramento()
         {
@@ -81,6 +80,7 @@ namespace ZalteVex.CentralGerenciamento.Controles
             {
                 RemoverPropriedade("MenorPercentualPermitido");
             }
+            DoListaDePropriedadesModificada();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -155,10 +156,33 @@ namespace ZalteVex.Tests.CentralGerenciamento
         {
             using (var tela = new TelaDeGerenciamento())
             {
-                tela.AoAbrir<frmEditor>(f => { ((DefinicaoCaixaApresentacao)f.Objeto).Descricao = "CAIXA UM"; f.DialogResult = DialogResult.OK; return true; });
+                string[] filtrados = null, exibidos = null;
+                tela.AoAbrir<frmEditor>(f =>
+                {
+                    ((DefinicaoCaixaApresentacao)f.Objeto).Descricao = "CAIXA UM";
+                    // Listed properties the filter leaves out are left out, not handed over empty.
+                    filtrados = new DescritorDeClasse().GetProperties(f.Objeto, new Attribute[] { ReadOnlyAttribute.Yes }).Cast<PropertyDescriptor>().Select(p => p.Name).ToArray();
+                    f.DialogResult = DialogResult.OK;
+                    return true;
+                });
                 Chamar(tela.Caixa(1), "editarToolStripMenuItem_Click");
-                tela.AoAbrir<frmEditor>(f => { ((DefinicaoFilialApresentacao)f.Objeto).MenorPercentualPermitido = 90; f.DialogResult = DialogResult.OK; return true; });
+                tela.AoAbrir<frmEditor>(f =>
+                {
+                    var filial = (DefinicaoFilialApresentacao)f.Objeto;
+                    filial.MenorPercentualPermitido = 90;
+                    // Checkouts no longer shown in monitoring: the editor drops the minimum percentage.
+                    filial.ExibirCaixasNoMonitoramento = false;
+                    var raiz = Campo<PropertyGridEditor>(f, "pgdEditor").SelectedGridItem;
+                    while (raiz.Parent != null)
+                        raiz = raiz.Parent;
+                    exibidos = raiz.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Select(i => i.PropertyDescriptor.Name).ToArray();
+                    f.DialogResult = DialogResult.OK;
+                    return true;
+                });
                 Chamar(tela.Filial, "btnEditarFilial_Click");
+
+                Assert.Equal(new[] { "NumeroDoCaixa" }, filtrados);
+                Assert.Equal(new[] { "CodigoFilial", "ExibirCaixasNoMonitoramento", "ExibirCaixasBloqueados" }, exibidos);
 
                 using (var central = PersistenciaOracle.NovaInstancia(LojaDeTeste.Central))
                 {

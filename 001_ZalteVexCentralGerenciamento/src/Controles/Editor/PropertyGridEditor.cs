@@ -44,9 +44,10 @@ namespace ZalteVex.CentralGerenciamento.Controles.Editor
 
         private void PropertyGridEditor_ListaDePropriedadesModificada(object sender, EventArgs e)
         {
-            // The base setter is called directly, so the handler is not added again; reassigning
-            // the same object makes the grid rebuild its list from PropertiesPublicas.
-            base.SelectedObject = sender;
+            // The base property is set directly, so the handler is not added again; the same object
+            // handed over as a new selection makes the grid rebuild its list from PropriedadesPublicas
+            // (SelectedObject skips an object the grid already shows).
+            base.SelectedObjects = new[] { sender };
         }
 
         private System.ComponentModel.Container components;
@@ -56,6 +57,9 @@ namespace ZalteVex.CentralGerenciamento.Controles.Editor
         }
         protected override void Dispose(bool disposing)
         {
+            // Letting go of the object also takes this grid's handler off it.
+            if (disposing)
+                SelectedObject = null;
             if (disposing && components != null) {
                 components.Dispose();
             }
@@ -89,7 +93,8 @@ namespace ZalteVex.CentralGerenciamento.Controles.Editor
                 propriedades = TypeDescriptor.GetProperties(component);
 
             var icomponent = (IClasseParaEdicao) component;
-            // The result has one slot per public property, in the order of PropriedadesPublicas.
+            // One slot per public property, in the order of PropriedadesPublicas; those not found stay
+            // empty and are left out of the result.
             var listaParaRetorno = new PropertyDescriptor[icomponent.PropriedadesPublicas.Count];
             for (int i = 0; i < icomponent.PropriedadesPublicas.Count; i++)
             {
@@ -104,7 +109,7 @@ namespace ZalteVex.CentralGerenciamento.Controles.Editor
                     listaParaRetorno[i] = TypeDescriptor.CreateProperty(propertyDescriptor.ComponentType, propertyDescriptor, lista.ToArray());
                 }
             }
-            return new PropertyDescriptorCollection(listaParaRetorno);
+            return new PropertyDescriptorCollection(Array.FindAll(listaParaRetorno, p => p != null));
         }
 
         public override PropertyDescriptorCollection GetProperties(object component)
