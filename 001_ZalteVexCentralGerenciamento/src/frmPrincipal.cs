@@ -676,16 +676,16 @@ namespace ZalteVex.CentralGerenciamento
                     if(link.Nome.Contains("INSTALADORSERVIDORFATURAMENTO"))
                     {
                         // The version is the text before the first '_' of the file name, split on
-                        // '.'.
+                        // '.'; a version of three parts reads as if its fourth were 0.
                         var nome = link.Nome.Split('_')[0];
                        var v = nome.Split('.');
-                        if (v.Length >= 4)
+                        if (v.Length >= 3)
                         {
                             try
                             {
                                 long v1 = Convert.ToInt64(v[0]);
                                 var v4 = v1.ToString().PadLeft(3, '0') + Convert.ToInt64(v[1]).ToString().PadLeft(3, '0') +
-                                    Convert.ToInt64(v[2]).ToString().PadLeft(3, '0') + Convert.ToInt64(v[3]).ToString().PadLeft(3, '0');
+                                    Convert.ToInt64(v[2]).ToString().PadLeft(3, '0') + Convert.ToInt64(v.Length > 3 ? v[3] : "0").ToString().PadLeft(3, '0');
                                 var v2 = VersaoFaturamento.VersaoAtual.Split('.');
 
 

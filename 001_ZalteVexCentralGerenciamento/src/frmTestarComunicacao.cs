@@ -18,11 +18,13 @@ namespace ZalteVex.CentralGerenciamento
 
         private string _conteudoArquivo = string.Empty;
         private string _nomeDoArquivo = string.Empty;
+        private Cliente _cliente;
 
         public frmTestarComunicacao()
         {
             InitializeComponent();
             Load += frmTestarComunicacao_Load;
+            FormClosed += frmTestarComunicacao_FormClosed;
         }
 
         private void frmTestarComunicacao_Load(object sender, EventArgs e)
@@ -31,6 +33,21 @@ namespace ZalteVex.CentralGerenciamento
             _temporizador.Tick += temporizador_Tick;
             _temporizador.Interval = 1000;
             _temporizador.Enabled = true;
+        }
+
+        /// <summary>
+        /// However the dialog is closed, a test not yet started never starts, and the session of
+        /// one still running is ended without its events reaching the closed dialog.
+        /// </summary>
+        private void frmTestarComunicacao_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            _temporizador.Dispose();
+            if (_cliente != null)
+            {
+                _cliente.MensagemRecebida -= cliente_MensagemRecebida;
+                _cliente.Desconectado -= cliente_Desconectado;
+                _cliente.Desconectar();
+            }
         }
 
         private void temporizador_Tick(object sender, EventArgs e)
@@ -96,6 +113,7 @@ namespace ZalteVex.CentralGerenciamento
                 ckbConectando.Enabled = true;
                 
                 var cliente = new Cliente(tcpClient);
+                _cliente = cliente;
                 cliente.TimeOutLeitura = 10000;
                 cliente.MensagemRecebida += cliente_MensagemRecebida;
                 cliente.Desconectado += cliente_Desconectado;

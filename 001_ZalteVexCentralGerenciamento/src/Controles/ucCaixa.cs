@@ -477,7 +477,7 @@ namespace ZalteVex.CentralGerenciamento.Controles
 
             // After a final reply, the checkout is told the session is over before the socket is
             // closed.
-            if (e.StringRecebida.StartsWith("ERRO;") || e.StringRecebida.StartsWith("FIM"))
+            if (e.StringRecebida.StartsWith("ERRO") || e.StringRecebida.StartsWith("FIM"))
             {
                 e.Cliente.Enviar("ENCERRADO");
                 e.Cliente.Desconectar();
