@@ -65,9 +65,11 @@ namespace ZalteVex.Comunicacao.Caixa
         private byte[] ObterInformacoesComoBytes()
         {
             StringBuilder sb = new StringBuilder();
+            int campo = 0;
             foreach (var item in Informacoes)
             {
-                if (sb.Length > 0)
+                // Every field after the first, even an empty one, is preceded by the separator.
+                if (campo++ > 0)
                 {
                     sb.Append(SEPARADOR_STRING);
                 }
