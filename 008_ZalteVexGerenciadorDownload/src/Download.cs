@@ -87,6 +87,8 @@ namespace ZalteVex.GerenciadorDownload
 
                     else
                     {
+                        // Only a finished download answers OK to ShowDialog; an error or a cancel closes with Cancel.
+                        this.DialogResult = DialogResult.OK;
                         this.Close();
                     }
                 }));

@@ -14,8 +14,8 @@ namespace ZalteVex.GerenciadorDownload
 
             string regex;
             // Takes the value inside double or single quotes, or else the run up to the next
-            // whitespace; both forms fill group 1.
-            regex = @"href\s*=\s*(?:[""'](?<1>[^""']*)[""']|(?<1>\S+))";
+            // whitespace or the tag's closing bracket; both forms fill group 1.
+            regex = @"href\s*=\s*(?:[""'](?<1>[^""']*)[""']|(?<1>[^\s>]+))";
             for (Match m = Regex.Match(inputString, regex, RegexOptions.IgnoreCase | RegexOptions.Compiled); m.Success; m = m.NextMatch())
             {
 
@@ -26,8 +26,9 @@ namespace ZalteVex.GerenciadorDownload
 
                 if (string.IsNullOrEmpty(iLink))
                 {
-                    // For "docs/sub/", this gives "docs\sub", the path without the trailing slash.
-                    iLink = Path.GetDirectoryName(m.Groups[1].ToString());
+                    // For "docs/sub/", this gives "docs\sub", the path without the trailing slash;
+                    // the site root ("/") has no parent, so it stays as given.
+                    iLink = Path.GetDirectoryName(m.Groups[1].ToString()) ?? m.Groups[1].ToString();
                     iTipoLink = TipoLink.Diretorio;
                 }
 

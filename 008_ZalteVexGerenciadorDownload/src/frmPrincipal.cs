@@ -37,8 +37,13 @@ namespace ZalteVex.GerenciadorDownload
             trvDiretorios.ImageList = imageList1;
 
             // Must run before CarregarFiliais and before any path is built from _registro. A
-            // failure only shows a warning, and loading continues.
+            // failure shows a warning and closes the window.
             DefinirPersistencia();
+            if (PersistenciaDefinida.Persistencia == null)
+            {
+                Close();
+                return;
+            }
 
             var document = new System.Xml.XmlDocument();
             // The relative path is resolved against the process's current working directory.
@@ -263,13 +268,17 @@ namespace ZalteVex.GerenciadorDownload
             }
             var atualizacoes = new List<LinkHREF>();
             atualizacoes.Add((LinkHREF)lstArquivosDownload.SelectedItem);
-            EfetuarDownloadeExtrairArquivos(atualizacoes);
+            if (!EfetuarDownloadeExtrairArquivos(atualizacoes))
+            {
+                AtualizaStatus("Erro ao gerar atualização..");
+                return;
+            }
 
             Application.DoEvents();
             AtualizaStatus("Concluido..");
         }
 
-        private void EfetuarDownload(LinkHREF link, string pastaDestino, string observacao = "")
+        private bool EfetuarDownload(LinkHREF link, string pastaDestino, string observacao = "")
         {
             Application.DoEvents();
             try
@@ -287,12 +296,14 @@ namespace ZalteVex.GerenciadorDownload
                 // PastaDestino receives the full target file path, the same path that is added to
                 // listaArquivos in EfetuarDownloadeExtrairArquivos.
                 frm.PastaDestino = Path.Combine(pastaDestino, link.Nome);
-                frm.ShowDialog();
+                // True only when the file arrived; a failed download has already shown its warning.
+                return frm.ShowDialog() == DialogResult.OK;
             }
             catch(Exception ex)
             {
                 AtualizaStatus("Erro ao efetuar download: " + ex.Message);
                 MessageBox.Show(String.Format("Não foi possivel realizar o download. {0} {1}", Environment.NewLine, ex.Message), "Atenção!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
             }
           
         }
@@ -341,7 +352,11 @@ namespace ZalteVex.GerenciadorDownload
                             // With a DataSource and no ValueMember, SelectedValue is the selected
                             // LinkHREF itself.
                             atualizacoes.Add((LinkHREF)lstArquivosDownload.SelectedValue);
-                            EfetuarDownloadeExtrairArquivos(atualizacoes);
+                            if (!EfetuarDownloadeExtrairArquivos(atualizacoes))
+                            {
+                                AtualizaStatus("Erro ao gerar atualização..");
+                                return;
+                            }
                         }
                         else
                         {
@@ -405,9 +420,10 @@ namespace ZalteVex.GerenciadorDownload
             }
         }
 
-        private void EfetuarDownloadeExtrairArquivos(List<LinkHREF> links)
+        private bool EfetuarDownloadeExtrairArquivos(List<LinkHREF> links)
         {
             int x = 1;
+            var baixados = true;
 
             // This is the same folder that ExtrairArquivosGerarAtualizacao uses as pastaDestino,
             // and its final move step expects each download here under its link name.
@@ -416,12 +432,13 @@ namespace ZalteVex.GerenciadorDownload
             foreach (var item in links)
             {
                 Application.DoEvents();
-                EfetuarDownload(item, caminho, String.Format("{0} / {1}", x, links.Count)); 
+                baixados &= EfetuarDownload(item, caminho, String.Format("{0} / {1}", x, links.Count)); 
                 x++;
                 listaArquivos.Add(Path.Combine(caminho, item.Nome));
             }
 
             ExtrairArquivosGerarAtualizacao(listaArquivos,false);
+            return baixados;
         }
 
         private void ExtrairArquivosGerarAtualizacao(List<string> listaArquivos ,bool AtualizacaoPorArquivo)
@@ -590,6 +607,7 @@ namespace ZalteVex.GerenciadorDownload
             try
             {
                 int x = 1;
+                var baixados = true;
                 var caminho = ObterNomePastaDestino(true);
 
                 // Same re-entry guard as in btnTodos_Click: both generating buttons stay blocked
@@ -609,7 +627,7 @@ namespace ZalteVex.GerenciadorDownload
                         foreach (var item in dados)
                         {
                             Application.DoEvents();
-                            EfetuarDownload(item, caminho, String.Format("{0} / {1}", x, dados.Count));
+                            baixados &= EfetuarDownload(item, caminho, String.Format("{0} / {1}", x, dados.Count));
                             x++;
                         }
                     }
@@ -623,6 +641,12 @@ namespace ZalteVex.GerenciadorDownload
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message, "Atenção!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    AtualizaStatus("Erro ao gerar atualização..");
+                    return;
+                }
+
+                if (!baixados)
+                {
                     AtualizaStatus("Erro ao gerar atualização..");
                     return;
                 }

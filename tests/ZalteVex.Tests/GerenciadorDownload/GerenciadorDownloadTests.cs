@@ -185,13 +185,25 @@ namespace ZalteVex.Tests.GerenciadorDownload
                 File.Delete(sumido);
                 tela.Selecionar("lstArquivosDownload", "ROTINA2075_SUMIDO.zip");
                 tela.Clicar("btnTodos");
+                // The installation downloads every listed zip; the others still arrive.
+                tela.Clicar("btnInstalacao");
 
-                Assert.StartsWith("Não foi possivel realizar o download.", tela.Mensagens.First());
-                Assert.Contains("404", tela.Mensagens.First());
-                Assert.Equal(Sucesso, tela.Mensagens.Last());
                 Assert.Equal(2, tela.Mensagens.Count);
+                Assert.All(tela.Mensagens, m => Assert.StartsWith("Não foi possivel realizar o download.", m));
+                Assert.Contains("404", tela.Mensagens.First());
             }
             Assert.Empty(Arquivos(atualizacao));
+            Assert.Equal(new[] { "ROTINA2075_A.zip", "ROTINA2075_B.zip" }, Arquivos(Path.Combine(atualizacao, "INSTALLCAIXA")));
+        }
+
+        [Fact]
+        public void Listagem_ComLinkParaARaizEHrefSemAspas_MapeiaCadaLink()
+        {
+            var links = new MapeadorLinksURL().Mapear("<a href=\"/\">Inicio</a> <a href=ROTINA2075_C.zip>ROTINA2075_C.zip</a>", "http://127.0.0.1/rotina2075/");
+
+            Assert.Equal(new[] { "/", "ROTINA2075_C.zip" }, links.Select(l => l.Nome));
+            Assert.Equal(new[] { TipoLink.Diretorio, TipoLink.Arquivo }, links.Select(l => l.Tipo).ToArray());
+            Assert.Equal("http://127.0.0.1/rotina2075/ROTINA2075_C.zip", links[1].LinkDownload);
         }
 
         private static IniData LerIndice(string atualizacao)
