@@ -183,8 +183,16 @@ namespace ZalteVex.Controlador
 
                     foreach (string arquivo in parametros)
                     {
-                        // Loading from bytes means the DLL files are not held open by the load.
-                        dominio.Load(System.IO.File.ReadAllBytes(arquivo));
+                        // Loading from bytes means the DLL files are not held open by the load. A
+                        // DLL that cannot be loaded (not .NET, or broken) is reported and skipped.
+                        try
+                        {
+                            dominio.Load(System.IO.File.ReadAllBytes(arquivo));
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Console.WriteLine("Nao foi possivel carregar {0}: {1}", arquivo, ex.Message);
+                        }
                     }
 
                     var tiposEncontrados = new List<Type>();
@@ -193,16 +201,25 @@ namespace ZalteVex.Controlador
                     // bytes just loaded, so the framework's own libraries are scanned too.
                     foreach (Assembly assembly in dominio.GetAssemblies())
                     {
-                        foreach (Type tipo in assembly.GetTypes())
+                        // An assembly whose types cannot be read (e.g. a dependency is missing) is
+                        // reported and skipped.
+                        try
                         {
-                            // Matching by interface name alone means a same-named interface from
-                            // any namespace or assembly also qualifies; the break keeps at most
-                            // one startup type per assembly.
-                            if (tipo.GetInterfaces().Where(tp => tp.Name == "IConstrutorDeModulo").Count() > 0)
+                            foreach (Type tipo in assembly.GetTypes())
                             {
-                                tiposEncontrados.Add(tipo);
-                                break;
+                                // Matching by interface name alone means a same-named interface from
+                                // any namespace or assembly also qualifies; the break keeps at most
+                                // one startup type per assembly.
+                                if (tipo.GetInterfaces().Where(tp => tp.Name == "IConstrutorDeModulo").Count() > 0)
+                                {
+                                    tiposEncontrados.Add(tipo);
+                                    break;
+                                }
                             }
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Console.WriteLine("Nao foi possivel ler os tipos de {0}: {1}", assembly.FullName, ex.Message);
                         }
                     }
 
@@ -211,8 +228,9 @@ namespace ZalteVex.Controlador
                     System.GC.Collect();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                System.Console.WriteLine("Erro ao iniciar o modulo: {0}", ex.Message);
             }
 
             return result;
@@ -282,8 +300,8 @@ namespace ZalteVex.Controlador
         {
             var result = 0;
             // Assumes the first public constructor takes no arguments; a type whose first
-            // constructor has parameters throws here, outside the try, and Executar's catch turns
-            // it into 0.
+            // constructor has parameters throws here, outside the try, and Executar's catch reports
+            // it and returns 0.
             object instancia = tipo.GetConstructors()[0].Invoke(null);
             MethodInfo metodo = tipo.GetMethod("Iniciar");
 

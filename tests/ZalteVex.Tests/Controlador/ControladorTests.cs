@@ -76,5 +76,62 @@ namespace ZalteVex.Tests.Controlador
                 }
             }
         }
+
+        /// <summary>
+        /// A file in the launcher's folder that is no .NET DLL is named and skipped; the shell
+        /// still starts. Runs in a copy of bin/.
+        /// </summary>
+        [Fact]
+        public void Controlador_ComDllQuebradaNaPasta_AvisaEIniciaOShell()
+        {
+            var bin = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ControladorTests).Assembly.Location), "..", "..", "..", "bin"));
+            var pasta = Path.Combine(Path.GetTempPath(), "controlador-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(pasta);
+            try
+            {
+                foreach (var arquivo in Directory.GetFiles(bin))
+                    File.Copy(arquivo, Path.Combine(pasta, Path.GetFileName(arquivo)));
+                File.WriteAllText(Path.Combine(pasta, "Quebrada.dll"), "nao e uma dll");
+                var inicio = new ProcessStartInfo("mono", "ZalteVex.Controlador.exe")
+                {
+                    WorkingDirectory = pasta,
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                };
+                var saida = new StringBuilder();
+                using (var processo = Process.Start(inicio))
+                {
+                    processo.OutputDataReceived += (s, e) => { lock (saida) saida.AppendLine(e.Data); };
+                    processo.BeginOutputReadLine();
+                    string Texto() { lock (saida) return saida.ToString(); }
+                    try
+                    {
+                        Assert.True(Rede.Aguardar(() => Texto().Contains("Nao foi possivel carregar " + Path.Combine(pasta, "Quebrada.dll"))), Texto());
+                        // Typed again until the shell answers: its prompt has no line end to wait for.
+                        Assert.True(Rede.Aguardar(() =>
+                        {
+                            processo.StandardInput.WriteLine("listar");
+                            processo.StandardInput.Flush();
+                            Thread.Sleep(1000);
+                            return Texto().Contains("MODULOS");
+                        }), Texto());
+                        processo.StandardInput.WriteLine("sair");
+                        processo.StandardInput.Flush();
+                        Assert.True(processo.WaitForExit(30000));
+                        Assert.Equal(0, processo.ExitCode);
+                    }
+                    finally
+                    {
+                        if (!processo.HasExited)
+                            processo.Kill();
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(pasta, true);
+            }
+        }
     }
 }
