@@ -104,8 +104,8 @@ namespace ZalteVex.Definicoes.Controlador
 
                 string comando = String.Empty;
                 // "sair" is compared before lowercasing and trimming, so only the exact lowercase
-                // text ends the loop.
-                while (CodigoDeEncerramento == 0 && (comando = Console.ReadLine()) != "sair")
+                // text ends the loop; the end of the input ends it too.
+                while (CodigoDeEncerramento == 0 && (comando = Console.ReadLine()) != null && comando != "sair")
                 {
                     // Input is lowercased here, so every command and module name is matched in
                     // lowercase.
@@ -260,7 +260,7 @@ namespace ZalteVex.Definicoes.Controlador
                 {
                     if (itemComando.ToLower() == cmmds[0])
                     {
-                        metodoExecucao = _moduloAtual.ComandoParametrizado[cmmds[0]];
+                        metodoExecucao = _moduloAtual.ComandoParametrizado[itemComando];
                         break;
                     }
                 }
@@ -270,7 +270,7 @@ namespace ZalteVex.Definicoes.Controlador
                     {
                         if (itemComando.ToLower() == cmmds[0])
                         {
-                            metodoExecucao = ComandoParametrizado[cmmds[0]];
+                            metodoExecucao = ComandoParametrizado[itemComando];
                             break;
                         }
                     }
@@ -290,7 +290,7 @@ namespace ZalteVex.Definicoes.Controlador
             {
                 if (itemComando.ToLower() == comando)
                 {
-                    metodoExecucao = _moduloAtual.Comandos[comando];
+                    metodoExecucao = _moduloAtual.Comandos[itemComando];
                     break;
                 }
             }
@@ -311,7 +311,7 @@ namespace ZalteVex.Definicoes.Controlador
                     {
                         if (itemComando.ToLower() == comando)
                         {
-                            metodoExecucao = _comandos[comando];
+                            metodoExecucao = _comandos[itemComando];
                             break;
                         }
                     }

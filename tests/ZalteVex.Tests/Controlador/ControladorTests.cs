@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
 using Xunit;
+using ZalteVex.Definicoes.Controlador;
 using ZalteVex.Tests.Comunicacao;
 
 namespace ZalteVex.Tests.Controlador
@@ -75,6 +78,51 @@ namespace ZalteVex.Tests.Controlador
                         processo.Kill();
                 }
             }
+        }
+
+        /// <summary>
+        /// The shell in this process: a module's commands registered with capitals are typed in
+        /// lowercase, and the input then ends without "sair", which ends the shell.
+        /// </summary>
+        [Fact]
+        public void Shell_AceitaComandosComMaiusculasETerminaNoFimDaEntrada()
+        {
+            var entrada = Console.In;
+            var saida = Console.Out;
+            var executados = new List<string>();
+            try
+            {
+                Console.SetIn(new StringReader("teste\nexecutar\nenviar ola\n"));
+                Console.SetOut(new StringWriter());
+                var gerenciador = new GerenciadorDeModulos("ZalteVex", "Teste");
+                gerenciador.RegistrarModulo(new ModuloDeTeste(executados));
+                gerenciador.Iniciar(false);
+                Assert.Equal(new[] { "Executar", "Enviar ola" }, executados);
+                Assert.Equal(0, gerenciador.CodigoDeEncerramento);
+            }
+            finally
+            {
+                Console.SetIn(entrada);
+                Console.SetOut(saida);
+            }
+        }
+
+        private class ModuloDeTeste : IModulo
+        {
+            public ModuloDeTeste(List<string> executados)
+            {
+                Comandos = new Dictionary<string, ThreadStart> { { "Executar", () => executados.Add("Executar") } };
+                ComandoParametrizado = new Dictionary<string, ParameterizedThreadStart> { { "Enviar", p => executados.Add("Enviar " + string.Join(" ", (string[])p)) } };
+            }
+
+            public Dictionary<string, ThreadStart> Comandos { get; private set; }
+            public Dictionary<string, string> DescricaoComando { get; } = new Dictionary<string, string>();
+            public Dictionary<string, ParameterizedThreadStart> ComandoParametrizado { get; private set; }
+            public IModulo ModuloPai { get; set; }
+            public IModulo[] Modulos { get; } = new IModulo[0];
+            public string Nome { get; } = "Teste";
+            public string Descricao { get; } = "Modulo de teste";
+            public void Finalizar() { }
         }
     }
 }
