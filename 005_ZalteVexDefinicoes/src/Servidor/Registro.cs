@@ -72,7 +72,7 @@ namespace ZalteVex.Definicoes.Servidor
 
 			DirectorySecurity dSecurity = dInfo.GetAccessControl();
 
-			dSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+			dSecurity.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
 
 			dInfo.SetAccessControl(dSecurity);
 		}
@@ -87,9 +87,13 @@ namespace ZalteVex.Definicoes.Servidor
 
 				GrantAccess(caminho + @"\ZalteVex.Configuracao.xml");
 			}
-			catch (Exception)
+			catch (PlatformNotSupportedException)
 			{
-				new Exception(string.Format("Falha ao salvar arquivo de configuração {0} no diretório {1}", Environment.NewLine, caminho));
+				// File rights are Windows only; elsewhere (Mono) the saved file keeps its folder's rights.
+			}
+			catch (Exception ex)
+			{
+				throw new Exception(string.Format("Falha ao salvar arquivo de configuração {0} no diretório {1}", Environment.NewLine, caminho), ex);
 			}
 		}
 
@@ -399,7 +403,7 @@ namespace ZalteVex.Definicoes.Servidor
 				dllIntegracao: ObterValorDaChave<string>(registro, "DllIntegracao", string.Empty, RegistryValueKind.String),
 				classeDoProcessador: ObterValorDaChave<string>(registro, "ClasseDoProcessador", string.Empty, RegistryValueKind.String),
 				marcoZero: ObterValorDaChave<string>(registro, "MarcoZero", "7,0", RegistryValueKind.String),
-				exibirPendencias: ObterValorDaChave<string>(registro, "ExibirPendencias", "N", RegistryValueKind.DWord),
+				exibirPendencias: ObterValorDaChave<string>(registro, "ExibirPendencias", "N", RegistryValueKind.String),
 				monitorarLog: ObterValorDaChave<bool>(registro, "MonitorarLog", default(bool), RegistryValueKind.DWord),
 				ignorarPrecisaoDosCampos: ObterValorDaChave<bool>(registro, "IgnorarPrecisaoDosCampos", default(bool), RegistryValueKind.DWord),
 				faturamentoLimitado: ObterValorDaChave<bool>(registro, "FaturamentoLimitado", true, RegistryValueKind.DWord),

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Microsoft.Win32;
 using Xunit;
 using ZalteVex.Definicoes.Servidor;
@@ -78,6 +79,46 @@ namespace ZalteVex.Tests.Definicoes
             Assert.Equal(new decimal[] { 0, 0, 0 }, new[] { adulterado.ValorInicial, adulterado.ValorAtual, adulterado.ValorFinal });
 
             Registry.CurrentUser.DeleteSubKeyTree(chave);
+        }
+
+        /// <summary>
+        /// The move of the old registry settings (key FATURAMENTO) into the settings file: the
+        /// key is deleted only once the file is saved, and values it lacks take their defaults.
+        /// </summary>
+        [Fact]
+        public void MigracaoDoRegistro_ApagaAChaveSoComOArquivoSalvo()
+        {
+            var original = File.Exists(Arquivo) ? File.ReadAllText(Arquivo) : null;
+            var chave = @"Software\ZalteVexTeste_" + Guid.NewGuid().ToString("N");
+            var copiarRegistros = typeof(Registro).GetMethod("CopiarRegistros", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                var registro = Registro.CarregarConfiguracoes();
+                using (var faturamento = Registry.CurrentUser.CreateSubKey(chave + @"\FATURAMENTO"))
+                    faturamento.SetValue("DiretorioRecebimentoArquivos", "/tmp/migrado/", RegistryValueKind.String);
+
+                // Another reader holds the settings file: the save fails and says so.
+                using (new FileStream(Arquivo, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
+                {
+                    var erro = Assert.Throws<TargetInvocationException>(() => copiarRegistros.Invoke(registro, new object[] { Registry.CurrentUser.OpenSubKey(chave, true) }));
+                    Assert.StartsWith("Falha ao salvar", erro.InnerException.Message);
+                }
+                Assert.NotNull(Registry.CurrentUser.OpenSubKey(chave + @"\FATURAMENTO"));
+
+                copiarRegistros.Invoke(registro, new object[] { Registry.CurrentUser.OpenSubKey(chave, true) });
+                Assert.Null(Registry.CurrentUser.OpenSubKey(chave + @"\FATURAMENTO"));
+                var migrado = Registro.CarregarConfiguracoes();
+                Assert.Equal("/tmp/migrado/", migrado.DiretorioRecebimentoArquivos);
+                Assert.Equal("N", migrado.Faturamento.ExibirPendencias);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(chave, false);
+                if (original == null)
+                    File.Delete(Arquivo);
+                else
+                    File.WriteAllText(Arquivo, original);
+            }
         }
     }
 }
