@@ -46,9 +46,10 @@ namespace ZalteVex.Definicoes.BancoDeDados
             ExecutarCargaTotalTemporaria(tabelas);
             using (IDbCommand sql = _conexao.CreateCommand())
             {
-                // Pending pccarga rows are removed for every table in the list, not only the ones
-                // named, before any table is recreated.
-                BloquearCargasNaoExecutadas(_construtores);
+                // Pending pccarga rows are removed, before any table is recreated, only for the
+                // tables named (every table when none is named), the ones that get a new row.
+                List<ConstrutorDeScript> construtoresUtilizados = _construtores.Where(construtor => tabelas.Length == 0 || tabelas.Contains(construtor.Tabela.Nome)).ToList();
+                BloquearCargasNaoExecutadas(construtoresUtilizados);
                 //Informar de passo em passo que operação esta sendo executada
                 decimal quantidadeTabelas = tabelas.Length == 0 ? _construtores.Count : tabelas.Count();
                 //Varrer a lista das tabelas e efetuar a carga caso necessária
@@ -77,7 +78,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
                     }
                 }
                 //Registrar todas as tabelas que fora marcadas para atualizar no banco local.
-                InserirInformacoesDeTabelasDaCarga(_construtores);
+                InserirInformacoesDeTabelasDaCarga(construtoresUtilizados);
             }
             // Elapsed time counts from the start of the temporary phase.
             DoStatusModificado("Processo finalizado! Tempo gasto: " + (DateTime.Now - _inicioProcessamento).ToString(), 100);
