@@ -60,9 +60,9 @@ namespace ZalteVex.Definicoes.BancoDeDados
 
         /// <summary>
         /// Builds one merge statement. Server rows are matched on the primary key columns; matched
-        /// rows get the CamposCaixa columns updated, and the rest are inserted with the same
-        /// columns. Column lists follow the order of Campos, and listed names with no column in
-        /// Campos are left out.
+        /// rows get the CamposCaixa columns other than the keys updated, and the rest are
+        /// inserted with all the CamposCaixa columns. Column lists follow the order of Campos, and
+        /// listed names with no column in Campos are left out.
         /// </summary>
         public string ObterScriptAtualizacacaoParcial()
         {
@@ -94,7 +94,8 @@ namespace ZalteVex.Definicoes.BancoDeDados
             script.AppendLine(")");
             script.AppendLine();
             script.AppendLine("when matched then update set ");
-            List<Coluna> collunasSelecionadas = _tabela.Campos.Where(coluna => _tabela.CamposCaixa.Contains(coluna.COLUMN_NAME)).ToList();
+            // The key columns matched in the ON clause cannot be updated, so they are left out.
+            List<Coluna> collunasSelecionadas = _tabela.Campos.Where(coluna => _tabela.CamposCaixa.Contains(coluna.COLUMN_NAME) && !coluna.EhChavePrimaria).ToList();
             for (int contador = 0; contador < collunasSelecionadas.Count; contador++)
             {
                 Coluna coluna = collunasSelecionadas[contador];

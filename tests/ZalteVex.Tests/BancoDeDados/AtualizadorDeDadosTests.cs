@@ -84,5 +84,39 @@ namespace ZalteVex.Tests.BancoDeDados
             Assert.Equal(new[] { "MATRIZ NOVA", "FILIAL NOVA" }, filiais.Select(f => f.Razaosocial));
             Assert.Single(_persistencia.CarregarLista<PCCARGA>(c => c.Tabeladestino == "PCFILIAL"));
         }
+
+        [Fact]
+        public void CargaTotalDeUmaTabelaDaListaRegistraSoEla()
+        {
+            var ontem = DateTime.Today.AddDays(-1);
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCCARGA { Tabelaorigem = "PCPRODUT", Tabeladestino = "PCPRODUT", Datacargatemporaria = ontem });
+            try { _persistencia.ExecutarScript("DROP TABLE PCFILIAL_TEMP"); } catch (OracleException) { }
+            _persistencia.ExecutarScript("CREATE TABLE PCFILIAL_TEMP AS SELECT * FROM PCFILIAL");
+
+            ExecutarNoCaixa(atualizador => atualizador.ExecutarCargaTotal("PCFILIAL"), Tabelas("PCFILIAL", "PCPRODUT"));
+
+            // PCPRODUT, in the list but not recreated, keeps its pending row and gets no new one.
+            var cargas = _persistencia.CarregarLista(new PCCARGA());
+            Assert.Single(cargas, c => c.Tabeladestino == "PCFILIAL" && c.Datacargatemporaria == null);
+            Assert.Single(cargas, c => c.Tabeladestino == "PCPRODUT" && c.Datacargatemporaria == ontem);
+            Assert.Equal(2, cargas.Count);
+        }
+
+        [Fact]
+        public void CargaParcialAtualizaOsCamposSemAChave()
+        {
+            var tabela = new Tabela { Nome = "PCFILIAL" };
+            tabela.Campos = new[] { new Coluna { COLUMN_NAME = "CODIGO", CHAVE = "Sim" }, new Coluna { COLUMN_NAME = "RAZAOSOCIAL", CHAVE = "Não" } };
+            tabela.CamposCaixa.Add("RAZAOSOCIAL");
+            tabela.AtualizarListaDeCamposSelecionados();
+
+            var script = new ConstrutorDeScript(tabela, false, "1", 1).ObterScriptAtualizacacaoParcial();
+
+            // The key matched in the ON clause is inserted but not updated.
+            var atualizacao = script.Substring(script.IndexOf("update set"), script.IndexOf("when not matched") - script.IndexOf("update set"));
+            Assert.Contains("tabela_destino.RAZAOSOCIAL = tabela_origem.RAZAOSOCIAL", atualizacao);
+            Assert.DoesNotContain("CODIGO", atualizacao);
+            Assert.Contains("tabela_origem.CODIGO", script.Substring(script.IndexOf("when not matched")));
+        }
     }
 }
