@@ -36,7 +36,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
         {
             List<Coluna> colunas = new List<Coluna>();            
             MontarConsulta(sql,tabela);
-            IDataReader dados = sql.ExecuteReader();
+            using (IDataReader dados = sql.ExecuteReader())
             while (dados.Read())
             {
                 Coluna coluna = new Coluna();
