@@ -32,8 +32,9 @@ namespace ZalteVex.Definicoes.FuncoesConsole
                 Console.WriteLine();
                 foreach (var item in propriedades)
                 {
-                    // Properties marked XmlIgnore are listed but never offered for editing.
-                    if (item.GetCustomAttributes(typeof(XmlIgnoreAttribute), true).Length == 0)
+                    // Properties marked XmlIgnore or without a setter are listed but never offered
+                    // for editing.
+                    if (item.CanWrite && item.GetCustomAttributes(typeof(XmlIgnoreAttribute), true).Length == 0)
                     {
                         EditarPropriedade(objeto, item);
                     }
