@@ -51,5 +51,19 @@ namespace ZalteVex.Tests.ServidorCarga
                     File.WriteAllText(Arquivo, original);
             }
         }
+
+        /// <summary>
+        /// Schedules set again in the same session are the ones read afterwards.
+        /// </summary>
+        [Fact]
+        public void HorariosRedefinidosSaoOsLidosEmSeguida()
+        {
+            var carga = new ServidorDeCarga { TabelasCargaParcial = "Precos:PCTABPR", HorariosCargaAutomaticaDeGrupo = "Precos,07:30" };
+            Assert.Equal(new[] { "07:30 - Precos" }, carga.AgendamentosDeCarga.Select(a => a.ToString()));
+
+            carga.DefinirHorariosCargaAutomaticaDeGrupo(new[] { new AgendamentoDeCarga(carga.GruposDeCarga[0], "22:00") });
+
+            Assert.Equal(new[] { "22:00 - Precos" }, carga.AgendamentosDeCarga.Select(a => a.ToString()));
+        }
     }
 }
