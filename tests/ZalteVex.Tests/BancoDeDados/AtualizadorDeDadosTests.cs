@@ -118,5 +118,37 @@ namespace ZalteVex.Tests.BancoDeDados
             Assert.DoesNotContain("CODIGO", atualizacao);
             Assert.Contains("tabela_origem.CODIGO", script.Substring(script.IndexOf("when not matched")));
         }
+
+        [Fact]
+        public void ColunasDeDuasTabelasLidasComOMesmoComando()
+        {
+            using (var conexao = new OracleConnection(Caixa))
+            using (var sql = conexao.CreateCommand())
+            {
+                conexao.Open();
+                // Oracle's dictionary views as tables of this session: PCFILIAL keyed on CODIGO.
+                foreach (var comando in new[]
+                {
+                    "CREATE TEMPORARY TABLE USER_TAB_COLS (TABLE_NAME VARCHAR2(30), COLUMN_NAME VARCHAR2(30), DATA_TYPE VARCHAR2(30), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, NULLABLE VARCHAR2(1))",
+                    "CREATE TEMPORARY TABLE USER_IND_COLUMNS (TABLE_NAME VARCHAR2(30), INDEX_NAME VARCHAR2(30), COLUMN_NAME VARCHAR2(30))",
+                    "CREATE TEMPORARY TABLE USER_CONSTRAINTS (TABLE_NAME VARCHAR2(30), INDEX_NAME VARCHAR2(30), CONSTRAINT_TYPE VARCHAR2(1))",
+                    "INSERT INTO USER_TAB_COLS VALUES ('PCFILIAL', 'CODIGO', 'VARCHAR2', 2, NULL, NULL, 'N'), ('PCCOB', 'CODCOB', 'VARCHAR2', 4, NULL, NULL, 'N')",
+                    "INSERT INTO USER_IND_COLUMNS VALUES ('PCFILIAL', 'PK_PCFILIAL', 'CODIGO')",
+                    "INSERT INTO USER_CONSTRAINTS VALUES ('PCFILIAL', 'PK_PCFILIAL', 'P')"
+                })
+                {
+                    sql.CommandText = comando;
+                    sql.ExecuteNonQuery();
+                }
+
+                var filial = Coluna.ObterColunas(sql, new Tabela { Nome = "PCFILIAL" }).Single();
+                var cobranca = Coluna.ObterColunas(sql, new Tabela { Nome = "PCCOB" }).Single();
+
+                Assert.Equal("CODIGO VARCHAR2 (2)" + Environment.NewLine, filial.ToString());
+                Assert.True(filial.EhChavePrimaria);
+                Assert.Equal("CODCOB", cobranca.COLUMN_NAME);
+                Assert.False(cobranca.EhChavePrimaria);
+            }
+        }
     }
 }
