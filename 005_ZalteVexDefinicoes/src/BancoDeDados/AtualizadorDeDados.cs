@@ -91,8 +91,8 @@ namespace ZalteVex.Definicoes.BancoDeDados
 
         /// <summary>
         /// Clears the pccarga load dates of each selected table. With registrarCargaParcial,
-        /// pending pccarga rows for every table are deleted first, and a new row is inserted for
-        /// each selected table only.
+        /// pending pccarga rows of the selected tables are deleted first, and a new row is
+        /// inserted for each of them.
         /// </summary>
         public void ExecutarCargaTotalTemporaria(bool registrarCargaParcial, params string[] tabelas)
         {
@@ -104,7 +104,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
             try
             {
                 List<ConstrutorDeScript> construtoresUtilizados = new List<ConstrutorDeScript>();
-                if (registrarCargaParcial) BloquearCargasNaoExecutadas(_construtores);
+                if (registrarCargaParcial) BloquearCargasNaoExecutadas(_construtores.Where(construtor => tabelas.Length == 0 || tabelas.Contains(construtor.Tabela.Nome)).ToList());
                 //Varrer a lista das tabelas e efetuar a carga caso necessária
                 for (int contador = 0; contador < _construtores.Count; contador++)
                 {

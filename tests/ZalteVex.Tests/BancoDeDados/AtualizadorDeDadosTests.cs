@@ -103,6 +103,19 @@ namespace ZalteVex.Tests.BancoDeDados
         }
 
         [Fact]
+        public void CargaTemporariaDeUmaTabelaDaListaMantemAsPendentesDasOutras()
+        {
+            var ontem = DateTime.Today.AddDays(-1);
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCCARGA { Tabelaorigem = "PCPRODUT", Tabeladestino = "PCPRODUT", Datacargatemporaria = ontem });
+
+            ExecutarNoCaixa(atualizador => atualizador.ExecutarCargaTotalTemporaria(true, "PCFILIAL"), Tabelas("PCFILIAL", "PCPRODUT"));
+
+            var cargas = _persistencia.CarregarLista(new PCCARGA());
+            Assert.Single(cargas, c => c.Tabeladestino == "PCFILIAL");
+            Assert.Single(cargas, c => c.Tabeladestino == "PCPRODUT" && c.Datacargatemporaria == ontem);
+        }
+
+        [Fact]
         public void CargaParcialAtualizaOsCamposSemAChave()
         {
             var tabela = new Tabela { Nome = "PCFILIAL" };
