@@ -46,9 +46,10 @@ namespace ZalteVex.Definicoes.BancoDeDados
             ExecutarCargaTotalTemporaria(tabelas);
             using (IDbCommand sql = _conexao.CreateCommand())
             {
-                // Pending pccarga rows are removed for every table in the list, not only the ones
-                // named, before any table is recreated.
-                BloquearCargasNaoExecutadas(_construtores);
+                // Pending pccarga rows are removed, before any table is recreated, only for the
+                // tables named (every table when none is named), the ones that get a new row.
+                List<ConstrutorDeScript> construtoresUtilizados = _construtores.Where(construtor => tabelas.Length == 0 || tabelas.Contains(construtor.Tabela.Nome)).ToList();
+                BloquearCargasNaoExecutadas(construtoresUtilizados);
                 //Informar de passo em passo que operação esta sendo executada
                 decimal quantidadeTabelas = tabelas.Length == 0 ? _construtores.Count : tabelas.Count();
                 //Varrer a lista das tabelas e efetuar a carga caso necessária
@@ -77,7 +78,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
                     }
                 }
                 //Registrar todas as tabelas que fora marcadas para atualizar no banco local.
-                InserirInformacoesDeTabelasDaCarga(_construtores);
+                InserirInformacoesDeTabelasDaCarga(construtoresUtilizados);
             }
             // Elapsed time counts from the start of the temporary phase.
             DoStatusModificado("Processo finalizado! Tempo gasto: " + (DateTime.Now - _inicioProcessamento).ToString(), 100);
@@ -90,8 +91,8 @@ namespace ZalteVex.Definicoes.BancoDeDados
 
         /// <summary>
         /// Clears the pccarga load dates of each selected table. With registrarCargaParcial,
-        /// pending pccarga rows for every table are deleted first, and a new row is inserted for
-        /// each selected table only.
+        /// pending pccarga rows of the selected tables are deleted first, and a new row is
+        /// inserted for each of them.
         /// </summary>
         public void ExecutarCargaTotalTemporaria(bool registrarCargaParcial, params string[] tabelas)
         {
@@ -103,7 +104,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
             try
             {
                 List<ConstrutorDeScript> construtoresUtilizados = new List<ConstrutorDeScript>();
-                if (registrarCargaParcial) BloquearCargasNaoExecutadas(_construtores);
+                if (registrarCargaParcial) BloquearCargasNaoExecutadas(_construtores.Where(construtor => tabelas.Length == 0 || tabelas.Contains(construtor.Tabela.Nome)).ToList());
                 //Varrer a lista das tabelas e efetuar a carga caso necessária
                 for (int contador = 0; contador < _construtores.Count; contador++)
                 {

@@ -103,7 +103,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
             // Skips names with the MLOG$_ prefix and any name containing $. Tables come back with
             // Nome only, and Campos stays empty until filled.
             sql.CommandText = "SELECT DISTINCT TABLE_NAME FROM USER_TABLES WHERE TABLE_NAME NOT LIKE 'MLOG$_%' AND TABLE_NAME NOT LIKE '%$%' ";
-            IDataReader dados = sql.ExecuteReader();
+            using (IDataReader dados = sql.ExecuteReader())
             while (dados.Read())
             {
                 Tabela tabela = new Tabela();
@@ -122,7 +122,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
         {
             List<Tabela> tabelas = new List<Tabela>();
             sql.CommandText = "SELECT DISTINCT SYNONYM_NAME, TABLE_NAME FROM USER_SYNONYMS WHERE TABLE_NAME NOT LIKE 'MLOG$_%' AND TABLE_NAME NOT LIKE '%$%' ";
-            IDataReader dados = sql.ExecuteReader();
+            using (IDataReader dados = sql.ExecuteReader())
             while (dados.Read())
             {
                 // Nome holds the synonym and Origem the table it points to. Coluna reads columns

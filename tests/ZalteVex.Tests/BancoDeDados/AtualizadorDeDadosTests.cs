@@ -84,5 +84,84 @@ namespace ZalteVex.Tests.BancoDeDados
             Assert.Equal(new[] { "MATRIZ NOVA", "FILIAL NOVA" }, filiais.Select(f => f.Razaosocial));
             Assert.Single(_persistencia.CarregarLista<PCCARGA>(c => c.Tabeladestino == "PCFILIAL"));
         }
+
+        [Fact]
+        public void CargaTotalDeUmaTabelaDaListaRegistraSoEla()
+        {
+            var ontem = DateTime.Today.AddDays(-1);
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCCARGA { Tabelaorigem = "PCPRODUT", Tabeladestino = "PCPRODUT", Datacargatemporaria = ontem });
+            try { _persistencia.ExecutarScript("DROP TABLE PCFILIAL_TEMP"); } catch (OracleException) { }
+            _persistencia.ExecutarScript("CREATE TABLE PCFILIAL_TEMP AS SELECT * FROM PCFILIAL");
+
+            ExecutarNoCaixa(atualizador => atualizador.ExecutarCargaTotal("PCFILIAL"), Tabelas("PCFILIAL", "PCPRODUT"));
+
+            // PCPRODUT, in the list but not recreated, keeps its pending row and gets no new one.
+            var cargas = _persistencia.CarregarLista(new PCCARGA());
+            Assert.Single(cargas, c => c.Tabeladestino == "PCFILIAL" && c.Datacargatemporaria == null);
+            Assert.Single(cargas, c => c.Tabeladestino == "PCPRODUT" && c.Datacargatemporaria == ontem);
+            Assert.Equal(2, cargas.Count);
+        }
+
+        [Fact]
+        public void CargaTemporariaDeUmaTabelaDaListaMantemAsPendentesDasOutras()
+        {
+            var ontem = DateTime.Today.AddDays(-1);
+            _persistencia.Persistir(TipoPersistencia.Inserir, new PCCARGA { Tabelaorigem = "PCPRODUT", Tabeladestino = "PCPRODUT", Datacargatemporaria = ontem });
+
+            ExecutarNoCaixa(atualizador => atualizador.ExecutarCargaTotalTemporaria(true, "PCFILIAL"), Tabelas("PCFILIAL", "PCPRODUT"));
+
+            var cargas = _persistencia.CarregarLista(new PCCARGA());
+            Assert.Single(cargas, c => c.Tabeladestino == "PCFILIAL");
+            Assert.Single(cargas, c => c.Tabeladestino == "PCPRODUT" && c.Datacargatemporaria == ontem);
+        }
+
+        [Fact]
+        public void CargaParcialAtualizaOsCamposSemAChave()
+        {
+            var tabela = new Tabela { Nome = "PCFILIAL" };
+            tabela.Campos = new[] { new Coluna { COLUMN_NAME = "CODIGO", CHAVE = "Sim" }, new Coluna { COLUMN_NAME = "RAZAOSOCIAL", CHAVE = "Não" } };
+            tabela.CamposCaixa.Add("RAZAOSOCIAL");
+            tabela.AtualizarListaDeCamposSelecionados();
+
+            var script = new ConstrutorDeScript(tabela, false, "1", 1).ObterScriptAtualizacacaoParcial();
+
+            // The key matched in the ON clause is inserted but not updated.
+            var atualizacao = script.Substring(script.IndexOf("update set"), script.IndexOf("when not matched") - script.IndexOf("update set"));
+            Assert.Contains("tabela_destino.RAZAOSOCIAL = tabela_origem.RAZAOSOCIAL", atualizacao);
+            Assert.DoesNotContain("CODIGO", atualizacao);
+            Assert.Contains("tabela_origem.CODIGO", script.Substring(script.IndexOf("when not matched")));
+        }
+
+        [Fact]
+        public void ColunasDeDuasTabelasLidasComOMesmoComando()
+        {
+            using (var conexao = new OracleConnection(Caixa))
+            using (var sql = conexao.CreateCommand())
+            {
+                conexao.Open();
+                // Oracle's dictionary views as tables of this session: PCFILIAL keyed on CODIGO.
+                foreach (var comando in new[]
+                {
+                    "CREATE TEMPORARY TABLE USER_TAB_COLS (TABLE_NAME VARCHAR2(30), COLUMN_NAME VARCHAR2(30), DATA_TYPE VARCHAR2(30), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, NULLABLE VARCHAR2(1))",
+                    "CREATE TEMPORARY TABLE USER_IND_COLUMNS (TABLE_NAME VARCHAR2(30), INDEX_NAME VARCHAR2(30), COLUMN_NAME VARCHAR2(30))",
+                    "CREATE TEMPORARY TABLE USER_CONSTRAINTS (TABLE_NAME VARCHAR2(30), INDEX_NAME VARCHAR2(30), CONSTRAINT_TYPE VARCHAR2(1))",
+                    "INSERT INTO USER_TAB_COLS VALUES ('PCFILIAL', 'CODIGO', 'VARCHAR2', 2, NULL, NULL, 'N'), ('PCCOB', 'CODCOB', 'VARCHAR2', 4, NULL, NULL, 'N')",
+                    "INSERT INTO USER_IND_COLUMNS VALUES ('PCFILIAL', 'PK_PCFILIAL', 'CODIGO')",
+                    "INSERT INTO USER_CONSTRAINTS VALUES ('PCFILIAL', 'PK_PCFILIAL', 'P')"
+                })
+                {
+                    sql.CommandText = comando;
+                    sql.ExecuteNonQuery();
+                }
+
+                var filial = Coluna.ObterColunas(sql, new Tabela { Nome = "PCFILIAL" }).Single();
+                var cobranca = Coluna.ObterColunas(sql, new Tabela { Nome = "PCCOB" }).Single();
+
+                Assert.Equal("CODIGO VARCHAR2 (2)" + Environment.NewLine, filial.ToString());
+                Assert.True(filial.EhChavePrimaria);
+                Assert.Equal("CODCOB", cobranca.COLUMN_NAME);
+                Assert.False(cobranca.EhChavePrimaria);
+            }
+        }
     }
 }
