@@ -77,8 +77,8 @@ namespace ZalteVex.Integracao.Importadores
                             giftWinthor.BuscarSimilaridade(itemGift);
                             _persistencia.Persistir(TipoPersistencia.Inserir, giftWinthor);
                             // A skipped card, whether duplicate or unregistered, does not roll
-                            // back the others; instalments are still written and the transaction
-                            // still commits.
+                            // back the others; the instalments are written once a card is, and
+                            // the transaction still commits.
                             sucesso = true;
                         }
                         else
@@ -100,9 +100,10 @@ namespace ZalteVex.Integracao.Importadores
                     }
                 }
                 // Instalment numbers restart at 1 for each definition, so three instalments get
-                // "1", "2" and "3".
+                // "1", "2" and "3". A definition with no card written (all already imported or
+                // unregistered) writes none and does not count as imported.
                 int numPrest = 1;
-                foreach (var parcela in definicao.Parcelas)
+                foreach (var parcela in sucesso ? definicao.Parcelas : new List<PCPRESTECF>())
                 {
                     parcela.Numtransvenda = numeroTransVenda;
                     _persistencia.Persistir(TipoPersistencia.Inserir, parcela);
@@ -113,7 +114,6 @@ namespace ZalteVex.Integracao.Importadores
                     _persistencia.Persistir(TipoPersistencia.Inserir, prestWinthor);
                 }
                 _persistencia.FinalizarTransacao();
-                sucesso = true;
             }
             catch (Exception ex)
             {

@@ -59,6 +59,17 @@ namespace ZalteVex.Tests.Integracao
                 var parcelas = central.CarregarLista(new PCPREST()).OrderBy(p => p.Prest).ToList();
                 Assert.Equal(new[] { "1:30", "2:20" }, parcelas.Select(p => p.Prest + ":" + p.Valor.Value.ToString("0")));
                 Assert.All(parcelas, p => Assert.Equal(1000m, p.Numtransvenda));
+
+                // The same sale sent again writes no second set of instalments and stays in the package.
+                var repetido = new DefinicaoGiftCard();
+                repetido.GiftCard.Add(new PCVENDAGIFTCARDECF { Numpedecf = 1, Numcaixa = 1, Codfunccx = 5, Numserieequip = "ECF1", Data = DateTime.Today, Numgiftcard = "123" });
+                repetido.Parcelas.Add(Parcela(30));
+                var reenvio = new EsquemaExportacao { Numcaixa = 1 };
+                reenvio.GiftCards.Add(repetido);
+
+                Assert.Contains("Ja existe um gift card com o numero 123 para o caixa 1", Processar(reenvio).ToString());
+                Assert.Equal(2, CentralDeTeste.Contar<PCPREST>(central));
+                Assert.Single(reenvio.GiftCards);
             }
         }
 
