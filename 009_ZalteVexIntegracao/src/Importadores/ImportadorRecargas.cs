@@ -102,7 +102,7 @@ namespace ZalteVex.Integracao.Importadores
 						}
 
 						PCLANC recebimento = new PCLANC();
-						recebimento.Recnum = ProxNumLanc();
+						recebimento.Recnum = recarga.Recnum;
 						recebimento.Dtlanc = recarga.Data ?? DateTime.Now.Date;
 						recebimento.Codfilial = recarga.Codfilial;
 						recebimento.Tipolanc = "C";
