@@ -201,9 +201,9 @@ namespace ZalteVex.Integracao.Importadores
                 {
                     using (var persistencia = PersistenciaOracle.NovaInstancia(_registro.BancoDeDados.ObterStringDeConexao()))
                     {
-                        // The block size scales with active checkouts: 5 active checkouts times 12
-                        // reserves 60 numbers.
-                        var QTD_MINIMA_NUMERADORES = persistencia.ContarRegistros<PCCAIXASFATURAMENTOAUTOSERV>(caixa => (caixa.Ativo ?? "N") == "S") * FATOR_MULTIPLICACAO;
+                        // The block size scales with active checkouts, counting at least one: 5
+                        // active checkouts times 12 reserves 60 numbers, none active reserves 12.
+                        var QTD_MINIMA_NUMERADORES = Math.Max(persistencia.ContarRegistros<PCCAIXASFATURAMENTOAUTOSERV>(caixa => (caixa.Ativo ?? "N") == "S"), 1) * FATOR_MULTIPLICACAO;
                         // The first number handed out is ValorInicial itself, and later calls
                         // increment up to ValorInicial + size - 1, so a size of 60 gives 60
                         // values and the next block starts after them.

@@ -52,6 +52,12 @@ namespace ZalteVex.Tests.Integracao
                     for (var numero = 52m; numero <= 75; numero++)
                         Assert.Equal(numero, GerenciadorDeNumeradores.Instancia.ObterProximoNumero(filial, f => f.Proxnsu));
                     Assert.Equal(98m, central.CarregarLista(new PCFILIAL()).Single().Proxnsu);
+
+                    // With no active checkout a block of 12 is still reserved: 98 to 109.
+                    central.ExecutarScript("UPDATE PCCAIXASFATURAMENTOAUTOSERV SET ATIVO = 'N'");
+                    for (var numero = 76m; numero <= 99; numero++)
+                        Assert.Equal(numero, GerenciadorDeNumeradores.Instancia.ObterProximoNumero(filial, f => f.Proxnsu));
+                    Assert.Equal(110m, central.CarregarLista(new PCFILIAL()).Single().Proxnsu);
                 }
             }
             finally
