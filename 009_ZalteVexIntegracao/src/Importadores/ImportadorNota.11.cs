@@ -41,8 +41,8 @@ namespace ZalteVex.Integracao.Importadores
                             {
                                 controle.Vendido = "S";
                             }
+                            Persistencia.Persistir(TipoPersistencia.Alterar, controle);
                         }
-                        Persistencia.Persistir(TipoPersistencia.Alterar, controle);
                         return;
                     }
 
@@ -116,7 +116,7 @@ namespace ZalteVex.Integracao.Importadores
                 movimentacao.Numlote = (produto.Estoqueporlote ?? "N") == "S" ? Numlote : null;
 
                 logFat.Adicionar("INICIO - CarregarLista PCEST");
-                var estoque = Persistencia.CarregarLista(new PCEST(), est => new { est.Numtransentultent, est.Custoultent, est.Aliqicms1, est.Perfcpstret }
+                var estoque = Persistencia.CarregarLista(new PCEST(), est => new { est.Numtransentultent, est.Custoultent, est.Aliqicms1, est.Perfcpstret, est.Numtransultentst }
                                                     , est => ((est.Codprod == codprod) && (est.Codfilial == DefinicaoPedido.Pedido.Codfilial))).First();
                 logFat.Adicionar("FIM    - CarregarLista PCEST");
 

@@ -174,12 +174,12 @@ namespace ZalteVex.Integracao.Importadores
             _nota.Indicadoracrescimo = DefinicaoPedido.Pedido.Indicadoracrescimo;
             _nota.Numorca = DefinicaoPedido.Pedido.Numorca;
             
-            // An empty or null presence type becomes "0", and the same value goes into all three
-            // presence and purpose fields.
+            // An empty or null presence type becomes "0", and the same value goes into both
+            // presence fields; the purpose is "1", a normal sale.
             string idtipopresenca = !string.IsNullOrEmpty(DefinicaoPedido.Pedido.Idtipopresenca) ? DefinicaoPedido.Pedido.Idtipopresenca : "0";
             _nota.Idtipopresenca = idtipopresenca;
             _nota.Tipopresencaadquirinte = idtipopresenca;
-            _nota.Finalidadenfe = idtipopresenca;
+            _nota.Finalidadenfe = "1";
 
             // For an existing sale, the signature, partner and secondary sellers come from the
             // stored order, and commissions 2 to 4 are worked out again from the movements, with a

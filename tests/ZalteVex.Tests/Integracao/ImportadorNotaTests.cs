@@ -72,6 +72,10 @@ namespace ZalteVex.Tests.Integracao
         {
             using (var central = Central())
             {
+                var estoque = central.CarregarLista(new PCEST()).Single(e => e.Codprod == 100);
+                estoque.Numtransultentst = 77;
+                central.Persistir(TipoPersistencia.Alterar, estoque);
+
                 Assert.Equal(string.Empty, Processar(Venda(90)));
 
                 // Order 300 of RCA 7, sale transaction 1000, invoice 500 of branch 1.
@@ -81,10 +85,15 @@ namespace ZalteVex.Tests.Integracao
                 var nota = central.CarregarLista(new PCNFSAIDPREFAT()).Single();
                 Assert.Equal(new object[] { 300m, 1000m, 500m, "1", "NF", 512m, 25m, "CLIENTE 10", 1.25m },
                     new object[] { nota.Numped, nota.Numtransvenda, nota.Numnota, nota.Serie, nota.Especie, nota.Codfiscal, nota.Vltotal, nota.Cliente, nota.Comissao });
+                // A normal sale, whatever the presence type ("0" when the checkout sends none).
+                Assert.Equal(new[] { "0", "1" }, new[] { nota.Idtipopresenca, nota.Finalidadenfe });
                 var movimentacoes = central.CarregarLista(new PCMOVPREFAT()).OrderBy(m => m.Numseq).ToList();
                 Assert.Equal(new[] { "S:100:2:10", "S:101:1:5" }, movimentacoes.Select(m => m.Codoper + ":" + m.Codprod + ":" + m.Qt.Value.ToString("0") + ":" + m.Punit.Value.ToString("0")));
                 Assert.All(movimentacoes, m => Assert.Equal(new object[] { 300m, 1000m, 500m }, new object[] { m.Numped, m.Numtransvenda, m.Numnota }));
-                Assert.Equal(movimentacoes.Select(m => m.Numtransitem), central.CarregarLista(new PCMOVCOMPLEPREFAT()).OrderBy(c => c.Numtransitem).Select(c => c.Numtransitem));
+                var complementos = central.CarregarLista(new PCMOVCOMPLEPREFAT()).OrderBy(c => c.Numtransitem).ToList();
+                Assert.Equal(movimentacoes.Select(m => m.Numtransitem), complementos.Select(c => c.Numtransitem));
+                // Product 100's last ST entry is carried on its complement.
+                Assert.Equal(new decimal?[] { 77, null }, complementos.Select(c => c.Numtransultentstant));
                 Assert.Equal(new object[] { 1000m, 18m, 25m, 4.5m }, central.CarregarLista(new PCNFBASEPREFAT()).Select(b => new object[] { b.Numtransvenda, b.Aliquota, b.Vlbase, b.Vlicms }).Single());
                 // The installments take the invoice number and, afterwards, the 5% commission.
                 var parcelas = central.CarregarLista(new PCPRESTPREFAT()).OrderBy(p => p.Prest).ToList();
@@ -185,6 +194,24 @@ namespace ZalteVex.Tests.Integracao
                 Assert.Equal(0, CentralDeTeste.Contar<PCPEDC>(central));
                 Assert.Equal(0, CentralDeTeste.Contar<PCNFSAIDPREFAT>(central));
                 Assert.Equal(300m, central.CarregarLista(new PCUSUARI()).Single().Proxnumped);
+            }
+        }
+
+        [Fact]
+        public void ItemComControleDeVasilhameSemRegistro_ImportaAVendaSemGravarControle()
+        {
+            using (var central = Central())
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCPARAMFILIAL { Nome = "CONTROLAVASILHAMEFRENTECX", Codfilial = "1", Valor = "S" });
+                var venda = Venda(96);
+                venda.Itens[0].Codvasilhameecf = 5;
+                venda.Itens[0].Codcontrolevasilhame = 9;
+                venda.Itens[0].Qtsaidavasilhame = 2;
+
+                Assert.Equal(string.Empty, Processar(venda));
+
+                Assert.Equal(1, CentralDeTeste.Contar<PCPEDC>(central));
+                Assert.Equal(0, CentralDeTeste.Contar<PCCONTROLEVASILHAMEEMB>(central));
             }
         }
 
