@@ -61,8 +61,7 @@ namespace ZalteVex.Integracao.Importadores
                 novaMovimentacao.Codoper = "SP";
 
                 logFat.Adicionar("INICIO - Carregar Lista PCEST");
-                // FirstOrDefault is used, but the result is read without a null check. A raw
-                // material with no PCEST row for this branch throws NullReferenceException. The
+                // A raw material with no PCEST row for this branch is booked without costs. The
                 // filter uses _filial.Codigo, not the order's codfilial.
                 PCEST pcEstFat = Persistencia.CarregarLista(new PCEST(),
                     e => new
@@ -77,14 +76,14 @@ namespace ZalteVex.Integracao.Importadores
                 logFat.Adicionar("FIM   - Carregar Lista PCEST");
 
                 novaMovimentacao.Numseq = sequencia;
-                novaMovimentacao.Custofin = pcEstFat.Custofin;
-                novaMovimentacao.Custoreal = pcEstFat.Custoreal;
-                novaMovimentacao.Custoultent = pcEstFat.Custoultent;
-                novaMovimentacao.Custocont = pcEstFat.Custocont;
+                novaMovimentacao.Custofin = pcEstFat?.Custofin;
+                novaMovimentacao.Custoreal = pcEstFat?.Custoreal;
+                novaMovimentacao.Custoultent = pcEstFat?.Custoultent;
+                novaMovimentacao.Custocont = pcEstFat?.Custocont;
                 // Both unit prices take the financial cost, so the output is valued at cost rather
                 // than at a sale price.
-                novaMovimentacao.Punit = pcEstFat.Custofin;
-                novaMovimentacao.Punitcont = pcEstFat.Custofin;
+                novaMovimentacao.Punit = pcEstFat?.Custofin;
+                novaMovimentacao.Punitcont = pcEstFat?.Custofin;
                 novaMovimentacao.Codfilial = codfilial;
                 novaMovimentacao.Codfilialnf = codfilial;
                 novaMovimentacao.Codprod = formulaProduto.Codprodmp;
@@ -249,16 +248,17 @@ namespace ZalteVex.Integracao.Importadores
 
 
                 // The finished product comes from the first formula row, so every row in
-                // formulaPai is assumed to share the same Codprodacab.
+                // formulaPai is assumed to share the same Codprodacab. Without a PCEST row for
+                // this branch it is booked without costs.
                 var queryPCEST = Persistencia.CarregarLista(new PCEST(), e => e.Codfilial == _filial.Codigo && e.Codprod == formulaPai[0].Codprodacab);
                 PCEST pcEstPai = queryPCEST.FirstOrDefault();
 
-                novaMovimentacao.Punit = pcEstPai.Custofin;
-                novaMovimentacao.Punitcont = pcEstPai.Custofin;
-                novaMovimentacao.Custofin = pcEstPai.Custofin;
-                novaMovimentacao.Custoreal = pcEstPai.Custoreal;
-                novaMovimentacao.Custoultent = pcEstPai.Custoultent;
-                novaMovimentacao.Custocont = pcEstPai.Custocont;
+                novaMovimentacao.Punit = pcEstPai?.Custofin;
+                novaMovimentacao.Punitcont = pcEstPai?.Custofin;
+                novaMovimentacao.Custofin = pcEstPai?.Custofin;
+                novaMovimentacao.Custoreal = pcEstPai?.Custoreal;
+                novaMovimentacao.Custoultent = pcEstPai?.Custoultent;
+                novaMovimentacao.Custocont = pcEstPai?.Custocont;
                 novaMovimentacao.Codprod = formulaPai[0].Codprodacab;
                 // The auxiliary code comes from the class-level _movimentacoes list, not from the
                 // rows built here. It is the first non-null code there, or null if there is none.

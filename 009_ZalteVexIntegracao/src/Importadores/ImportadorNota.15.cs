@@ -22,12 +22,11 @@ namespace ZalteVex.Integracao.Importadores
             var listaPedidoItemECF = Persistencia.CarregarLista(new PCPEDI(), i => i.Codprod == codprod && i.Numped == this.DefinicaoPedido.Pedido.Numped).ToList();
             foreach (var pedi in listaPedidoItemECF)
             {
-                // Null costs are written as zero. Throws if the product has no PCEST row in this
-                // branch.
-                pedi.Vlcustocont = estoqueProdAcabado.Custocont ?? 0;
-                pedi.Vlcustofin = estoqueProdAcabado.Custofin ?? 0;
-                pedi.Vlcustoreal = estoqueProdAcabado.Custoreal ?? 0;
-                pedi.Vlcustorep = estoqueProdAcabado.Custorep ?? 0;
+                // Null costs, or no PCEST row in this branch, are written as zero.
+                pedi.Vlcustocont = estoqueProdAcabado?.Custocont ?? 0;
+                pedi.Vlcustofin = estoqueProdAcabado?.Custofin ?? 0;
+                pedi.Vlcustoreal = estoqueProdAcabado?.Custoreal ?? 0;
+                pedi.Vlcustorep = estoqueProdAcabado?.Custorep ?? 0;
                 LogProducao("AtualizaCustoProdutoAcabadoPCMOVPREFATePCPEDI -  Persistencia.Persistir(TipoPersistencia.Alterar, pedi)-  Codprod: " + codprod);
                 Persistencia.Persistir(TipoPersistencia.Alterar, pedi);
             }
@@ -49,6 +48,9 @@ namespace ZalteVex.Integracao.Importadores
                 var estoqueProdAcab = Persistencia.CarregarLista(new PCEST(), est => est.Codprod == codprod
                                                                                   && est.Codfilial == _filial.Codigo)
                                                                                   .FirstOrDefault();
+                // A finished good with no PCEST row in this branch has no cost to keep.
+                if (estoqueProdAcab == null)
+                    return false;
 
                 var listaFormula = Persistencia.CarregarLista(new PCFORMPROD(), form => form.Codprodacab == estoqueProdAcab.Codprod);
 
@@ -68,13 +70,13 @@ namespace ZalteVex.Integracao.Importadores
                                                                                      .FirstOrDefault();
 
                     // Each component adds its unit cost times its quantity in the formula, a null
-                    // cost counting as zero. Example: components costing 2.50 x 4 and 1.20 x 2
+                    // cost or a missing PCEST row counting as zero. Example: components costing 2.50 x 4 and 1.20 x 2
                     // give 12.40.
-                    estoqueProdAcab.Custofin += (estoqueProdMp.Custofin ?? 0) * produto.Qtprodmp;
-                    estoqueProdAcab.Custoreal += (estoqueProdMp.Custoreal ?? 0) * produto.Qtprodmp;
-                    estoqueProdAcab.Custoultent += (estoqueProdMp.Custoultent ?? 0) * produto.Qtprodmp;
-                    estoqueProdAcab.Custocont += (estoqueProdMp.Custocont ?? 0) * produto.Qtprodmp;
-                    estoqueProdAcab.Custorep += (estoqueProdMp.Custorep ?? 0) * produto.Qtprodmp;
+                    estoqueProdAcab.Custofin += (estoqueProdMp?.Custofin ?? 0) * produto.Qtprodmp;
+                    estoqueProdAcab.Custoreal += (estoqueProdMp?.Custoreal ?? 0) * produto.Qtprodmp;
+                    estoqueProdAcab.Custoultent += (estoqueProdMp?.Custoultent ?? 0) * produto.Qtprodmp;
+                    estoqueProdAcab.Custocont += (estoqueProdMp?.Custocont ?? 0) * produto.Qtprodmp;
+                    estoqueProdAcab.Custorep += (estoqueProdMp?.Custorep ?? 0) * produto.Qtprodmp;
                 }
 
                 Persistencia.Persistir(TipoPersistencia.Alterar, estoqueProdAcab);
@@ -88,8 +90,8 @@ namespace ZalteVex.Integracao.Importadores
             }
             catch (Exception)
             {
-                // Any failure, including a missing PCEST row for the finished good or a component,
-                // surfaces as this generic message and the original exception is not kept.
+                // Any failure surfaces as this generic message and the original exception is not
+                // kept.
                 throw new Exception("Falha ao Atualizar o Custo de Produção.");
             }
 

@@ -19,9 +19,7 @@ namespace ZalteVex.Integracao.Importadores
     {
         /// <summary>
         /// Builds one pre-billing movement for a basket/kit component and appends it to
-        /// _movimentacoes. Throws if no order line matches the component's Numseq and product. When
-        /// the branch takes the "USAPRODUCAOSOBDEMANDA" path, it also throws if no PCEST row
-        /// exists, because estoque is dereferenced without a null check.
+        /// _movimentacoes. Throws if no order line matches the component's Numseq and product.
         /// </summary>
         private void GerarMovimentacao(e.Caixa.PCPEDIECFCESTA item)
         {
@@ -116,13 +114,13 @@ namespace ZalteVex.Integracao.Importadores
                         ).FirstOrDefault();
                     logFat.Adicionar("FIM   - CarregarLista PCEST");
 
-                    // Null costs on the stock row become 0 so the movement never carries a null
+                    // Null costs, or no stock row, become 0 so the movement never carries a null
                     // cost.
-                    movimentacao.Custocont = estoque.Custocont ?? (decimal)0;
-                    movimentacao.Custofin = estoque.Custofin ?? (decimal)0;
-                    movimentacao.Custoreal = estoque.Custoreal ?? (decimal)0;
-                    movimentacao.Custoultent = estoque.Custoultent ?? (decimal)0;
-                    movimentacao.Custorep = estoque.Custorep ?? (decimal)0;
+                    movimentacao.Custocont = estoque?.Custocont ?? (decimal)0;
+                    movimentacao.Custofin = estoque?.Custofin ?? (decimal)0;
+                    movimentacao.Custoreal = estoque?.Custoreal ?? (decimal)0;
+                    movimentacao.Custoultent = estoque?.Custoultent ?? (decimal)0;
+                    movimentacao.Custorep = estoque?.Custorep ?? (decimal)0;
                 }
                 else
                 {

@@ -216,6 +216,36 @@ namespace ZalteVex.Tests.Integracao
         }
 
         [Fact]
+        public void ProducaoSobDemanda_MateriaPrimaEIntermediarioSemEstoqueNaFilialEntramSemCusto()
+        {
+            using (var central = Central())
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCPARAMFILIAL { Nome = "USAPRODUCAOSOBDEMANDA", Codfilial = "1", Valor = "S" });
+                // 200 is made of 2 x 201 and 1 x 202, 202 of 1 x 203; only 200 and 203 have
+                // stock rows in branch 1.
+                foreach (var produto in new[] { new PCPRODUT { Codprod = 200, Tipomerc = "PA" }, new PCPRODUT { Codprod = 201, Tipomerc = "L" },
+                                                new PCPRODUT { Codprod = 202, Tipomerc = "SA" }, new PCPRODUT { Codprod = 203, Tipomerc = "L" } })
+                {
+                    central.Persistir(TipoPersistencia.Inserir, produto);
+                }
+                central.Persistir(TipoPersistencia.Inserir, new PCEST { Codprod = 200, Codfilial = "1", Qtestger = 0 });
+                central.Persistir(TipoPersistencia.Inserir, new PCEST { Codprod = 203, Codfilial = "1", Qtestger = 10, Custofin = 3 });
+                central.Persistir(TipoPersistencia.Inserir, new PCFORMPROD { Codprodacab = 200, Codprodmp = 201, Qtprodmp = 2 });
+                central.Persistir(TipoPersistencia.Inserir, new PCFORMPROD { Codprodacab = 200, Codprodmp = 202, Qtprodmp = 1 });
+                central.Persistir(TipoPersistencia.Inserir, new PCFORMPROD { Codprodacab = 202, Codprodmp = 203, Qtprodmp = 1 });
+                var venda = Venda(97);
+                venda.Itens[1].Codprod = 200;
+                venda.Itens[1].Tipomerc = "PA";
+
+                Assert.Equal(string.Empty, Processar(venda));
+
+                Assert.Equal(new[] { "SP:203:1:3", "EP:202:1:", "SP:201:2:", "SP:202:1:", "EP:200:1:" },
+                    central.CarregarLista(new PCMOV()).OrderBy(m => m.Numtransitem).Select(m => m.Codoper + ":" + m.Codprod + ":" + m.Qt.Value.ToString("0") + ":" + m.Custofin?.ToString("0")));
+                Assert.Equal(9m, Estoque(central, 203));
+            }
+        }
+
+        [Fact]
         public void NumeroDePedidoJaUsado_DesfazATransacaoInteira()
         {
             using (var central = Central())
