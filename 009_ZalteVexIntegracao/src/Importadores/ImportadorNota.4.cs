@@ -161,7 +161,9 @@ namespace ZalteVex.Integracao.Importadores
                 }
 
                 // Runs as a second pass, so cost and turnover are updated only after every
-                // finished product has had its components lowered.
+                // finished product has had its components lowered. The rows are read again first:
+                // production has moved their stock and cost since they were loaded.
+                estoquesAcabado = estoquesAcabado.Select(acabado => Persistencia.CarregarLista(new PCEST(), est => est.Codprod == acabado.Codprod && est.Codfilial == acabado.Codfilial).First()).ToList();
                 foreach (PCEST estoque in estoquesAcabado)
                 {
                     var movimentacoesEstoque = _movimentacoes.Where(prod => prod.Codprod == estoque.Codprod);

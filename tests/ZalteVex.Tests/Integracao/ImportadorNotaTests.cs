@@ -241,7 +241,8 @@ namespace ZalteVex.Tests.Integracao
 
                 Assert.Equal(new[] { "SP:203:1:3", "EP:202:1:", "SP:201:2:", "SP:202:1:", "EP:200:1:" },
                     central.CarregarLista(new PCMOV()).OrderBy(m => m.Numtransitem).Select(m => m.Codoper + ":" + m.Codprod + ":" + m.Qt.Value.ToString("0") + ":" + m.Custofin?.ToString("0")));
-                Assert.Equal(9m, Estoque(central, 203));
+                // 200 took in the 1 produced and gave the 1 sold.
+                Assert.Equal(new decimal?[] { 0, 9 }, new[] { Estoque(central, 200), Estoque(central, 203) });
             }
         }
 
