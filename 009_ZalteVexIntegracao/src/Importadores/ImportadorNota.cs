@@ -95,8 +95,8 @@ namespace ZalteVex.Integracao.Importadores
 
         private void CalcularSaldoRCA()
         {
-            // Any failure while posting rep credit is swallowed, so a broken balance update never
-            // aborts an invoice that has already been imported.
+            // Any failure while posting rep credit is logged and swallowed, so a broken balance
+            // update never aborts an invoice that has already been imported.
             try
              {
                 RegistrarLog("Validando se é para chamar a procedure CCRCA_INCLUIR_ITEM_NF.");
@@ -129,8 +129,9 @@ namespace ZalteVex.Integracao.Importadores
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                logFat.GravarExcecao(ex);
             }
         }
 
@@ -164,8 +165,9 @@ namespace ZalteVex.Integracao.Importadores
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                logFat.GravarExcecao(ex);
             }
         }
 
