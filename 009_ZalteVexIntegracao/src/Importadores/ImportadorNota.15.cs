@@ -70,8 +70,8 @@ namespace ZalteVex.Integracao.Importadores
                                                                                      .FirstOrDefault();
 
                     // Each component adds its unit cost times its quantity in the formula, a null
-                    // cost or a missing PCEST row counting as zero. Example: components costing 2.50 x 4 and 1.20 x 2
-                    // give 12.40.
+                    // cost or a missing PCEST row counting as zero. Example: components costing
+                    // 2.50 x 4 and 1.20 x 2 give 12.40.
                     estoqueProdAcab.Custofin += (estoqueProdMp?.Custofin ?? 0) * produto.Qtprodmp;
                     estoqueProdAcab.Custoreal += (estoqueProdMp?.Custoreal ?? 0) * produto.Qtprodmp;
                     estoqueProdAcab.Custoultent += (estoqueProdMp?.Custoultent ?? 0) * produto.Qtprodmp;
