@@ -179,7 +179,7 @@ namespace ZalteVex.Integracao.Importadores
             mov_new.Baseicms = item.Baseicms;
             mov_new.Perciss = item.Perciss;
             mov_new.Vliss = item.Vliss;
-            mov_new.Perpis = 0;
+            mov_new.Perpis = item.Perpis;
             mov_new.Vlpis = item.Vlpis;
             mov_new.Percofins = item.Percofins;
             mov_new.Vlcofins = item.Vlcofins;

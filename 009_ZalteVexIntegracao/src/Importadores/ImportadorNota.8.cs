@@ -153,7 +153,7 @@ namespace ZalteVex.Integracao.Importadores
                 movimentacao.Baseicms = item.Baseicms;
                 movimentacao.Perciss = item.Perciss;
                 movimentacao.Vliss = item.Vliss;
-                movimentacao.Perpis = 0;
+                movimentacao.Perpis = item.Perpis;
                 movimentacao.Vlpis = item.Vlpis;
                 movimentacao.Percofins = item.Percofins;
                 movimentacao.Vlcofins = item.Vlcofins;

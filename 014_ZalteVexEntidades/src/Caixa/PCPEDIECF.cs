@@ -57,6 +57,7 @@ namespace ZalteVex.Entidades.Caixa
         public decimal? Percofins { get; set; }
         public decimal? Percom { get; set; }
         public decimal? Percprovpart { get; set; }
+        public decimal? Perpis { get; set; }
         public decimal? Perdesc { get; set; }
         public decimal? Perdescisentoicms { get; set; }
         public decimal? Perdifereimentoicms { get; set; }

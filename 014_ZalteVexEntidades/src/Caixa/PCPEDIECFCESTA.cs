@@ -46,6 +46,7 @@ namespace ZalteVex.Entidades.Caixa
         public decimal? Percofins { get; set; }
         public decimal? Percom { get; set; }
         public decimal? Percprovpart { get; set; }
+        public decimal? Perpis { get; set; }
         public decimal? Perdescisentoicms { get; set; }
         public decimal? Perfcpstret { get; set; }
         public decimal? Ptabela { get; set; }

@@ -37,7 +37,7 @@ namespace ZalteVex.Tests.Integracao
         }
 
         /// <summary>
-        /// Two items (2 x 100 at 10, 1 x 101 at 5, ICMS 18% on the price, commission 5%) paid in two
+        /// Two items (2 x 100 at 10, 1 x 101 at 5, ICMS 18% on the price, commission 5%, PIS 1.65%) paid in two
         /// installments of 15 and 10, to be invoiced ("S").
         /// </summary>
         private static DefinicaoPedidoECF Venda(decimal numpedecf)
@@ -54,6 +54,7 @@ namespace ZalteVex.Tests.Integracao
                 item.Baseicms = item.Pvenda;
                 item.Percicm = 18;
                 item.Percom = 5;
+                item.Perpis = 1.65m;
             }
             foreach (var valor in new decimal[] { 15, 10 })
             {
@@ -89,7 +90,7 @@ namespace ZalteVex.Tests.Integracao
                 Assert.Equal(new[] { "0", "1" }, new[] { nota.Idtipopresenca, nota.Finalidadenfe });
                 var movimentacoes = central.CarregarLista(new PCMOVPREFAT()).OrderBy(m => m.Numseq).ToList();
                 Assert.Equal(new[] { "S:100:2:10", "S:101:1:5" }, movimentacoes.Select(m => m.Codoper + ":" + m.Codprod + ":" + m.Qt.Value.ToString("0") + ":" + m.Punit.Value.ToString("0")));
-                Assert.All(movimentacoes, m => Assert.Equal(new object[] { 300m, 1000m, 500m }, new object[] { m.Numped, m.Numtransvenda, m.Numnota }));
+                Assert.All(movimentacoes, m => Assert.Equal(new object[] { 300m, 1000m, 500m, 1.65m }, new object[] { m.Numped, m.Numtransvenda, m.Numnota, m.Perpis }));
                 var complementos = central.CarregarLista(new PCMOVCOMPLEPREFAT()).OrderBy(c => c.Numtransitem).ToList();
                 Assert.Equal(movimentacoes.Select(m => m.Numtransitem), complementos.Select(c => c.Numtransitem));
                 // Product 100's last ST entry is carried on its complement.
