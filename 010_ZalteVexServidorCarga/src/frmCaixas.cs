@@ -267,6 +267,11 @@ namespace ZalteVex.ServidorCarga
             {
                 metodo(parametroMetodo);
             }
+            catch (Exception ex)
+            {
+                // Shown in the progress window: an exception left on this thread would end the program.
+                this._gerenciador_StatusModificado("Erro ao executar o processamento: " + Environment.NewLine + Environment.NewLine + ex.Message, 0);
+            }
             finally
             {
                 // Runs even when the method throws, so the progress window can always be closed.
@@ -696,15 +701,23 @@ namespace ZalteVex.ServidorCarga
 
         /// <summary>
         /// obj is the boxed state of the "update server before load" checkbox at start time. When
-        /// true, the local server is refreshed before the load goes to all caixas.
+        /// true, the local server is refreshed before the load goes to all caixas. An error is
+        /// reported as status and ends this load.
         /// </summary>
         private void ExecutarCargaAutomatica(object obj)
         {
-            if ((bool)obj)
+            try
             {
-                this._gerenciador.AtualizarBancoLocal();
+                if ((bool)obj)
+                {
+                    this._gerenciador.AtualizarBancoLocal();
+                }
+                this._gerenciador.EnviarCargaParaTodosOsCaixas();
             }
-            this._gerenciador.EnviarCargaParaTodosOsCaixas();
+            catch (Exception ex)
+            {
+                this._gerenciador_StatusModificado("Erro ao executar a carga automática: " + Environment.NewLine + Environment.NewLine + ex.Message, 0);
+            }
         }
 
         /// <summary>
@@ -715,10 +728,11 @@ namespace ZalteVex.ServidorCarga
         private void tmrAtualizacaoAutomatica_Tick(object sender, EventArgs e)
         {
             string horaAtual = DateTime.Now.ToString("HH:mm");
-            // Only the first schedule in list order whose Horario equals the current minute is
-            // taken. Horario is compared as "HH:mm" text, e.g. "07:05".
+            // Only the first schedule in list order whose Horario equals the current minute and
+            // that has not run today is taken, so schedules of the same minute start on the
+            // minute's next ticks. Horario is compared as "HH:mm" text, e.g. "07:05".
             ZalteVex.Definicoes.Servidor.AgendamentoDeCarga encontrado = (from agd in this.ltbHorarios.Items.Cast<ZalteVex.Definicoes.Servidor.AgendamentoDeCarga>()
-                                      where agd.Horario == horaAtual
+                                      where agd.Horario == horaAtual && !this.HouveExecucaoNoHorario(agd.ToString())
                                       select agd).FirstOrDefault();
             if (encontrado != null)
             {
@@ -728,8 +742,8 @@ namespace ZalteVex.ServidorCarga
                 {
                     if (!this.HouveExecucaoNoHorario(encontrado.ToString()))
                     {
-                        // Recorded before the thread starts, so the next tick in this minute finds
-                        // it and does nothing.
+                        // Recorded before the thread starts, so the next tick in this minute skips
+                        // it.
                         this.RegistrarHorarioExecucao(encontrado.ToString());
                         // An empty group name marks a full-load schedule. Named groups send only
                         // their own tables to every caixa.

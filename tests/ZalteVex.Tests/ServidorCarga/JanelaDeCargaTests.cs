@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Xunit;
 using ZalteVex.Definicoes.Servidor;
 using ZalteVex.Persistencia.Oracle;
+using ZalteVex.ServidorCarga.Definicoes;
 
 namespace ZalteVex.Tests.ServidorCarga
 {
@@ -40,13 +41,14 @@ namespace ZalteVex.Tests.ServidorCarga
             _registro.TipoDeServidor = _tipoDeServidor;
         }
 
-        private void Abrir(string horarioDoGrupo)
+        private void Abrir(string horarioDoGrupo, string outrosGrupos = "", string outrosHorarios = ";,22:00")
         {
             _registro.ServidorDeCarga = new ServidorDeCarga
             {
                 CargaAutomaticaAtiva = true,
-                TabelasCargaParcial = "Precos:PCTABPR,PCPRECOPROM",
-                HorariosCargaAutomaticaDeGrupo = "Precos," + horarioDoGrupo + ";,22:00"
+                AtualizarServidorAntesDaCarga = true,
+                TabelasCargaParcial = "Precos:PCTABPR,PCPRECOPROM" + outrosGrupos,
+                HorariosCargaAutomaticaDeGrupo = "Precos," + horarioDoGrupo + outrosHorarios
             };
             _janela = new ZalteVex.ServidorCarga.frmCaixas();
             _janela.Show();
@@ -93,6 +95,60 @@ namespace ZalteVex.Tests.ServidorCarga
                 Tique();
                 Assert.Empty(LojaDeTeste.TabelasDaCarga(caixaUm));
             }
+        }
+
+        /// <summary>Two groups at the same time: the minute's next tick sends the one not yet sent.</summary>
+        [Fact]
+        public void DoisGruposNoMesmoHorarioSaoEnviadosAmbos()
+        {
+            using (var caixaUm = LojaDeTeste.PrepararCaixa(LojaDeTeste.CaixaUm))
+            {
+                while (DateTime.Now.Second > 40)
+                    Thread.Sleep(1000);
+                var agora = DateTime.Now.ToString("HH:mm");
+                Abrir(agora, ";Clientes:PCCLIENT", ";Clientes," + agora);
+
+                Tique();
+                caixaUm.ExecutarScript("DELETE FROM PCCARGA");
+                Tique();
+                Assert.Equal(new[] { "PCCLIENT" }, LojaDeTeste.TabelasDaCarga(caixaUm));
+            }
+        }
+
+        /// <summary>
+        /// The store database out of reach after the window opened: "Executar Carga do Servidor"
+        /// shows the error and lets its window close, and the scheduled full load that refreshes
+        /// the server first ends without taking the program down.
+        /// </summary>
+        [Fact]
+        public void ServidorDeLojaForaDoArNaoDerrubaOPrograma()
+        {
+            _registro.TipoDeServidor = TipoDeServidor.ServidorDeLoja;
+            while (DateTime.Now.Second > 50)
+                Thread.Sleep(1000);
+            Abrir("07:30", "", ";," + DateTime.Now.ToString("HH:mm"));
+            var foraDoAr = LojaDeTeste.Registro(TipoDeServidor.ServidorDeLoja, "LOJA", "LOJA");
+            foraDoAr.BancoDeDados.Endereco = "127.0.0.9";
+            _janela.GetType().GetField("_gerenciador", Privado).SetValue(_janela, new GerenciadorDeCarga(foraDoAr, "1", 1));
+
+            string andamento = null;
+            var fechar = new System.Windows.Forms.Timer { Interval = 100 };
+            fechar.Tick += (s, e) =>
+            {
+                var processamento = Controle<ZalteVex.ServidorCarga.frmExibicaoProcessamento>("_processamento");
+                if (processamento.PermiteFecharJanela)
+                {
+                    fechar.Stop();
+                    andamento = ((TextBox)processamento.GetType().GetField("txtAndamento", Privado).GetValue(processamento)).Text;
+                    processamento.Close();
+                }
+            };
+            fechar.Start();
+            _janela.GetType().GetMethod("toolbtnExecutarCargaServidor_Click", Privado).Invoke(_janela, new object[] { null, EventArgs.Empty });
+            Assert.Contains("Erro ao executar o processamento", andamento);
+
+            Assert.True(Controle<CheckBox>("ckbAtualizarServidorAntesDaCarga").Checked);
+            Tique();
         }
 
         /// <summary>One tick of the timer, waiting for the load it starts (its messages go through this thread).</summary>
