@@ -24,6 +24,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
         private CaixaParaCarga[] _caixasParaCarga;
         private CaixaParaCarga[] _caixasParaCargaAtivos;
         private static Guid _instanciaRemota = Guid.Empty;
+        private static readonly object _travaInstanciaRemota = new object();
         private EstruturaCaixas _estruturaCaixas;
         private ServidorDeLoja[] _servidoresDeLoja;
         private int numCargaAtualDoCaixa = 0;
@@ -233,30 +234,34 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
         /// <summary>
         /// The claim is held in a static field, so one remote client at a time holds it across
-        /// every instance in the process. Returns true only when the caller gets the claim.
+        /// every instance in the process. Returns true only when the caller gets the claim; the
+        /// lock keeps two callers from both getting it.
         /// </summary>
         public bool DefinirInstanciaRemota(Guid guid)
         {
-            if (_instanciaRemota == Guid.Empty)
+            lock (_travaInstanciaRemota)
             {
-                _instanciaRemota = guid;
-                return true;
-            }
-            else
-            {
-                try
+                if (_instanciaRemota == Guid.Empty)
                 {
-                    // Probes the current holder by raising the status event with null text and -1.
-                    // If any subscriber throws, the claim is cleared and given to the new caller.
-                    // With no subscribers nothing throws, so the claim stays held and false is
-                    // returned.
-                    _gerenciador_StatusModificado(null, -1);
+                    _instanciaRemota = guid;
+                    return true;
                 }
-                catch {
-                    _instanciaRemota = Guid.Empty;
-                    return DefinirInstanciaRemota(guid);
+                else
+                {
+                    try
+                    {
+                        // Probes the current holder by raising the status event with null text and -1.
+                        // If any subscriber throws, the claim is cleared and given to the new caller.
+                        // With no subscribers nothing throws, so the claim stays held and false is
+                        // returned.
+                        _gerenciador_StatusModificado(null, -1);
+                    }
+                    catch {
+                        _instanciaRemota = Guid.Empty;
+                        return DefinirInstanciaRemota(guid);
+                    }
+                    return false;
                 }
-                return false;
             }
         }
 

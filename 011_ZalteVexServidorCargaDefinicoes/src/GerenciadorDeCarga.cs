@@ -148,7 +148,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
         /// <summary>
         /// Rereads the connection string from the registry first. Terminals are appended without
         /// clearing the list, so a second call adds each terminal again, and AtualizarCaixa then
-        /// uses the first match.
+        /// uses the first match. A connection, query or password error is thrown to the caller.
         /// </summary>
         public void BuscarInformacoesDosCaixas()
         {
@@ -177,6 +177,8 @@ namespace ZalteVex.ServidorCarga.Definicoes
             }
             catch (Exception ex)
             {
+                // The caller reports it: an unread terminal list would make later loads do nothing.
+                throw;
             }
         }
 

@@ -274,8 +274,8 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
         public void RegistrarPercetualAndamento(int parcial, int total)
         {
-            // Sends null text with parcial as the percent, so listeners must accept null text.
-            DoStatusModificado(null, parcial);
+            // Sends null text with parcial as a percent of total, so listeners must accept null text.
+            DoStatusModificado(null, parcial * 100 / total);
         }
     }
 }

@@ -69,6 +69,14 @@ namespace ZalteVex.Tests.ServidorCarga
         }
 
         [Fact]
+        public void BuscarInformacoesDosCaixasComSenhaErradaAvisaOErro()
+        {
+            var gerenciador = new GerenciadorDeCarga(LojaDeTeste.Registro(TipoDeServidor.ServidorUnico, "ZALTEVEX", "errada"), string.Empty, 0);
+
+            Assert.ThrowsAny<Exception>(() => gerenciador.BuscarInformacoesDosCaixas());
+        }
+
+        [Fact]
         public void AtualizarEstruturasDoCaixaCriaTabelasEColunasQueFaltam()
         {
             using (var caixa = PersistenciaOracle.NovaInstancia(LojaDeTeste.Caixa(LojaDeTeste.CaixaDois)))
