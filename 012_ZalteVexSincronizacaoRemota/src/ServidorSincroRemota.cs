@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -28,10 +29,12 @@ namespace ZalteVex.SincronizacaoRemota
                     Thread thrTrataConexao = new Thread(new ThreadStart(sincronizacaoRemota.TratarSolicitacao));
                     thrTrataConexao.Start();
                 }
+                tcpSincroRemota.Stop();
             }
-            catch
+            catch (Exception ex)
             {
-
+                // The caller runs this on its own thread, so the error goes to the trace.
+                Trace.WriteLine("Servidor de sincronização remota (porta 2081) parado: " + ex.Message);
             }
         }
     }

@@ -105,6 +105,8 @@ namespace ZalteVex.SincronizacaoRemota
                 }
                 catch
                 {
+                    // Closed without an answer, so the client is not left waiting on an open socket.
+                    socketCliente.Close();
                     return;
                 }
                 socketCliente.Close();
@@ -287,7 +289,8 @@ namespace ZalteVex.SincronizacaoRemota
                     }
                 }
             }
-            catch { }
+            // Thrown on: an empty list would answer the client as if there were no checkouts.
+            catch { throw; }
         }
 
         private void BuscarInformacoesDosCaixa(string codfilial, decimal? numcaixa)
@@ -325,6 +328,7 @@ namespace ZalteVex.SincronizacaoRemota
             }
             catch
             {
+                throw;
             }
         }
 
@@ -361,7 +365,8 @@ namespace ZalteVex.SincronizacaoRemota
                     }
                 }
             }
-            catch { }
+            // Thrown on: an empty list would answer the client as if there were no checkouts.
+            catch { throw; }
         }
 
         private void VerificarInformacaoDaTabela(AtualizadorDeDados atualizador, InformacoesDeTabela informacoesDeTabela, DateTime data)

@@ -185,6 +185,54 @@ namespace ZalteVex.Tests.Faturamento
             }
         }
 
+        /// <summary>
+        /// With the central database out of reach the connection is closed without an answer,
+        /// not answered with an empty list of checkouts.
+        /// </summary>
+        [Fact]
+        public void Sincronizacao2081_SemBancoFechaAConexaoSemResposta()
+        {
+            var banco = _faturamento.Registro.BancoDeDados;
+            _faturamento.Registro.BancoDeDados = new ZalteVex.Definicoes.Servidor.BancoDeDados
+            {
+                DefinicaoSimples = false, Endereco = "127.0.0.9", Porta = banco.Porta, NomeDoServico = banco.NomeDoServico, TipoServico = banco.TipoServico,
+                Usuario = banco.Usuario, Senha = banco.Senha, StringDeConexao = string.Empty
+            };
+            try
+            {
+                var comando = new Comando { Acao = TipoComando.Sincronizar, Data = DateTime.Today };
+                var resposta = System.Threading.Tasks.Task.Run(() => PedirAoServidorDeSincronizacao(Serializador.Serializar(comando).Replace("\r", "").Replace("\n", "")));
+
+                Assert.True(resposta.Wait(60000));
+                Assert.Equal(string.Empty, resposta.Result);
+            }
+            finally
+            {
+                _faturamento.Registro.BancoDeDados = banco;
+            }
+        }
+
+        /// <summary>A second server on 2081, which the running one holds, says why it stopped.</summary>
+        [Fact]
+        public void Sincronizacao2081_PortaOcupadaVaiParaOTrace()
+        {
+            var trace = new System.IO.StringWriter();
+            var ouvinte = new System.Diagnostics.TextWriterTraceListener(trace);
+            System.Diagnostics.Trace.Listeners.Add(ouvinte);
+            try
+            {
+                var servidor = new System.Threading.Thread(ZalteVex.SincronizacaoRemota.ServidorSincroRemota.IniciarServSincroRemota);
+                servidor.Start();
+                Assert.True(servidor.Join(10000));
+                ouvinte.Flush();
+                Assert.Contains("2081", trace.ToString());
+            }
+            finally
+            {
+                System.Diagnostics.Trace.Listeners.Remove(ouvinte);
+            }
+        }
+
         private static PCPEDCECF VendaDoCaixa(decimal numero)
         {
             return new PCPEDCECF { Numpedecf = numero, Codfunccx = 5, Numcaixa = 1, Numserieequip = "ECF1", Codfilial = "1", Data = DateTime.Today, Posicao = "F", Exportado = "S", Dtexportacao = DateTime.Today };
