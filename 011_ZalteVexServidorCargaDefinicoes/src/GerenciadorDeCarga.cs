@@ -108,8 +108,8 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
 
         /// <summary>
-        /// Returns null both when the terminal is not found and on any error, so callers cannot
-        /// tell the two apart. The handler is not added to _manipuladores, so AtualizarCaixa will
+        /// Returns null when the terminal is not found; a connection, query or password error is
+        /// thrown to the caller. The handler is not added to _manipuladores, so AtualizarCaixa will
         /// not find it.
         /// </summary>
         public ManipuladorDeCarga BuscarInformacoesDoCaixa(int numeroDoCaixa)
@@ -141,7 +141,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
             }
             catch (Exception ex)
             {
-                return null;
+                throw;
             }
         }
 

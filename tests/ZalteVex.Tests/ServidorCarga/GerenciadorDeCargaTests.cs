@@ -74,6 +74,7 @@ namespace ZalteVex.Tests.ServidorCarga
             var gerenciador = new GerenciadorDeCarga(LojaDeTeste.Registro(TipoDeServidor.ServidorUnico, "ZALTEVEX", "errada"), string.Empty, 0);
 
             Assert.ThrowsAny<Exception>(() => gerenciador.BuscarInformacoesDosCaixas());
+            Assert.ThrowsAny<Exception>(() => gerenciador.BuscarInformacoesDoCaixa(1));
         }
 
         [Fact]
