@@ -108,8 +108,8 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
 
         /// <summary>
-        /// Returns null both when the terminal is not found and on any error, so callers cannot
-        /// tell the two apart. The handler is not added to _manipuladores, so AtualizarCaixa will
+        /// Returns null when the terminal is not found; a connection, query or password error is
+        /// thrown to the caller. The handler is not added to _manipuladores, so AtualizarCaixa will
         /// not find it.
         /// </summary>
         public ManipuladorDeCarga BuscarInformacoesDoCaixa(int numeroDoCaixa)
@@ -141,14 +141,14 @@ namespace ZalteVex.ServidorCarga.Definicoes
             }
             catch (Exception ex)
             {
-                return null;
+                throw;
             }
         }
 
         /// <summary>
         /// Rereads the connection string from the registry first. Terminals are appended without
         /// clearing the list, so a second call adds each terminal again, and AtualizarCaixa then
-        /// uses the first match.
+        /// uses the first match. A connection, query or password error is thrown to the caller.
         /// </summary>
         public void BuscarInformacoesDosCaixas()
         {
@@ -177,6 +177,8 @@ namespace ZalteVex.ServidorCarga.Definicoes
             }
             catch (Exception ex)
             {
+                // The caller reports it: an unread terminal list would make later loads do nothing.
+                throw;
             }
         }
 

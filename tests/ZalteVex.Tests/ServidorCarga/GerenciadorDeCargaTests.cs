@@ -69,6 +69,15 @@ namespace ZalteVex.Tests.ServidorCarga
         }
 
         [Fact]
+        public void BuscarInformacoesDosCaixasComSenhaErradaAvisaOErro()
+        {
+            var gerenciador = new GerenciadorDeCarga(LojaDeTeste.Registro(TipoDeServidor.ServidorUnico, "ZALTEVEX", "errada"), string.Empty, 0);
+
+            Assert.ThrowsAny<Exception>(() => gerenciador.BuscarInformacoesDosCaixas());
+            Assert.ThrowsAny<Exception>(() => gerenciador.BuscarInformacoesDoCaixa(1));
+        }
+
+        [Fact]
         public void AtualizarEstruturasDoCaixaCriaTabelasEColunasQueFaltam()
         {
             using (var caixa = PersistenciaOracle.NovaInstancia(LojaDeTeste.Caixa(LojaDeTeste.CaixaDois)))
