@@ -157,7 +157,7 @@ namespace ZalteVex.Comunicacao
 
             timer.Elapsed += (s, e) =>
             {
-                var arquivosPreExistentes = Directory.GetFiles(@"C:\Temp\queue_base\");
+                var arquivosPreExistentes = Directory.GetFiles(this._diretorioDeServidor);
             if (arquivosPreExistentes.Length > 0)
             {
                 foreach (var arquivo in arquivosPreExistentes)
@@ -174,13 +174,16 @@ namespace ZalteVex.Comunicacao
 
         /// <summary>
         /// A path is only added if it is not already queued, so repeated events for one file give
-        /// one entry.
+        /// one entry. The queue's lock waits for a pass that is processing it.
         /// </summary>
         private void enfileirearArquivoParaProcessamento(string fullPath)
         {
-            if (filaArquivosProcessamento.IndexOf(fullPath) == -1)
+            lock (filaArquivosProcessamento)
             {
-                filaArquivosProcessamento.Add(fullPath);
+                if (filaArquivosProcessamento.IndexOf(fullPath) == -1)
+                {
+                    filaArquivosProcessamento.Add(fullPath);
+                }
             }
         }
 

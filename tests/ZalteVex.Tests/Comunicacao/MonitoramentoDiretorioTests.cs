@@ -33,5 +33,29 @@ namespace ZalteVex.Tests.Comunicacao
                 registro.DiretorioRecebimentoArquivos = anterior;
             }
         }
+
+        [Fact]
+        public void IniciarEventoMonitoramento_ApanhaNaPastaDeRecebimentoOPacoteQueOAvisoNaoTrouxe()
+        {
+            var registro = Registro.GetInstance();
+            var anterior = registro.DiretorioRecebimentoArquivos;
+            var recebimento = Rede.NovaPasta() + "/";
+            var fora = Rede.NovaPasta();
+            registro.DiretorioRecebimentoArquivos = recebimento;
+            try
+            {
+                var processar = registro.DiretorioProcessar;
+                new MonitoramentoDiretorio("").IniciarEventoMonitoramento();
+                // Moved in whole, so the folder's watcher sees no write: the periodic look finds it.
+                File.WriteAllText(Path.Combine(fora, "venda_1.zip"), "venda");
+                File.Move(Path.Combine(fora, "venda_1.zip"), recebimento + "venda_1.zip");
+
+                Assert.True(Rede.Aguardar(() => File.Exists(Path.Combine(processar, "venda_1.zip")), 15000));
+            }
+            finally
+            {
+                registro.DiretorioRecebimentoArquivos = anterior;
+            }
+        }
     }
 }
