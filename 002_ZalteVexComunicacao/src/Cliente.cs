@@ -42,16 +42,16 @@ namespace ZalteVex.Comunicacao
             Configuracao = ConfiguracaoEnvio.ConfiguracaoPadrao;
             _tcpCliente.ReceiveBufferSize = Configuracao.TamanhoDoPacote + (1024 * 10);
             _tcpCliente.SendBufferSize = _tcpCliente.ReceiveBufferSize;
-            _metodoClienteDesconectado = new SendOrPostCallback(IniciarMonitoramento);
+            _metodoClienteDesconectado = new SendOrPostCallback(ClienteDesconectado);
             _metodoMensagemRecebida = new SendOrPostCallback(DoMensagemRecebida);
         }
 
         private void DefinirTcpClient(TcpClient cliente)
         {
             _tcpCliente = cliente;
-            string[] enderecoEPorta = _tcpCliente.Client.RemoteEndPoint.ToString().Split(':');
-            _endereco = enderecoEPorta[0];
-            _porta = int.Parse(enderecoEPorta[1]);
+            IPEndPoint enderecoEPorta = (IPEndPoint)_tcpCliente.Client.RemoteEndPoint;
+            _endereco = enderecoEPorta.Address.ToString();
+            _porta = enderecoEPorta.Port;
             IPHostEntry host = null;
 
             try
@@ -109,9 +109,9 @@ namespace ZalteVex.Comunicacao
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception erro)
             {
-
+                throw new IOException("Mensagem não enviada.", erro);
             }
         }
 
@@ -207,7 +207,7 @@ namespace ZalteVex.Comunicacao
             if (!_desconexaoNotificada)
             {
                 ClienteDesconectadoEventArgs args = new ClienteDesconectadoEventArgs(this, erroFinalizacao);
-                this.ClienteDesconectado(args);
+                _operacoes.Post(_metodoClienteDesconectado, args);
                 _desconexaoNotificada = true;               
             }
         }
@@ -231,6 +231,7 @@ namespace ZalteVex.Comunicacao
             if (_threadMonitoramento != null && _threadMonitoramento.IsAlive)
             {
                 _desconexaoSolicitada = true;
+                _sincronizacaoConcluida.Set();
                 _threadLeituraFinalizada.WaitOne();
             }
         }

@@ -34,20 +34,21 @@ namespace ZalteVex.Comunicacao
             this._porta = porta;
         }
         /// <summary>
-        /// Disconnects every client, then spins until the listener thread exits. That takes up to
-        /// about 100 ms because of the accept loop's sleep.
+        /// Spins until the listener thread exits, then disconnects every client, so none accepted
+        /// meanwhile stays connected. The wait takes up to about 100 ms because of the accept
+        /// loop's sleep.
         /// </summary>
         public void Finalizar()
         {
             if (this._emExcucao)
             {
-                if (_clientes.Count > 0)
-                    foreach (var cliente in _clientes.ToArray())
-                        cliente.Desconectar();
                 this._encerramentoSolicitado = true;
                 while (_threadProcessamento.IsAlive)
                 {
                 }
+                if (_clientes.Count > 0)
+                    foreach (var cliente in Clientes)
+                        cliente.Desconectar();
             }
         }
 
@@ -189,7 +190,7 @@ namespace ZalteVex.Comunicacao
         /// </summary>
         public Cliente[] Clientes
         {
-            get { return this._clientes.ToArray(); }
+            get { lock (_clientes) return this._clientes.ToArray(); }
         }
 
         /// <summary>

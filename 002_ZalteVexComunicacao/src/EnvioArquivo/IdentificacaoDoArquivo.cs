@@ -69,7 +69,8 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
         public static IdentificacaoDoArquivo Desserializar(byte[] valor)
         {
             IdentificacaoDoArquivo arquivo = new IdentificacaoDoArquivo();
-            byte[] identificacaoArquivo = new byte[arquivo.GerarIdentificacaoDoArquivo().Length];
+            //O cabeçalho tem tamanho fixo em caracteres, mas foi escrito em UTF-8: o nome pode ocupar mais bytes
+            byte[] identificacaoArquivo = new byte[Encoding.UTF8.GetByteCount(Encoding.UTF8.GetString(valor).Substring(0, arquivo.GerarIdentificacaoDoArquivo().Length))];
 
             using (MemoryStream memoriaDeLeitura = new MemoryStream())
             {

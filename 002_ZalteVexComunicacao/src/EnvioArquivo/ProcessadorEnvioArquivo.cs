@@ -23,6 +23,7 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
         private ManualResetEvent _envioArquivoManualResetEnvent;
         private IdentificacaoDoArquivo _arquivoEmTrafego;
         private string _nomeDoArquivo;
+        private Exception _erroEnvio;
         #endregion
 
         #region Processar mensagem
@@ -67,11 +68,14 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
                     case ProtocoloEnvioArquivo.SolicitarEnvioDeArquivo:
                         this.SolicitarEnvioDeArquivo(pacote);
                         break;
+                    case ProtocoloEnvioArquivo.ErroEnvio:
+                        this.ErroEnvio(pacote);
+                        break;
                 }
             }
-            catch (Exception)
+            catch (Exception erro)
             {
-                this.ErroSerializacao(pacote);
+                this.NotificarErro(erro);
             }
         }
 
@@ -196,9 +200,9 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
                     LiberarSolicitacaoArquivo();
                 }
             }
-            catch(Exception)
+            catch(Exception erro)
             {
-                LiberarSolicitacaoArquivo();
+                this.NotificarErro(erro);
             }
         }
 
@@ -219,8 +223,25 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
             _cliente.Enviar(_ultimaSolicitacao.Serializar());
         }
 
+        /// <summary>
+        /// Libera quem aguarda o envio deste lado e avisa o outro lado, que também aguarda.
+        /// </summary>
         private void NotificarErro(Exception erro)
         {
+            this.LiberarComErro(erro);
+            _cliente.Enviar(new PacoteEnvioArquivo(ProtocoloEnvioArquivo.ErroEnvio, new IdentificacaoDoArquivo()).Serializar());
+        }
+
+        private void ErroEnvio(PacoteEnvioArquivo pacote)
+        {
+            this.LiberarComErro(new IOException("O envio do arquivo falhou no outro lado da conexão."));
+        }
+
+        private void LiberarComErro(Exception erro)
+        {
+            _erroEnvio = erro;
+            LiberarSolicitacaoArquivo();
+            _envioArquivoManualResetEnvent.Set();
         }
 
         private void ErroSerializacao(PacoteEnvioArquivo pacote)
@@ -292,10 +313,14 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
 
                 _arquivoEmTrafego.Arquivo = new FileStream(_arquivoEmTrafego.ObterNomeTemporario(), FileMode.Create);
 
-                //Evita erro na transmissão de arquivo considerado vazio
+                //Evita erro na transmissão de arquivo considerado vazio: sem fragmentos, já finaliza
                 if (_arquivoEmTrafego.TamanhoDoArquivo > 0)
                 {
                     this.EnviarSolicitacao(new PacoteEnvioArquivo(ProtocoloEnvioArquivo.EnviarFragmento, _arquivoEmTrafego));
+                }
+                else
+                {
+                    this.FinalizarRecebimento(pacote);
                 }
             }
             catch (Exception erro)
@@ -322,8 +347,12 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
         public void EnviarArquivo(string nomeDoArquivo)
         {
             _envioArquivoManualResetEnvent.Reset();
+            _erroEnvio = null;
             this.EnviarArquivoAsync(nomeDoArquivo);
             _envioArquivoManualResetEnvent.WaitOne();
+
+            if (_erroEnvio != null)
+                throw new IOException("Arquivo não enviado: " + _erroEnvio.Message, _erroEnvio);
         }
         #endregion
 
@@ -350,9 +379,13 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
             try
             {
                 _solicitarArquivoManualResetEvent = new ManualResetEvent(false);
+                _erroEnvio = null;
 
                 this.EnviarSolicitacao(new PacoteEnvioArquivo(ProtocoloEnvioArquivo.SolicitarEnvioDeArquivo, new IdentificacaoDoArquivo() { Nome = Path.GetFileName(arquivo) }));
                 _solicitarArquivoManualResetEvent.WaitOne();
+
+                if (_erroEnvio != null)
+                    throw new IOException("Arquivo não recebido: " + _erroEnvio.Message, _erroEnvio);
             }
             finally
             {

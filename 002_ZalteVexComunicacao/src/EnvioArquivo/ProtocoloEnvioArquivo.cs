@@ -1,8 +1,8 @@
 namespace ZalteVex.Comunicacao.EnvioArquivo
 {
     /// <summary>
-    /// Message kinds exchanged while sending a file in fragments, including resends and hash
-    /// failure.
+    /// Message kinds exchanged while sending a file in fragments, including resends, hash
+    /// failure and a failure on either side.
     /// </summary>
     public enum ProtocoloEnvioArquivo
     {
@@ -14,6 +14,7 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
         FinalizarEnvio,
         ReenviarUltimoPacote,
         FinalizarEnvioHashInvalido,
-        SolicitarEnvioDeArquivo
+        SolicitarEnvioDeArquivo,
+        ErroEnvio
     }
 }

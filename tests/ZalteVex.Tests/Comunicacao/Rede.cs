@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -26,11 +27,11 @@ namespace ZalteVex.Tests.Comunicacao
         /// Starts the server with a context that runs posted events at once: xunit's own context
         /// would wait at the end of the test for the AsyncOperations that Servidor and Cliente
         /// open and never complete, and the thread pool could run a ClienteConectado handler only
-        /// after that client's first message was read.
+        /// after that client's first message was read. A test may give its own context instead.
         /// </summary>
-        public static T Iniciar<T>(T servidor) where T : Servidor
+        public static T Iniciar<T>(T servidor, SynchronizationContext contexto = null) where T : Servidor
         {
-            SynchronizationContext.SetSynchronizationContext(new ContextoImediato());
+            SynchronizationContext.SetSynchronizationContext(contexto ?? new ContextoImediato());
             using (var iniciado = new ManualResetEvent(false))
             {
                 servidor.Iniciado += (s, e) => iniciado.Set();
@@ -46,6 +47,26 @@ namespace ZalteVex.Tests.Comunicacao
             public override void Post(SendOrPostCallback metodo, object estado)
             {
                 metodo(estado);
+            }
+        }
+
+        /// <summary>
+        /// Keeps posted events until the test runs them, on its own thread, as a window's thread would.
+        /// </summary>
+        public class ContextoEmFila : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> _fila = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback metodo, object estado)
+            {
+                _fila.Enqueue(() => metodo(estado));
+            }
+
+            public void Executar()
+            {
+                Action acao;
+                while (_fila.TryDequeue(out acao))
+                    acao();
             }
         }
 

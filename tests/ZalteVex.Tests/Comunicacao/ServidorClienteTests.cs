@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using ZalteVex.Comunicacao;
@@ -11,13 +12,15 @@ namespace ZalteVex.Tests.Comunicacao
 {
     public class ServidorClienteTests
     {
-        [Fact]
-        public void ServidorECliente_TrocamMensagensDeTexto()
+        [Theory]
+        [InlineData("127.0.0.1")]
+        [InlineData("::1")]
+        public void ServidorECliente_TrocamMensagensDeTexto(string endereco)
         {
             var porta = Rede.PortaLivre();
             var noServidor = new ConcurrentQueue<string>();
             var noCliente = new ConcurrentQueue<string>();
-            var servidor = new Servidor("127.0.0.1", porta);
+            var servidor = new Servidor(endereco, porta);
             servidor.ClienteConectado += (s, e) => e.Cliente.MensagemRecebida += (c, m) =>
             {
                 noServidor.Enqueue(m.StringRecebida);
@@ -26,7 +29,7 @@ namespace ZalteVex.Tests.Comunicacao
             Rede.Iniciar(servidor);
             try
             {
-                using (var cliente = new Cliente(new TcpClient("127.0.0.1", porta)))
+                using (var cliente = new Cliente(new TcpClient(endereco, porta)))
                 {
                     cliente.MensagemRecebida += (c, m) => noCliente.Enqueue(m.StringRecebida);
                     cliente.Iniciar();
@@ -40,6 +43,56 @@ namespace ZalteVex.Tests.Comunicacao
             }
             finally
             {
+                servidor.Finalizar();
+            }
+        }
+
+        [Fact]
+        public void Cliente_DesconectadoPeloServidor_AvisaNaThreadQueOIniciouENaoEnviaMais()
+        {
+            var porta = Rede.PortaLivre();
+            var servidor = new Servidor("127.0.0.1", porta);
+            servidor.ClienteConectado += (s, e) => e.Cliente.MensagemRecebida += (c, m) => ((Cliente)c).Desconectar();
+            Rede.Iniciar(servidor);
+            var contexto = new Rede.ContextoEmFila();
+            SynchronizationContext.SetSynchronizationContext(contexto);
+            try
+            {
+                using (var cliente = new Cliente(new TcpClient("127.0.0.1", porta)))
+                {
+                    var threadDoAviso = 0;
+                    cliente.Desconectado += (c, e) => threadDoAviso = Thread.CurrentThread.ManagedThreadId;
+                    cliente.Iniciar();
+                    cliente.Enviar("ENCERRADO");
+
+                    Assert.True(Rede.Aguardar(() => { contexto.Executar(); return threadDoAviso != 0; }));
+                    Assert.Equal(Thread.CurrentThread.ManagedThreadId, threadDoAviso);
+                    Assert.Throws<IOException>(() => cliente.Enviar("RECEBIDO"));
+                }
+            }
+            finally
+            {
+                servidor.Finalizar();
+            }
+        }
+
+        [Fact]
+        public void Servidor_ClienteDescartadoAntesDeAvisadaAConexao_NaoTrava()
+        {
+            var porta = Rede.PortaLivre();
+            var contexto = new Rede.ContextoEmFila();
+            var servidor = Rede.Iniciar(new Servidor("127.0.0.1", porta), contexto);
+            try
+            {
+                using (new TcpClient("127.0.0.1", porta))
+                {
+                    Assert.True(Rede.Aguardar(() => servidor.Clientes.Length == 1));
+                    Assert.True(Task.Run(() => servidor.Clientes[0].Dispose()).Wait(10000));
+                }
+            }
+            finally
+            {
+                contexto.Executar();
                 servidor.Finalizar();
             }
         }
@@ -76,10 +129,55 @@ namespace ZalteVex.Tests.Comunicacao
 
                     Assert.True(Task.Run(() => cliente.Processador.SolicitarArquivo("remoto.bin")).Wait(30000));
                     Assert.Equal(conteudo.Reverse().ToArray(), File.ReadAllBytes(Path.Combine(pastaCliente, "remoto.bin")));
+
+                    // An empty file, and a name with accents.
+                    File.WriteAllBytes(Path.Combine(pastaOrigem, "vazio.bin"), new byte[0]);
+                    Assert.True(Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "vazio.bin"))).Wait(30000));
+                    Assert.Empty(File.ReadAllBytes(Path.Combine(pastaServidor, "vazio.bin")));
+                    File.WriteAllBytes(Path.Combine(pastaOrigem, "relação.bin"), conteudo.Take(1000).ToArray());
+                    Assert.True(Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "relação.bin"))).Wait(30000));
+                    Assert.Equal(conteudo.Take(1000), File.ReadAllBytes(Path.Combine(pastaServidor, "relação.bin")));
                 }
             }
             finally
             {
+                servidor.Finalizar();
+            }
+        }
+
+        [Fact]
+        public void ProcessadorEnvioArquivo_FalhaDeUmLadoEncerraAEsperaDosDoisComErro()
+        {
+            var porta = Rede.PortaLivre();
+            var pastaServidor = Rede.NovaPasta();
+            var pastaOrigem = Rede.NovaPasta();
+            var servidor = new ServidorProcessador<ProcessadorEnvioArquivo>("127.0.0.1", porta);
+            servidor.ClienteConectado += (s, e) =>
+                ((ClienteProcessador<ProcessadorEnvioArquivo>)e.Cliente).Processador.DiretorioDeArquivos = pastaServidor;
+            Rede.Iniciar(servidor);
+            var nome = System.Guid.NewGuid().ToString("N");
+            try
+            {
+                File.WriteAllText(Path.Combine(pastaOrigem, nome + ".tmp"), "conteudo");
+                File.WriteAllText(Path.Combine(pastaOrigem, nome + ".dst"), "conteudo");
+                // The receiver can create no temporary file, nor put the received one in its place.
+                Directory.CreateDirectory(Path.GetTempPath() + nome + ".tmp");
+                Directory.CreateDirectory(Path.Combine(pastaServidor, nome + ".dst"));
+
+                using (var cliente = new ClienteProcessador<ProcessadorEnvioArquivo>(new TcpClient("127.0.0.1", porta)))
+                {
+                    cliente.Iniciar();
+                    System.Action<System.Action> falha = acao =>
+                        Assert.IsType<IOException>(Assert.Throws<System.AggregateException>(() => Task.Run(acao).Wait(30000)).InnerException);
+
+                    falha(() => cliente.Processador.SolicitarArquivo("inexistente.bin"));
+                    falha(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, nome + ".tmp")));
+                    falha(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, nome + ".dst")));
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.GetTempPath() + nome + ".tmp");
                 servidor.Finalizar();
             }
         }
