@@ -198,6 +198,13 @@ namespace ZalteVex.Comunicacao
             {
                 _emExecucao = false;
                 _threadLeituraFinalizada.Set();
+
+                //Sem leitura não chega mais resposta: libera quem aguarda o processador
+                if (_processador != null)
+                {
+                    _processador.Dispose();
+                }
+
                 DoClienteDesconectado(erroFinalizacao);
             }
         }

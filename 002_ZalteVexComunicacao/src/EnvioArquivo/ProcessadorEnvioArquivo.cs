@@ -402,6 +402,12 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
                 _arquivoEmTrafego.Arquivo.Dispose();
             }
 
+            //Quem ainda aguarda o envio não recebe mais resposta
+            if (_erroEnvio == null)
+            {
+                _erroEnvio = new IOException("A conexão foi encerrada antes do fim do envio do arquivo.");
+            }
+
             if (_solicitarArquivoManualResetEvent != null)
             {
                 _solicitarArquivoManualResetEvent.Set();

@@ -127,9 +127,6 @@ namespace ZalteVex.Tests.Comunicacao
                     Assert.True(Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "segundo.bin"))).Wait(30000));
                     Assert.Equal(conteudo.Take(1000), File.ReadAllBytes(Path.Combine(pastaServidor, "segundo.bin")));
 
-                    Assert.True(Task.Run(() => cliente.Processador.SolicitarArquivo("remoto.bin")).Wait(30000));
-                    Assert.Equal(conteudo.Reverse().ToArray(), File.ReadAllBytes(Path.Combine(pastaCliente, "remoto.bin")));
-
                     // An empty file, and a name with accents.
                     File.WriteAllBytes(Path.Combine(pastaOrigem, "vazio.bin"), new byte[0]);
                     Assert.True(Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "vazio.bin"))).Wait(30000));
@@ -137,6 +134,33 @@ namespace ZalteVex.Tests.Comunicacao
                     File.WriteAllBytes(Path.Combine(pastaOrigem, "relação.bin"), conteudo.Take(1000).ToArray());
                     Assert.True(Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "relação.bin"))).Wait(30000));
                     Assert.Equal(conteudo.Take(1000), File.ReadAllBytes(Path.Combine(pastaServidor, "relação.bin")));
+
+                    Assert.True(Task.Run(() => cliente.Processador.SolicitarArquivo("remoto.bin")).Wait(30000));
+                    Assert.Equal(conteudo.Reverse().ToArray(), File.ReadAllBytes(Path.Combine(pastaCliente, "remoto.bin")));
+                }
+            }
+            finally
+            {
+                servidor.Finalizar();
+            }
+        }
+
+        [Fact]
+        public void ProcessadorEnvioArquivo_ConexaoEncerradaNoEnvio_EncerraAEsperaComErro()
+        {
+            var porta = Rede.PortaLivre();
+            var pastaOrigem = Rede.NovaPasta();
+            var servidor = new Servidor("127.0.0.1", porta);
+            servidor.ClienteConectado += (s, e) => e.Cliente.MensagemRecebida += (c, m) => ((Cliente)c).Desconectar();
+            Rede.Iniciar(servidor);
+            try
+            {
+                File.WriteAllText(Path.Combine(pastaOrigem, "envio.bin"), "conteudo");
+                using (var cliente = new ClienteProcessador<ProcessadorEnvioArquivo>(new TcpClient("127.0.0.1", porta)))
+                {
+                    cliente.Iniciar();
+                    var erro = Assert.Throws<System.AggregateException>(() => Task.Run(() => cliente.Processador.EnviarArquivo(Path.Combine(pastaOrigem, "envio.bin"))).Wait(30000));
+                    Assert.IsType<IOException>(erro.InnerException);
                 }
             }
             finally
