@@ -225,6 +225,7 @@ namespace ZalteVex.Comunicacao
             {
                 _desconexaoSolicitada = true;
                 _emExecucao = false;
+                _sincronizacaoConcluida.Set();
                 _tcpCliente.Client.Close();
                 _tcpCliente.Close();
             }

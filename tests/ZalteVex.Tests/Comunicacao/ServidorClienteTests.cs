@@ -77,7 +77,7 @@ namespace ZalteVex.Tests.Comunicacao
         }
 
         [Fact]
-        public void Servidor_ClienteDescartadoAntesDeAvisadaAConexao_NaoTrava()
+        public void Servidor_ClienteEncerradoAntesDeAvisadaAConexao_NaoFicaPreso()
         {
             var porta = Rede.PortaLivre();
             var contexto = new Rede.ContextoEmFila();
@@ -88,6 +88,14 @@ namespace ZalteVex.Tests.Comunicacao
                 {
                     Assert.True(Rede.Aguardar(() => servidor.Clientes.Length == 1));
                     Assert.True(Task.Run(() => servidor.Clientes[0].Dispose()).Wait(10000));
+                }
+                // Nor is one only disconnected left behind.
+                Assert.True(Rede.Aguardar(() => servidor.Clientes.Length == 0));
+                using (new TcpClient("127.0.0.1", porta))
+                {
+                    Assert.True(Rede.Aguardar(() => servidor.Clientes.Length == 1));
+                    servidor.Clientes[0].Desconectar();
+                    Assert.True(Rede.Aguardar(() => servidor.Clientes.Length == 0, 10000));
                 }
             }
             finally
