@@ -276,12 +276,13 @@ namespace ZalteVex.Faturamento
             // exception reaches the reader loop, which ignores it.
             var conversaoComando = Convert.ToInt32(comando);
 
-            // 1029 activates billing and 1030 deactivates it. Any other number is ignored.
+            // 1029 activates billing, 1030 deactivates it and 1031 closes the program. Any other
+            // number is ignored.
             if (conversaoComando == 1029)
                 AtivarFaturamento();
             else if (conversaoComando == 1030)
                 DesativarFaturamento();
-            else if (conversaoComando == 1030)
+            else if (conversaoComando == 1031)
                 FecharFaturamento();
 
         }
@@ -452,7 +453,7 @@ namespace ZalteVex.Faturamento
                             var versaoAtualArray = rotinaBanco.Versao.Trim().Split('.');
                             var versaoMinArray = versoes.First().Trim().Split('.');
                             var versaoMaxArray = versoes.Last().Trim().Split('.');
-                            int util = 0;
+                            int util = -1;
                             // A major part below the lowest listed version is reported against
                             // that lowest version, and the loop below still runs for the same
                             // item.

@@ -46,7 +46,7 @@ namespace ZalteVex.Faturamento
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.ServiceName = "ServiceLoader";
+            this.ServiceName = "ZalteVex.Faturamento";
         }
     }
 }

@@ -209,7 +209,7 @@ namespace ZalteVex.Faturamento
             {
                 DesativarFaturamento();
             }
-            else if (mensagem == 1030)
+            else if (mensagem == 1031)
             {
                 FecharFaturamento();
             }
@@ -508,6 +508,12 @@ namespace ZalteVex.Faturamento
             private void FinalizarServidor()
             {
                 _processamentoFinalizado = true;
+                // A close command is read on the pipe's own thread, which is not waiting for a
+                // connection and leaves its loop once the command is handled.
+                if (Thread.CurrentThread == _threadProcessamento)
+                {
+                    return;
+                }
                 using (var pipe = new NamedPipeClientStream("FaturamentoVarejo"))
                 {
                     pipe.Connect(500);

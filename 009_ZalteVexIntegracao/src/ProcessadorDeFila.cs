@@ -129,8 +129,6 @@ namespace ZalteVex.Integracao
             {
                 _encerramentoSolicitado = true;
                 // Waits until every queue's in-flight list is empty before closing the channel.
-                // "orcamentos" is not part of this check, so its workers can still be running when
-                // the channel closes.
                 while (
                         (_ThreadsExecucao.ContainsKey("vendas_nf") && _ThreadsExecucao["vendas_nf"].Count > 0) ||
                         (_ThreadsExecucao.ContainsKey("vendas") && _ThreadsExecucao["vendas"].Count > 0) ||
@@ -138,7 +136,8 @@ namespace ZalteVex.Integracao
                         (_ThreadsExecucao.ContainsKey("recargas") && _ThreadsExecucao["recargas"].Count > 0) ||
                         (_ThreadsExecucao.ContainsKey("giftcard") && _ThreadsExecucao["giftcard"].Count > 0) ||
                         (_ThreadsExecucao.ContainsKey("recebimentosfatura") && _ThreadsExecucao["recebimentosfatura"].Count > 0) ||
-                        (_ThreadsExecucao.ContainsKey("complementos") && _ThreadsExecucao["complementos"].Count > 0)
+                        (_ThreadsExecucao.ContainsKey("complementos") && _ThreadsExecucao["complementos"].Count > 0) ||
+                        (_ThreadsExecucao.ContainsKey("orcamentos") && _ThreadsExecucao["orcamentos"].Count > 0)
                         )
                 {
                     Thread.Sleep(100);
@@ -217,10 +216,9 @@ namespace ZalteVex.Integracao
                 // Work runs on its own thread while this handler blocks below. That blocking keeps
                 // the consumer from taking the next delivery until a slot frees up, so
                 // QuantidadeThreads bounds the parallel work per queue.
-                ProcessarPacoteAsync(mensagem, _ThreadsExecucao[fila], fila, channel);
-                // The ack is sent as soon as the worker thread starts, not when it finishes. A
-                // message whose processing fails or is cut off by shutdown is not redelivered.
-                channel.BasicAck(deliveryTag: ea.DeliveryTag, multiple: false);
+                // The worker acknowledges the message once its work is done, so a message whose
+                // processing fails or is cut off is delivered again.
+                ProcessarPacoteAsync(mensagem, _ThreadsExecucao[fila], fila, channel, ea.DeliveryTag);
 
                 // Spins until the running count for this queue drops below the configured limit.
                 // With a limit of zero or less, this loop never ends after the first message.
@@ -244,18 +242,21 @@ namespace ZalteVex.Integracao
             return consumer;
         }
 
-        private void ProcessarPacoteAsync(String mensagem, List<Int32> threadsExecucao, String fila, IModel channel)
+        private void ProcessarPacoteAsync(String mensagem, List<Int32> threadsExecucao, String fila, IModel channel, ulong deliveryTag)
         {
-            Thread thread = new Thread(() => ProcessarMensagem(mensagem, channel, fila));
+            Thread thread = new Thread(() => ProcessarMensagem(mensagem, channel, fila, deliveryTag));
             // The id is recorded before Start, so the worker's own removal in its finally block
             // always finds it.
-            threadsExecucao.Add(thread.ManagedThreadId);
+            lock (threadsExecucao)
+            {
+                threadsExecucao.Add(thread.ManagedThreadId);
+            }
             thread.Start();
 
             Console.WriteLine(String.Format("Quantidade Threads {0}", threadsExecucao.Count));
         }
 
-        private void ProcessarMensagem(Object mensagem, IModel channel, String fila)
+        private void ProcessarMensagem(Object mensagem, IModel channel, String fila, ulong deliveryTag)
         {
 
             using (IPersistencia persistencia = PersistenciaOracle.NovaInstancia(_registro.BancoDeDados.ObterStringDeConexao()))
@@ -296,6 +297,7 @@ namespace ZalteVex.Integracao
                         persistencia.FinalizarTransacao();
                     }   
 
+                    channel.BasicAck(deliveryTag: deliveryTag, multiple: false);
                 }
                 catch (Exception ex)
                 {
@@ -304,6 +306,11 @@ namespace ZalteVex.Integracao
                     // Also runs when the failure happened before IniciarTransacao, for example on
                     // JSON that cannot be deserialized.
                     persistencia.CancelarTransacao();
+                    // Back to the queue to be delivered again; a closed channel has already put it back.
+                    if (channel.IsOpen)
+                    {
+                        channel.BasicNack(deliveryTag: deliveryTag, multiple: false, requeue: true);
+                    }
                 }
                 finally
                 {

@@ -97,6 +97,7 @@ namespace ZalteVex.Integracao
         List<Int32> _threadsExecucao = new List<Int32>();
         Queue<PacoteParaProcessamento> _pacotesParaSeremProcessados = new Queue<PacoteParaProcessamento>();
         List<IFabricadorDeEsquema> _fabricadores = new List<IFabricadorDeEsquema>();
+        MonitoramentoDiretorio _monitoramentoArquivos;
 
         /// <summary>
         /// Constroi a instancia da classe caso já não haja alguma instanciada
@@ -168,7 +169,13 @@ namespace ZalteVex.Integracao
         /// </summary>
         private void IniciarMonitarmentoArquivos()
         {
-            MonitoramentoDiretorio ArquivosProcessados = new MonitoramentoDiretorio("");
+            // The folder watcher keeps running once started, so a later activation reuses it
+            // instead of adding another one.
+            if (_monitoramentoArquivos != null)
+            {
+                return;
+            }
+            MonitoramentoDiretorio ArquivosProcessados = _monitoramentoArquivos = new MonitoramentoDiretorio("");
             ArquivosProcessados.ArquivoRecebido += new ArquivoRecebidoEventHandler(OnArquivoRecebido);
 
             ArquivosProcessados.IniciarEventoMonitoramento();

@@ -122,7 +122,8 @@ namespace ZalteVex.Integracao
         public static ProcessadorRemoto ObterProcessadorRemoto()
         {
             var clientChannel = new HttpClientChannel();
-            ChannelServices.RegisterChannel(clientChannel, false);
+            if (ChannelServices.GetChannel(clientChannel.ChannelName) == null)
+                ChannelServices.RegisterChannel(clientChannel, false);
 
             var remotePaquage = (ProcessadorRemoto)Activator.GetObject(typeof (ProcessadorRemoto),
                         string.Format("http://{0}:9250/ProcessadorRemoto", IPAddress.Loopback.ToString()));
