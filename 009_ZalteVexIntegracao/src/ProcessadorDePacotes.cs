@@ -460,10 +460,11 @@ namespace ZalteVex.Integracao
             if (pacote.PacoteValido)
             {
                 ImportadorDeDados importador = null;
+                IPersistencia persistencia = null;
 
                 try
                 {
-                    importador = new ImportadorDeDados(PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), traceAtivo, inconsistencias);
+                    importador = new ImportadorDeDados(persistencia = PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), traceAtivo, inconsistencias);
                     importador.RegistrarValidador(new ValidadorDeChavePrimaria());
                     importador.RegistrarValidador(new ValidadorCadastrosItemPedido());
                     importador.RegistrarValidador(new ValidadorCadastrosPedido());
@@ -480,6 +481,11 @@ namespace ZalteVex.Integracao
                     inconsistencias.AppendLine(String.Format("Erro ao processar  pacote\n\nMensagem: {0}\n\nTrace:\n{1}", ex.Message, ex.StackTrace));
 
 
+                }
+                finally
+                {
+                    // The package's connection goes back to the pool.
+                    persistencia?.Dispose();
                 }
 
                 if (traceAtivo)
@@ -499,10 +505,11 @@ namespace ZalteVex.Integracao
         public static void ProcessarEsquema(EsquemaExportacao esquemaProcessar, Registro registro, StringBuilder inconsistencias)
         {
             ImportadorDeDados importador = null;
+            IPersistencia persistencia = null;
 
             try
             {
-                importador = new ImportadorDeDados(PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), false, inconsistencias);
+                importador = new ImportadorDeDados(persistencia = PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), false, inconsistencias);
                 importador.RegistrarValidador(new ValidadorDeChavePrimaria());
                 importador.RegistrarValidador(new ValidadorCadastrosItemPedido());
                 importador.RegistrarValidador(new ValidadorCadastrosPedido());
@@ -515,6 +522,11 @@ namespace ZalteVex.Integracao
 
                 inconsistencias.AppendLine(String.Format("Erro na linha {0}", trace.GetFrame(0).GetFileLineNumber().ToString()));
                 inconsistencias.AppendLine(String.Format("Erro ao processar  pacote\n\nMensagem: {0}\n\nTrace:\n{1}", ex.Message, ex.StackTrace));
+            }
+            finally
+            {
+                // The package's connection goes back to the pool.
+                persistencia?.Dispose();
             }
         }
 

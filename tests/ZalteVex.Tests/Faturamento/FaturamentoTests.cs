@@ -2,17 +2,27 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using Newtonsoft.Json;
 using RabbitMQ.Client;
 using RabbitMQ.Client.Exceptions;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 using ZalteVex.Definicoes.Servidor;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Entidades.Winthor;
+using ZalteVex.Faturamento;
 using ZalteVex.FaturamentoRemoto.Dominio;
 using ZalteVex.Integracao;
 using ZalteVex.Persistencia;
+using ZalteVex.Persistencia.Oracle;
+using ZalteVex.SincronizacaoRemota;
 using ZalteVex.Tests.Integracao;
 using ZalteVex.Tests.Persistencia;
 using ZalteVex.Tests.ServidorCarga;
@@ -26,6 +36,7 @@ namespace ZalteVex.Tests.Faturamento
     /// packages from the receive folder (in the thread, in another AppDomain, in a child run) and
     /// from the RabbitMQ queues.
     /// </summary>
+    [TestCaseOrderer("ZalteVex.Tests.Faturamento.FechamentoPorUltimo", "ZalteVex.Tests")]
     public class FaturamentoTests : IClassFixture<FaturamentoEmExecucao>
     {
         private const string CartaoDesconhecido = "Não foi encontrado o cadastro do cartão de gift card com o número 999";
@@ -62,6 +73,70 @@ namespace ZalteVex.Tests.Faturamento
                 // one is dropped with its listening socket, so each command is sent until it takes.
                 Aguardar(() => { EnviarComando("1030"); return PedirAoServidorDeSincronizacao("STATUS") == "0"; }, 30);
                 Aguardar(() => { EnviarComando("1029"); return PedirAoServidorDeSincronizacao("STATUS") == "1"; }, 30);
+            }
+        }
+
+        [Fact]
+        public void Pipe_1031FechaOFaturamento()
+        {
+            using (_faturamento.PrepararCentral())
+            {
+                // Billing already stopped, as the close leaves it.
+                ServiceRuntime.getInstance().DesativarFaturamento();
+
+                // Sent until it takes; the close ends with the sync server's flag, after the pipe.
+                Aguardar(() =>
+                {
+                    try
+                    {
+                        if (!ServidorSincroRemota.Fechar)
+                            EnviarComando("1031");
+                    }
+                    catch (TimeoutException)
+                    {
+                    }
+                    return ServidorSincroRemota.Fechar;
+                }, 30);
+            }
+        }
+
+        [Fact]
+        public void Bandeja_VersaoDeMenorZeroAbaixoDaExigidaRecusaAAtivacao()
+        {
+            var instalacao = _faturamento.Registro.DiretorioDeInstalacao;
+            var contexto = SynchronizationContext.Current;
+            using (var central = _faturamento.PrepararCentral())
+            using (var leitor = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                central.ExecutarScript("UPDATE PCVERSAOBD SET VERSAO = '29.00.150.00'");
+                _faturamento.Registro.DiretorioDeInstalacao = _faturamento.Recebimento;
+                File.WriteAllText(_faturamento.Recebimento + "Dependencias.xml",
+                    "<DadosDependecias><Dependecias><Dependecia><NomeRotina>PCSIS300</NomeRotina><Opcao>13</Opcao><Descricao>FERRAMENTAS</Descricao>" +
+                    "<Versoes><Versao>29.06.08.04</Versao></Versoes></Dependecia></Dependecias></DadosDependecias>");
+                var mensagens = new List<string>();
+                leitor.Tick += (s, e) =>
+                {
+                    foreach (var janela in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        mensagens.Add((string)janela.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(janela));
+                        janela.Close();
+                    }
+                };
+                leitor.Start();
+                try
+                {
+                    // The tray's check, without its window.
+                    var bandeja = FormatterServices.GetUninitializedObject(typeof(ControleDoFaturamento));
+                    var valida = (bool)typeof(ControleDoFaturamento).GetMethod("ValidarDependencias", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bandeja, null);
+
+                    Assert.False(valida);
+                    Assert.Contains("29.06.08.04", mensagens.Single());
+                }
+                finally
+                {
+                    _faturamento.Registro.DiretorioDeInstalacao = instalacao;
+                    SynchronizationContext.SetSynchronizationContext(contexto);
+                }
             }
         }
 
@@ -114,8 +189,7 @@ namespace ZalteVex.Tests.Faturamento
                 _faturamento.Ativar(fila: true);
                 try
                 {
-                    var fabrica = new ConnectionFactory { HostName = "127.0.0.1", UserName = "guest", Password = "guest", Port = 5672 };
-                    using (var conexao = fabrica.CreateConnection())
+                    using (var conexao = Fabrica().CreateConnection())
                     {
                         Publicar(conexao, "giftcard", GiftCard(5, "123"));
                         Publicar(conexao, "giftcard", GiftCard(6, "999"));
@@ -138,6 +212,125 @@ namespace ZalteVex.Tests.Faturamento
                     _faturamento.Ativar(fila: false);
                 }
             }
+        }
+
+        [Fact]
+        public void ForaDoProcesso_MesmoProcessoImportaUmPacoteDepoisDoOutro()
+        {
+            using (var central = _faturamento.PrepararCentral())
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCCADGIFTCARD { Numgiftcard = "123" });
+                var chaves = new[] { GiftCard(11, "123"), GiftCard(12, "999") }
+                    .Select(esquema => ProcessadorRemoto.Instancia.IncluirPacoteParaProcessamentoRemoto(new PacoteDeTeste(esquema))).ToArray();
+                try
+                {
+                    foreach (var chave in chaves)
+                        ProcessadorDePacotes.ProcessarPorIdentificadorRemoto(chave);
+
+                    Assert.Equal(11m, central.CarregarLista(new PCVENDAGIFTCARDECF()).Single().Numpedecf);
+                    Assert.Contains(CartaoDesconhecido, ProcessadorRemoto.Instancia.ObterInconsistencias(chaves[1]).ToString());
+                }
+                finally
+                {
+                    foreach (var chave in chaves)
+                        ProcessadorRemoto.Instancia.RemoverPacoteProcessado(chave);
+                }
+            }
+        }
+
+        private class PacoteDeTeste : PacoteParaProcessamento
+        {
+            private readonly EsquemaExportacao _esquema;
+
+            public PacoteDeTeste(EsquemaExportacao esquema) : base(null)
+            {
+                _esquema = esquema;
+            }
+
+            protected override EsquemaExportacao ObterEsquema()
+            {
+                return _esquema;
+            }
+
+            protected override string ObterIdentificacao()
+            {
+                return "teste";
+            }
+        }
+
+        [Fact]
+        public void Fila_MensagemQueFalhaVoltaParaAFila()
+        {
+            using (var central = _faturamento.PrepararCentral())
+            {
+                _faturamento.Ativar(fila: true);
+                try
+                {
+                    // Without its sequence the log row of the refused gift card cannot be written.
+                    central.ExecutarScript("DROP SEQUENCE DFSEQ_PCLOGFATVAREJO");
+                    try
+                    {
+                        using (var conexao = Fabrica().CreateConnection())
+                        using (var canal = conexao.CreateModel())
+                        {
+                            Publicar(conexao, "giftcard", GiftCard(13, "999"));
+                            Aguardar(() => canal.MessageCount("giftcard") == 0, 30);
+                        }
+                        Thread.Sleep(3000);
+                    }
+                    finally
+                    {
+                        central.ExecutarScript("CREATE SEQUENCE IF NOT EXISTS DFSEQ_PCLOGFATVAREJO START WITH 1 INCREMENT BY 1");
+                    }
+
+                    Aguardar(() => CentralDeTeste.Contar<PCLOGFATVAREJO>(central) == 1, 30);
+                    var detalhes = central.CarregarLista(new PCLOGFATVAREJO()).Single().Detalhes;
+                    Assert.True(detalhes.Contains(CartaoDesconhecido), detalhes);
+                }
+                finally
+                {
+                    _faturamento.Ativar(fila: false);
+                }
+            }
+        }
+
+        [Fact]
+        public void Fila_DesativarEsperaOOrcamentoEmAndamento()
+        {
+            using (var central = _faturamento.PrepararCentral())
+            using (var bloqueio = PersistenciaOracle.NovaInstancia(_faturamento.Registro.BancoDeDados.ObterStringDeConexao()))
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCCADGIFTCARD { Numgiftcard = "123" });
+                _faturamento.Ativar(fila: true);
+                Task desativacao;
+                // The sale number's counter row is held, so the import waits on it.
+                bloqueio.IniciarTransacao();
+                bloqueio.ExecutarScript("UPDATE PCCONSUM SET PROXNUMTRANSVENDA = PROXNUMTRANSVENDA");
+                try
+                {
+                    using (var conexao = Fabrica().CreateConnection())
+                    using (var canal = conexao.CreateModel())
+                    {
+                        Publicar(conexao, "orcamentos", GiftCard(14, "123"));
+                        Aguardar(() => canal.MessageCount("orcamentos") == 0, 30);
+                    }
+                    Thread.Sleep(1000);
+                    desativacao = Task.Run(() => ServiceRuntime.getInstance().DesativarFaturamento());
+
+                    Assert.False(desativacao.Wait(2000));
+                }
+                finally
+                {
+                    bloqueio.FinalizarTransacao();
+                }
+                Assert.True(desativacao.Wait(30000));
+                Assert.Equal(14m, central.CarregarLista(new PCVENDAGIFTCARDECF()).Single().Numpedecf);
+            }
+        }
+
+        private static ConnectionFactory Fabrica()
+        {
+            return new ConnectionFactory { HostName = "127.0.0.1", UserName = "guest", Password = "guest", Port = 5672 };
         }
 
         /// <summary>Publishes once the billing has declared the queue.</summary>
@@ -188,6 +381,15 @@ namespace ZalteVex.Tests.Faturamento
         private static PCPEDCECF VendaDoCaixa(decimal numero)
         {
             return new PCPEDCECF { Numpedecf = numero, Codfunccx = 5, Numcaixa = 1, Numserieequip = "ECF1", Codfilial = "1", Data = DateTime.Today, Posicao = "F", Exportado = "S", Dtexportacao = DateTime.Today };
+        }
+    }
+
+    /// <summary>The close by command ends the runtime the class shares, so it runs last.</summary>
+    public class FechamentoPorUltimo : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+        {
+            return testCases.OrderBy(t => t.TestMethod.Method.Name == nameof(FaturamentoTests.Pipe_1031FechaOFaturamento));
         }
     }
 }
