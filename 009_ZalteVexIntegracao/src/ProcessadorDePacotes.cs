@@ -97,6 +97,7 @@ namespace ZalteVex.Integracao
         List<Int32> _threadsExecucao = new List<Int32>();
         Queue<PacoteParaProcessamento> _pacotesParaSeremProcessados = new Queue<PacoteParaProcessamento>();
         List<IFabricadorDeEsquema> _fabricadores = new List<IFabricadorDeEsquema>();
+        MonitoramentoDiretorio _monitoramentoArquivos;
 
         /// <summary>
         /// Constroi a instancia da classe caso já não haja alguma instanciada
@@ -168,7 +169,13 @@ namespace ZalteVex.Integracao
         /// </summary>
         private void IniciarMonitarmentoArquivos()
         {
-            MonitoramentoDiretorio ArquivosProcessados = new MonitoramentoDiretorio("");
+            // The folder watcher keeps running once started, so a later activation reuses it
+            // instead of adding another one.
+            if (_monitoramentoArquivos != null)
+            {
+                return;
+            }
+            MonitoramentoDiretorio ArquivosProcessados = _monitoramentoArquivos = new MonitoramentoDiretorio("");
             ArquivosProcessados.ArquivoRecebido += new ArquivoRecebidoEventHandler(OnArquivoRecebido);
 
             ArquivosProcessados.IniciarEventoMonitoramento();
@@ -453,10 +460,11 @@ namespace ZalteVex.Integracao
             if (pacote.PacoteValido)
             {
                 ImportadorDeDados importador = null;
+                IPersistencia persistencia = null;
 
                 try
                 {
-                    importador = new ImportadorDeDados(PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), traceAtivo, inconsistencias);
+                    importador = new ImportadorDeDados(persistencia = PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), traceAtivo, inconsistencias);
                     importador.RegistrarValidador(new ValidadorDeChavePrimaria());
                     importador.RegistrarValidador(new ValidadorCadastrosItemPedido());
                     importador.RegistrarValidador(new ValidadorCadastrosPedido());
@@ -473,6 +481,11 @@ namespace ZalteVex.Integracao
                     inconsistencias.AppendLine(String.Format("Erro ao processar  pacote\n\nMensagem: {0}\n\nTrace:\n{1}", ex.Message, ex.StackTrace));
 
 
+                }
+                finally
+                {
+                    // The package's connection goes back to the pool.
+                    persistencia?.Dispose();
                 }
 
                 if (traceAtivo)
@@ -492,10 +505,11 @@ namespace ZalteVex.Integracao
         public static void ProcessarEsquema(EsquemaExportacao esquemaProcessar, Registro registro, StringBuilder inconsistencias)
         {
             ImportadorDeDados importador = null;
+            IPersistencia persistencia = null;
 
             try
             {
-                importador = new ImportadorDeDados(PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), false, inconsistencias);
+                importador = new ImportadorDeDados(persistencia = PersistenciaOracle.NovaInstancia(registro.BancoDeDados.ObterStringDeConexao()), false, inconsistencias);
                 importador.RegistrarValidador(new ValidadorDeChavePrimaria());
                 importador.RegistrarValidador(new ValidadorCadastrosItemPedido());
                 importador.RegistrarValidador(new ValidadorCadastrosPedido());
@@ -508,6 +522,11 @@ namespace ZalteVex.Integracao
 
                 inconsistencias.AppendLine(String.Format("Erro na linha {0}", trace.GetFrame(0).GetFileLineNumber().ToString()));
                 inconsistencias.AppendLine(String.Format("Erro ao processar  pacote\n\nMensagem: {0}\n\nTrace:\n{1}", ex.Message, ex.StackTrace));
+            }
+            finally
+            {
+                // The package's connection goes back to the pool.
+                persistencia?.Dispose();
             }
         }
 
