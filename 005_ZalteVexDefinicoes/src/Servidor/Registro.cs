@@ -19,7 +19,7 @@ namespace ZalteVex.Definicoes.Servidor
 	{
 		public const Int32 WM_ATIVAR = 1029;
 		public const Int32 WM_DESATIVAR = 1030;
-		public const Int32 WM_FECHAR = 1030;
+		public const Int32 WM_FECHAR = 1031;
 
 		public const string SERVICO_CARGA = "ServidorCarga";
 
