@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using ZalteVex.Comunicacao;
+using ZalteVex.Comunicacao.EnvioArquivo;
 
 namespace ZalteVex.Tests.Comunicacao
 {
@@ -40,6 +41,17 @@ namespace ZalteVex.Tests.Comunicacao
                     throw new TimeoutException("servidor nao iniciou");
             }
             return servidor;
+        }
+
+        /// <summary>
+        /// Starts a file-transfer server at 127.0.0.1 whose connected clients keep their files in pasta.
+        /// </summary>
+        public static ServidorProcessador<ProcessadorEnvioArquivo> IniciarServidorDeArquivos(int porta, string pasta)
+        {
+            var servidor = new ServidorProcessador<ProcessadorEnvioArquivo>("127.0.0.1", porta);
+            servidor.ClienteConectado += (s, e) =>
+                ((ClienteProcessador<ProcessadorEnvioArquivo>)e.Cliente).Processador.DiretorioDeArquivos = pasta;
+            return Iniciar(servidor);
         }
 
         private class ContextoImediato : SynchronizationContext

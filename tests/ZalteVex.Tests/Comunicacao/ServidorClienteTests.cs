@@ -112,10 +112,7 @@ namespace ZalteVex.Tests.Comunicacao
             var pastaServidor = Rede.NovaPasta();
             var pastaCliente = Rede.NovaPasta();
             var pastaOrigem = Rede.NovaPasta();
-            var servidor = new ServidorProcessador<ProcessadorEnvioArquivo>("127.0.0.1", porta);
-            servidor.ClienteConectado += (s, e) =>
-                ((ClienteProcessador<ProcessadorEnvioArquivo>)e.Cliente).Processador.DiretorioDeArquivos = pastaServidor;
-            Rede.Iniciar(servidor);
+            var servidor = Rede.IniciarServidorDeArquivos(porta, pastaServidor);
             try
             {
                 // Bigger than one 100 KB fragment, so the exchange runs over several packets.
@@ -183,10 +180,7 @@ namespace ZalteVex.Tests.Comunicacao
             var porta = Rede.PortaLivre();
             var pastaServidor = Rede.NovaPasta();
             var pastaOrigem = Rede.NovaPasta();
-            var servidor = new ServidorProcessador<ProcessadorEnvioArquivo>("127.0.0.1", porta);
-            servidor.ClienteConectado += (s, e) =>
-                ((ClienteProcessador<ProcessadorEnvioArquivo>)e.Cliente).Processador.DiretorioDeArquivos = pastaServidor;
-            Rede.Iniciar(servidor);
+            var servidor = Rede.IniciarServidorDeArquivos(porta, pastaServidor);
             var nome = System.Guid.NewGuid().ToString("N");
             try
             {

@@ -20,10 +20,7 @@ namespace ZalteVex.Tests.ComunicacaoCaixa
             var recebidos = Rede.NovaPasta();
             File.WriteAllText(Path.Combine(coletados, "venda_1.zip"), "venda 1");
             File.WriteAllText(Path.Combine(coletados, "venda_2.zip"), "venda 2");
-            var servidor = new ServidorProcessador<ProcessadorEnvioArquivo>("127.0.0.1", porta);
-            servidor.ClienteConectado += (s, e) =>
-                ((ClienteProcessador<ProcessadorEnvioArquivo>)e.Cliente).Processador.DiretorioDeArquivos = recebidos;
-            Rede.Iniciar(servidor);
+            var servidor = Rede.IniciarServidorDeArquivos(porta, recebidos);
             try
             {
                 ColetorDeDados.DefinirInstancia<ColetorDeTeste>("127.0.0.1", porta, new object[] { coletados });
