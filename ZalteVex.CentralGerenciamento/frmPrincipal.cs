@@ -557,7 +557,7 @@ namespace ZalteVex.CentralGerenciamento
         {
             // The previous string is kept so the settings are written only when the list actually
             // changed.
-            var variavelAuxiliar = _registro.AcoesCustomizadas;
+            var acoesAnteriores = _registro.AcoesCustomizadas;
             this._registro = Registro.GetInstance();
             StringBuilder acoes = new StringBuilder();
             foreach (AcaoCustomizada item in _acoes)
@@ -574,7 +574,7 @@ namespace ZalteVex.CentralGerenciamento
                 }
             }
             _registro.AcoesCustomizadas = acoes.ToString();
-            if (variavelAuxiliar != _registro.AcoesCustomizadas)
+            if (acoesAnteriores != _registro.AcoesCustomizadas)
                 _registro.SalvarConfiguracoes();
         }
         /// <summary>
@@ -597,8 +597,8 @@ namespace ZalteVex.CentralGerenciamento
 
         private void btnSincronizar_Click(object sender, EventArgs e)
         {
-            var _view = new frmSincronizarCaixas(dtpDataPesquisa.Value.Date);
-            _view.ShowDialog();
+            var janela = new frmSincronizarCaixas(dtpDataPesquisa.Value.Date);
+            janela.ShowDialog();
         }
 
         private void dtpDataPesquisa_MouseEnter(object sender, EventArgs e)
@@ -653,7 +653,6 @@ namespace ZalteVex.CentralGerenciamento
         private void ObterLinkParaDownload()
         {
 
-            MapeadorLinksURL mp = new MapeadorLinksURL();
             WebClient client = new WebClient();
             client.DownloadStringCompleted += DownloadStringCallback;
             // The download is asynchronous, so startup is not blocked. WebClient raises completion
@@ -667,10 +666,7 @@ namespace ZalteVex.CentralGerenciamento
             {
                 List<LinkHREF> links = new List<LinkHREF>();
                 MapeadorLinksURL mp = new MapeadorLinksURL();
-                string result =  e.Result;
-                
-               var retorno = mp.Mapear(result,"http://servicos.instaladores.example/zaltevex/instaladores/ServidorFaturamento_/");
-                links = retorno;
+                links = mp.Mapear(e.Result,"http://servicos.instaladores.example/zaltevex/instaladores/ServidorFaturamento_/");
                 foreach (var link in links)
                 {
                     if(link.Nome.Contains("INSTALADORSERVIDORFATURAMENTO"))
@@ -678,30 +674,30 @@ namespace ZalteVex.CentralGerenciamento
                         // The version is the text before the first '_' of the file name, split on
                         // '.'; a version of three parts reads as if its fourth were 0.
                         var nome = link.Nome.Split('_')[0];
-                       var v = nome.Split('.');
-                        if (v.Length >= 3)
+                       var partesDoInstalador = nome.Split('.');
+                        if (partesDoInstalador.Length >= 3)
                         {
                             try
                             {
-                                long v1 = Convert.ToInt64(v[0]);
-                                var v4 = v1.ToString().PadLeft(3, '0') + Convert.ToInt64(v[1]).ToString().PadLeft(3, '0') +
-                                    Convert.ToInt64(v[2]).ToString().PadLeft(3, '0') + Convert.ToInt64(v.Length > 3 ? v[3] : "0").ToString().PadLeft(3, '0');
-                                var v2 = VersaoFaturamento.VersaoAtual.Split('.');
+                                long primeiraParteDoInstalador = Convert.ToInt64(partesDoInstalador[0]);
+                                var versaoDoInstaladorFormatada = primeiraParteDoInstalador.ToString().PadLeft(3, '0') + Convert.ToInt64(partesDoInstalador[1]).ToString().PadLeft(3, '0') +
+                                    Convert.ToInt64(partesDoInstalador[2]).ToString().PadLeft(3, '0') + Convert.ToInt64(partesDoInstalador.Length > 3 ? partesDoInstalador[3] : "0").ToString().PadLeft(3, '0');
+                                var partesDaVersaoAtual = VersaoFaturamento.VersaoAtual.Split('.');
 
 
                                 {
 
-                                    long v3 = Convert.ToInt64(v2[0]);
+                                    long primeiraParteDaVersaoAtual = Convert.ToInt64(partesDaVersaoAtual[0]);
                                     // The running version is encoded the same way, so the two
                                     // numbers compare part by part.
-                                    var vero = v3.ToString().PadLeft(3, '0') + Convert.ToInt64(v2[1]).ToString().PadLeft(3, '0') +
-                                        Convert.ToInt64(v2[2]).ToString().PadLeft(3, '0') + Convert.ToInt64(v2[3]).ToString().PadLeft(3, '0');
-                                    long vv = Convert.ToInt64(vero);
-                                    long versao = Convert.ToInt64(v4);
+                                    var versaoAtualFormatada = primeiraParteDaVersaoAtual.ToString().PadLeft(3, '0') + Convert.ToInt64(partesDaVersaoAtual[1]).ToString().PadLeft(3, '0') +
+                                        Convert.ToInt64(partesDaVersaoAtual[2]).ToString().PadLeft(3, '0') + Convert.ToInt64(partesDaVersaoAtual[3]).ToString().PadLeft(3, '0');
+                                    long versaoAtual = Convert.ToInt64(versaoAtualFormatada);
+                                    long versaoDoInstalador = Convert.ToInt64(versaoDoInstaladorFormatada);
                                     // Only a strictly newer installer shows the link. Every
                                     // matching link rewrites the label, so the last match in the
                                     // list decides the text.
-                                    if (vv < versao)
+                                    if (versaoAtual < versaoDoInstalador)
                                     {
                                         // The link area starts at character 25, right after the
                                         // 25-character "Nova versão disponivel : " prefix.
