@@ -263,7 +263,7 @@ namespace ZalteVex.CentralGerenciamento.Controles
             }
         }
 
-        private void VerificarInformacaoDaTabela(AtualizadorDeDados atualizador, global::ZalteVex.EstruturaDeCaixas.InformacoesDeTabela informacoesDeTabela, DateTime data)
+        private void VerificarInformacaoDaTabela(AtualizadorDeDados atualizador, InformacoesDeTabela informacoesDeTabela, DateTime data)
         {
             // Only incomplete tables that have remote rows are synced. A sync failure leaves the
             // display as it was.

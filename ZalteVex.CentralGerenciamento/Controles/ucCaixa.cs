@@ -426,7 +426,7 @@ namespace ZalteVex.CentralGerenciamento.Controles
             {
                 TcpClient tcpClient = new TcpClient(caixa.Ip, 9899);
                 Cliente cliente = new Cliente(tcpClient);
-                // Read timeout is 10000, in whatever unit Cliente uses for TimeOutLeitura.
+                // Read timeout of 10000 ms (10 seconds).
                 cliente.TimeOutLeitura = 10000;
                 cliente.MensagemRecebida += new MensagemRecebidaEventHandler(cliente_MensagemRecebida);
                 cliente.Desconectado += new ClienteDesconectadoEventHandler(cliente_Desconectado);

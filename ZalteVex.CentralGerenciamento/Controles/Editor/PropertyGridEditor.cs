@@ -71,9 +71,8 @@ namespace ZalteVex.CentralGerenciamento.Controles.Editor
         protected override PropertyTab CreatePropertyTab(Type tabType)
         {
             //Create a new instance of the DescritorDeClasse class and return it.
-            DescritorDeClasse classDescriptor = new DescritorDeClasse();
             // Every tab type the grid requests becomes a DescritorDeClasse, ignoring tabType.
-            return classDescriptor;
+            return new DescritorDeClasse();
         }
     }
     public class DescritorDeClasse : PropertyTab
