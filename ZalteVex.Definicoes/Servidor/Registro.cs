@@ -224,7 +224,7 @@ namespace ZalteVex.Definicoes.Servidor
 					HorariosCargaAutomaticaDeGrupo = String.Empty
 				};
 
-				FaturamentosSimultaneos = new ZalteVex.Definicoes.FaturamentosSimultaneos()
+				FaturamentosSimultaneos = new FaturamentosSimultaneos()
 				{
 					VendaNF = 8,
 					Venda = 8,
@@ -380,7 +380,7 @@ namespace ZalteVex.Definicoes.Servidor
 		private void ObterFaturamentosSimultaneo(RegistryKey registro)
 		{
 			registro = registro.CreateSubKey(@"FaturamentosSimultaneos", RegistryKeyPermissionCheck.ReadWriteSubTree);
-			FaturamentosSimultaneos = new ZalteVex.Definicoes.FaturamentosSimultaneos
+			FaturamentosSimultaneos = new FaturamentosSimultaneos
 			(
 				vendaNf: ObterValorDaChave<int>(registro, "VendaNf", default(int), RegistryValueKind.DWord),
 				venda: ObterValorDaChave<int>(registro, "Venda", default(int), RegistryValueKind.DWord),
@@ -707,7 +707,7 @@ namespace ZalteVex.Definicoes.Servidor
 		public ServidorDeCarga ServidorDeCarga { get; set; }
 		public ServidorDeLoja ServidorDeLoja { get; set; }
 		public Faturamento Faturamento { get; set; }
-		public ZalteVex.Definicoes.FaturamentosSimultaneos FaturamentosSimultaneos { get; set; }
+		public FaturamentosSimultaneos FaturamentosSimultaneos { get; set; }
 		public SincronizacaoAutomatica SincronizacaoAutomatica { get; set; }
 		public WinthorAnyWhere WinthorAnyWhere { get; set; }
 

@@ -1,4 +1,4 @@
-namespace ZalteVex.Definicoes.Servidor.ZalteVex.Definicoes
+namespace ZalteVex.Definicoes.Servidor
 {
     /// <summary>
     /// Holds the concurrency limit for each sale type. The constructor that takes values clamps
