@@ -215,7 +215,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
                 {
                     if (tabelas.Length == 0 || tabelas.Contains(construtor.Tabela.Nome))
                     {
-                        sql.CommandText = construtor.ObterScriptAtualizacacaoParcial();
+                        sql.CommandText = construtor.ObterScriptAtualizacaoParcial();
                         sql.ExecuteNonQuery();
                     }
                 }

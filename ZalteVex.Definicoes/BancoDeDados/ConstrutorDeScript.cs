@@ -64,7 +64,7 @@ namespace ZalteVex.Definicoes.BancoDeDados
         /// inserted with all the CamposCaixa columns. Column lists follow the order of Campos, and
         /// listed names with no column in Campos are left out.
         /// </summary>
-        public string ObterScriptAtualizacacaoParcial()
+        public string ObterScriptAtualizacaoParcial()
         {
             StringBuilder script = new StringBuilder();
             script.AppendLine("merge into");
@@ -95,10 +95,10 @@ namespace ZalteVex.Definicoes.BancoDeDados
             script.AppendLine();
             script.AppendLine("when matched then update set ");
             // The key columns matched in the ON clause cannot be updated, so they are left out.
-            List<Coluna> collunasSelecionadas = _tabela.Campos.Where(coluna => _tabela.CamposCaixa.Contains(coluna.COLUMN_NAME) && !coluna.EhChavePrimaria).ToList();
-            for (int contador = 0; contador < collunasSelecionadas.Count; contador++)
+            List<Coluna> colunasSelecionadas = _tabela.Campos.Where(coluna => _tabela.CamposCaixa.Contains(coluna.COLUMN_NAME) && !coluna.EhChavePrimaria).ToList();
+            for (int contador = 0; contador < colunasSelecionadas.Count; contador++)
             {
-                Coluna coluna = collunasSelecionadas[contador];
+                Coluna coluna = colunasSelecionadas[contador];
                 if (contador != 0) script.AppendLine(",");
                 script.Append(string.Format("{0}.{1} = {2}.{1}", TABELA_DESTINO, coluna.COLUMN_NAME, TABELA_ORIGEM));
             }

@@ -18,7 +18,7 @@ namespace ZalteVex.Definicoes.Controlador
         /// Set from another thread and polled by the timer on the window thread, which then closes
         /// the form from its own thread.
         /// </summary>
-        private Boolean _finalizacaoSocilitada;
+        private Boolean _finalizacaoSolicitada;
         private CheckBox traceAtivado;
         private Form formulario;
         private RichTextBox editor;
@@ -229,7 +229,7 @@ namespace ZalteVex.Definicoes.Controlador
         {
             // Once Finalizar is called, the next tick closes the form instead of appending, so
             // closing happens on the window thread.
-            if (!_finalizacaoSocilitada)
+            if (!_finalizacaoSolicitada)
             {
                 //Processa as mensagens acumuladas que foram passadas para a classe pelos comandos Debug.Write. Para isso utilizamos a variavel que armazena o conteudo dentro do lock para que seja seguro que não estamos lendo o conteúdo da variavel e esteja sendo atualizado por outra thread ao msmo tempo que fazemos uma leitura realizando uma cópia do conteudo. Logo após exibimos este conteudo e fechamos o lock para que outras threads possa inserir suas mensagens.
                 lock (_conteudo)
@@ -316,7 +316,7 @@ namespace ZalteVex.Definicoes.Controlador
         /// </summary>
         public void Finalizar()
         {
-            _finalizacaoSocilitada = true;
+            _finalizacaoSolicitada = true;
         }
     }
 }

@@ -204,7 +204,7 @@ namespace ZalteVex.Definicoes.Controlador
             }
             catch(Exception ex)
             {
-                TratarExcessao(ex);
+                TratarExcecao(ex);
             }
         }
 
@@ -216,7 +216,7 @@ namespace ZalteVex.Definicoes.Controlador
             }
             catch (Exception ex)
             {
-                TratarExcessao(ex);
+                TratarExcecao(ex);
              
             }
         }
@@ -224,7 +224,7 @@ namespace ZalteVex.Definicoes.Controlador
         /// <summary>
         /// Blocks for a single key; only S shows the exception message, and any other key skips it.
         /// </summary>
-        private static void TratarExcessao(Exception erro)
+        private static void TratarExcecao(Exception erro)
         {
             Console.ForegroundColor = ConsoleColor.White;
             Console.WriteLine("Ocorreu um erro ao tentar executar uma acao.");

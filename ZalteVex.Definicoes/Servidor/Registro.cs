@@ -297,7 +297,7 @@ namespace ZalteVex.Definicoes.Servidor
                         ObterInformacoesServidorDeCarga(registroCopia);
                         ObterInformacoesServidorDeLoja(registroCopia);
                         ObterInformacoesFaturamento(registroCopia);
-                        ObterFaturamentosSimultaneo(registroCopia);
+                        ObterFaturamentosSimultaneos(registroCopia);
                         ObterInformacoesSincronizacaoAutomatica(registroCopia);
 
                         SalvarConfiguracoes();
@@ -354,7 +354,7 @@ namespace ZalteVex.Definicoes.Servidor
 				enderecoServidor: ObterValorDaChave<string>(registro, "EnderecoServidor", string.Empty, RegistryValueKind.String),
 				nomeServicoServidor: ObterValorDaChave<string>(registro, "NomeServicoServidor", string.Empty, RegistryValueKind.String),
 				usuarioServidor: ObterValorDaChave<string>(registro, "UsuarioServidor", string.Empty, RegistryValueKind.String),
-				stringDeConexao: (ObterValorDaChave<string>(registro, "StringDeConexao", string.Empty, RegistryValueKind.String) ?? string.Empty).ToString(),
+				stringDeConexao: ObterValorDaChave<string>(registro, "StringDeConexao", string.Empty, RegistryValueKind.String) ?? string.Empty,
 				senhaServidor: Encoding.ASCII.GetString(Convert.FromBase64String(ObterValorDaChave<string>(registro, "SenhaServidor", string.Empty, RegistryValueKind.String))),
 				tipoServico : ObterValorDaChave<string>(registro, "TipoServico", "SID", RegistryValueKind.String)
 			);
@@ -377,7 +377,7 @@ namespace ZalteVex.Definicoes.Servidor
 			registro.Close();
 		}
 
-		private void ObterFaturamentosSimultaneo(RegistryKey registro)
+		private void ObterFaturamentosSimultaneos(RegistryKey registro)
 		{
 			registro = registro.CreateSubKey(@"FaturamentosSimultaneos", RegistryKeyPermissionCheck.ReadWriteSubTree);
 			FaturamentosSimultaneos = new FaturamentosSimultaneos

@@ -32,7 +32,7 @@ namespace ZalteVex.Definicoes.Servidor
         {
             // Yields "Data Source=<descriptor>;User ID=<user>;Password=<password>", with the
             // descriptor built from the stored address, service name and service type.
-            return string.Format("Data Source={0};User ID={1};Password={2}", this.ObterStringDeIdentificacao(), this.UsuarioServidor, this.SenhaServidor); ;
+            return string.Format("Data Source={0};User ID={1};Password={2}", this.ObterStringDeIdentificacao(), this.UsuarioServidor, this.SenhaServidor);
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace ZalteVex.Tests.BancoDeDados
             tabela.CamposCaixa.Add("RAZAOSOCIAL");
             tabela.AtualizarListaDeCamposSelecionados();
 
-            var script = new ConstrutorDeScript(tabela, false, "1", 1).ObterScriptAtualizacacaoParcial();
+            var script = new ConstrutorDeScript(tabela, false, "1", 1).ObterScriptAtualizacaoParcial();
 
             // The key matched in the ON clause is inserted but not updated.
             var atualizacao = script.Substring(script.IndexOf("update set"), script.IndexOf("when not matched") - script.IndexOf("update set"));
