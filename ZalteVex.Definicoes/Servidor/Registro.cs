@@ -224,7 +224,7 @@ namespace ZalteVex.Definicoes.Servidor
 					HorariosCargaAutomaticaDeGrupo = String.Empty
 				};
 
-				FaturamentosSimultaneos = new ZalteVex.Definicoes.FaturamentosSimultaneos()
+				FaturamentosSimultaneos = new FaturamentosSimultaneos()
 				{
 					VendaNF = 8,
 					Venda = 8,
@@ -297,7 +297,7 @@ namespace ZalteVex.Definicoes.Servidor
                         ObterInformacoesServidorDeCarga(registroCopia);
                         ObterInformacoesServidorDeLoja(registroCopia);
                         ObterInformacoesFaturamento(registroCopia);
-                        ObterFaturamentosSimultaneo(registroCopia);
+                        ObterFaturamentosSimultaneos(registroCopia);
                         ObterInformacoesSincronizacaoAutomatica(registroCopia);
 
                         SalvarConfiguracoes();
@@ -354,7 +354,7 @@ namespace ZalteVex.Definicoes.Servidor
 				enderecoServidor: ObterValorDaChave<string>(registro, "EnderecoServidor", string.Empty, RegistryValueKind.String),
 				nomeServicoServidor: ObterValorDaChave<string>(registro, "NomeServicoServidor", string.Empty, RegistryValueKind.String),
 				usuarioServidor: ObterValorDaChave<string>(registro, "UsuarioServidor", string.Empty, RegistryValueKind.String),
-				stringDeConexao: (ObterValorDaChave<string>(registro, "StringDeConexao", string.Empty, RegistryValueKind.String) ?? string.Empty).ToString(),
+				stringDeConexao: ObterValorDaChave<string>(registro, "StringDeConexao", string.Empty, RegistryValueKind.String) ?? string.Empty,
 				senhaServidor: Encoding.ASCII.GetString(Convert.FromBase64String(ObterValorDaChave<string>(registro, "SenhaServidor", string.Empty, RegistryValueKind.String))),
 				tipoServico : ObterValorDaChave<string>(registro, "TipoServico", "SID", RegistryValueKind.String)
 			);
@@ -377,10 +377,10 @@ namespace ZalteVex.Definicoes.Servidor
 			registro.Close();
 		}
 
-		private void ObterFaturamentosSimultaneo(RegistryKey registro)
+		private void ObterFaturamentosSimultaneos(RegistryKey registro)
 		{
 			registro = registro.CreateSubKey(@"FaturamentosSimultaneos", RegistryKeyPermissionCheck.ReadWriteSubTree);
-			FaturamentosSimultaneos = new ZalteVex.Definicoes.FaturamentosSimultaneos
+			FaturamentosSimultaneos = new FaturamentosSimultaneos
 			(
 				vendaNf: ObterValorDaChave<int>(registro, "VendaNf", default(int), RegistryValueKind.DWord),
 				venda: ObterValorDaChave<int>(registro, "Venda", default(int), RegistryValueKind.DWord),
@@ -707,7 +707,7 @@ namespace ZalteVex.Definicoes.Servidor
 		public ServidorDeCarga ServidorDeCarga { get; set; }
 		public ServidorDeLoja ServidorDeLoja { get; set; }
 		public Faturamento Faturamento { get; set; }
-		public ZalteVex.Definicoes.FaturamentosSimultaneos FaturamentosSimultaneos { get; set; }
+		public FaturamentosSimultaneos FaturamentosSimultaneos { get; set; }
 		public SincronizacaoAutomatica SincronizacaoAutomatica { get; set; }
 		public WinthorAnyWhere WinthorAnyWhere { get; set; }
 
