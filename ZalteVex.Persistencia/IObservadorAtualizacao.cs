@@ -7,6 +7,6 @@ namespace ZalteVex.Persistencia
     {
         void Registrar(string texto);
 
-        void RegistrarPercetualAndamento(int parcial, int total);
+        void RegistrarPercentualAndamento(int parcial, int total);
     }
 }

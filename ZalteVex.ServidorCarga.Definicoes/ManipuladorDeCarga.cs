@@ -272,7 +272,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
             DoStatusModificado(texto + Environment.NewLine, -1);
         }
 
-        public void RegistrarPercetualAndamento(int parcial, int total)
+        public void RegistrarPercentualAndamento(int parcial, int total)
         {
             // Sends null text with parcial as a percent of total, so listeners must accept null text.
             DoStatusModificado(null, parcial * 100 / total);

@@ -193,7 +193,7 @@ namespace ZalteVex.Integracao.Importadores
     /// <summary>
     /// Appends each command's SQL text and each message as a line to the caller's StringBuilder.
     /// </summary>
-    public class ObservadorExecucaoPersistencia : IOberservadorDeExecucao
+    public class ObservadorExecucaoPersistencia : IObservadorDeExecucao
     {
         StringBuilder _log;
 

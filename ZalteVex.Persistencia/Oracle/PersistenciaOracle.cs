@@ -400,7 +400,7 @@ namespace ZalteVex.Persistencia.Oracle
                         observador.Registrar("Tabela " + nome + " atualizada.");
                     }
                 }
-                observador.RegistrarPercetualAndamento((i + 1) * 100 / tabelas.Length, 100);
+                observador.RegistrarPercentualAndamento((i + 1) * 100 / tabelas.Length, 100);
             }
         }
 

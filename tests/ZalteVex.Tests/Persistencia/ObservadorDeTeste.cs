@@ -13,7 +13,7 @@ namespace ZalteVex.Tests.Persistencia
             Textos.Add(texto);
         }
 
-        public void RegistrarPercetualAndamento(int parcial, int total)
+        public void RegistrarPercentualAndamento(int parcial, int total)
         {
             Percentuais.Add(parcial * 100 / total);
         }

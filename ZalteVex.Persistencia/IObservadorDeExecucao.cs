@@ -6,7 +6,7 @@ namespace ZalteVex.Persistencia
     /// <summary>
     /// Receives the commands a persistence runs and its messages.
     /// </summary>
-    public interface IOberservadorDeExecucao
+    public interface IObservadorDeExecucao
     {
         void RegistrarComando(IDbCommand comando, IDataAdapter adaptador);
 
