@@ -10,7 +10,7 @@ namespace ZalteVex.Utilidades
     /// </summary>
     public class LogFaturamento
     {
-        private static readonly object _arquivo = new object();
+        private static readonly object _travaDoArquivo = new object();
         private readonly string _nome;
         private readonly TipoLogFaturamento _tipo;
         private readonly StringBuilder _linhas = new StringBuilder();
@@ -58,7 +58,7 @@ namespace ZalteVex.Utilidades
         private void Escrever(string texto)
         {
             string pasta = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
-            lock (_arquivo)
+            lock (_travaDoArquivo)
             {
                 Directory.CreateDirectory(pasta);
                 File.AppendAllText(Path.Combine(pasta, string.Format("{0}_{1:yyyyMMdd}.log", _nome, DateTime.Now)), texto);

@@ -124,7 +124,7 @@ namespace ZalteVex.Persistencia.Oracle
                     {
                         if (i == colunaRowid)
                         {
-                            ((IEntidade)(object)item).IdentificacaoDoRegistro = Convert.ToString(leitor.GetValue(i), CultureInfo.InvariantCulture);
+                            ((IEntidade)item).IdentificacaoDoRegistro = Convert.ToString(leitor.GetValue(i), CultureInfo.InvariantCulture);
                         }
                         else if (propriedades[i] != null)
                         {
