@@ -23,7 +23,7 @@ namespace ZalteVex.GerenciadorDownload
         }
 
         public LinkHREF LinkParaDownload { get; set; }
-        public String PastaDestino { get; set; } 
+        public String ArquivoDestino { get; set; } 
         public String Observacao { get; set; }
 
         public void DownloadFile(string urlAddress, string location)
@@ -75,7 +75,7 @@ namespace ZalteVex.GerenciadorDownload
                     if (e.Error != null)
                     {
                         // A failed download can leave an empty file behind; it must not be unpacked or staged.
-                        File.Delete(PastaDestino);
+                        File.Delete(ArquivoDestino);
                         MessageBox.Show(String.Format("Não foi possivel realizar o download. {0} {1}", Environment.NewLine, e.Error.Message), "Atenção!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         this.Close();
                     }
@@ -107,7 +107,7 @@ namespace ZalteVex.GerenciadorDownload
         {
             try
             {
-                labelfilename.Text = String.Format("Realizando download do arquivo : {0}. ", Path.GetFileName(PastaDestino));
+                labelfilename.Text = String.Format("Realizando download do arquivo : {0}. ", Path.GetFileName(ArquivoDestino));
 
                 if (!String.IsNullOrEmpty(Observacao))
                 {
@@ -115,7 +115,7 @@ namespace ZalteVex.GerenciadorDownload
                     lblObservacao.Visible = true;
                 }
 
-                DownloadFile(LinkParaDownload.LinkDownload, PastaDestino);
+                DownloadFile(LinkParaDownload.LinkDownload, ArquivoDestino);
             }
             catch (Exception ex)
             {

@@ -52,11 +52,9 @@ namespace ZalteVex.GerenciadorDownload
             var xmlReader = new System.Xml.XmlNodeReader(document);
 
             XmlSerializer serializer = new XmlSerializer(typeof(Entidades.Listagem));
-            object result = serializer.Deserialize(xmlReader);
+            var lista = (Entidades.Listagem)serializer.Deserialize(xmlReader);
 
-            var lista = (Entidades.Listagem)result;
-
-            if (lista != null && lista != null)
+            if (lista != null)
             {
                 PreencherTreeView(lista.Arquivos);
             }
@@ -75,9 +73,9 @@ namespace ZalteVex.GerenciadorDownload
                                                         f => f.Codfilial != (object)null);
 
             // Several rows can share a branch code, so Distinct leaves one entry per code.
-            var filisais = lista.Select(f => { return f.Codfilial; }).Distinct().ToArray();
+            var filiais = lista.Select(f => { return f.Codfilial; }).Distinct().ToArray();
 
-            foreach (var item in filisais)
+            foreach (var item in filiais)
 	        {
                 if (item != null && item != "99")
 	            {
@@ -139,7 +137,7 @@ namespace ZalteVex.GerenciadorDownload
                 // every node's Tag is an Arquivo.
                 var arquivo = (Arquivo)e.Node.Tag;
 
-                if (arquivo != null && arquivo != null)
+                if (arquivo != null)
                 {
                     if (arquivo.Tipo == TipoInformacao.Arquivo)
                     {
@@ -150,11 +148,11 @@ namespace ZalteVex.GerenciadorDownload
                     }
                     else //diretorio
                     {
-                        List<LinkHREF> mostar = new List<LinkHREF>();
+                        List<LinkHREF> links = new List<LinkHREF>();
 
-                        ObterTodosSubLinks(arquivo, mostar);
+                        ObterTodosSubLinks(arquivo, links);
 
-                        MostarLinksNoListBox(mostar);
+                        MostrarLinksNoListBox(links);
                     }
                 }
             }
@@ -207,7 +205,7 @@ namespace ZalteVex.GerenciadorDownload
             }
         }
 
-        private void MostarLinksNoListBox(List<LinkHREF> links)
+        private void MostrarLinksNoListBox(List<LinkHREF> links)
         {
             lstArquivosDownload.DisplayMember = "Nome";
             // The folder view keeps only names containing "2075", while a single file's view keeps
@@ -228,7 +226,7 @@ namespace ZalteVex.GerenciadorDownload
             {
                 AtualizaStatus("Obtendo links para download..");
 
-                var mapp = new MapeadorLinksURL();
+                var mapeador = new MapeadorLinksURL();
 
                 string url = arquivo.Link;
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
@@ -239,9 +237,7 @@ namespace ZalteVex.GerenciadorDownload
                     {
                         var data = reader.ReadToEnd();
 
-                        List<LinkHREF> links = mapp.Mapear(data, arquivo.Link);
-                        
-                        result = links;
+                        result = mapeador.Mapear(data, arquivo.Link);
                     }
                 }
             }
@@ -293,9 +289,9 @@ namespace ZalteVex.GerenciadorDownload
                 frm.StartPosition = FormStartPosition.CenterParent;
                 frm.LinkParaDownload = link;
                 frm.Observacao = observacao;
-                // PastaDestino receives the full target file path, the same path that is added to
+                // ArquivoDestino receives the full target file path, the same path that is added to
                 // listaArquivos in EfetuarDownloadeExtrairArquivos.
-                frm.PastaDestino = Path.Combine(pastaDestino, link.Nome);
+                frm.ArquivoDestino = Path.Combine(pastaDestino, link.Nome);
                 // True only when the file arrived; a failed download has already shown its warning.
                 return frm.ShowDialog() == DialogResult.OK;
             }
@@ -422,7 +418,7 @@ namespace ZalteVex.GerenciadorDownload
 
         private bool EfetuarDownloadeExtrairArquivos(List<LinkHREF> links)
         {
-            int x = 1;
+            int posicao = 1;
             var baixados = true;
 
             // This is the same folder that ExtrairArquivosGerarAtualizacao uses as pastaDestino,
@@ -432,8 +428,8 @@ namespace ZalteVex.GerenciadorDownload
             foreach (var item in links)
             {
                 Application.DoEvents();
-                baixados &= EfetuarDownload(item, caminho, String.Format("{0} / {1}", x, links.Count)); 
-                x++;
+                baixados &= EfetuarDownload(item, caminho, String.Format("{0} / {1}", posicao, links.Count)); 
+                posicao++;
                 listaArquivos.Add(Path.Combine(caminho, item.Nome));
             }
 
@@ -487,24 +483,24 @@ namespace ZalteVex.GerenciadorDownload
 
             AtualizaStatus("Gerando HASH dos arquivos..");
 
-            var dictionary = new Dictionary<string, string>();
+            var hashes = new Dictionary<string, string>();
 
             foreach (var item in listaArquivosDescompactados)
             {
                 // Keys are bare file names. Two unpacked files with the same name, even from
                 // different archives or folders, make Add throw, which stops the run before the
                 // index is written.
-                dictionary.Add(Path.GetFileName(item), ObterHashMD5Arquivo(item));
+                hashes.Add(Path.GetFileName(item), ObterHashMD5Arquivo(item));
             }
 
             // The index file lives in the same ATUALIZACAO folder that
             // ObterNomePastaDestino(false) returns, so every run writes into one shared index.
-            var nomeArquivoiNI = Path.Combine(Path.Combine(_registro.DiretorioRecebimentoArquivos, "ATUALIZACAO"), "ATUALIZACAO.txt");
+            var nomeArquivoIni = Path.Combine(Path.Combine(_registro.DiretorioRecebimentoArquivos, "ATUALIZACAO"), "ATUALIZACAO.txt");
 
             AtualizaStatus("Incluido arquivos no INI..");
-            foreach (string key in dictionary.Keys)
+            foreach (string key in hashes.Keys)
             {
-                IncluirNoArquivoINI(nomeArquivoiNI, key, dictionary[key]);
+                IncluirNoArquivoINI(nomeArquivoIni, key, hashes[key]);
             }
 
             AtualizaStatus("Movendo arquivos temporários..");
@@ -606,7 +602,7 @@ namespace ZalteVex.GerenciadorDownload
         {
             try
             {
-                int x = 1;
+                int posicao = 1;
                 var baixados = true;
                 var caminho = ObterNomePastaDestino(true);
 
@@ -627,8 +623,8 @@ namespace ZalteVex.GerenciadorDownload
                         foreach (var item in dados)
                         {
                             Application.DoEvents();
-                            baixados &= EfetuarDownload(item, caminho, String.Format("{0} / {1}", x, dados.Count));
-                            x++;
+                            baixados &= EfetuarDownload(item, caminho, String.Format("{0} / {1}", posicao, dados.Count));
+                            posicao++;
                         }
                     }
                 }
