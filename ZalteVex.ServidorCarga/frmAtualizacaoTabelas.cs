@@ -70,9 +70,9 @@ namespace ZalteVex.ServidorCarga
         /// <summary>
         /// Runs on its own thread; a failing database is reported and the next one is updated.
         /// </summary>
-        private void AtualizarTabelas(object obj)
+        private void AtualizarTabelas(object tabelasMarcadas)
         {
-            Type[] tabelas = (Type[])obj;
+            Type[] tabelas = (Type[])tabelasMarcadas;
             foreach (ManipuladorDeCarga manipulador in _manipuladores)
             {
                 manipulador.StatusModificado += this.Registrar;

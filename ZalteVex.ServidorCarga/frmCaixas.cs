@@ -16,7 +16,7 @@ namespace ZalteVex.ServidorCarga
         private Dictionary<string, List<string>> _execucoes = new Dictionary<string, List<string>>();
         private GerenciadorDeCarga _gerenciador;
         private frmExibicaoProcessamento _processamento;
-        private Thread _thread;
+        private Thread _cargaAutomatica;
         private Thread _processamentoSolicitado;
         private ZalteVex.Definicoes.Servidor.Registro _registro = ZalteVex.Definicoes.Servidor.Registro.GetInstance();
 
@@ -258,9 +258,9 @@ namespace ZalteVex.ServidorCarga
             this._processamento.ShowDialog(this);
         }
 
-        private void ExecutarMetodoComExibicaoProcessamentoAsync(object obj)
+        private void ExecutarMetodoComExibicaoProcessamentoAsync(object metodoEParametro)
         {
-            object[] parametros = (object[])obj;
+            object[] parametros = (object[])metodoEParametro;
             ParameterizedThreadStart metodo = (ParameterizedThreadStart)parametros[0];
             object parametroMetodo = parametros[1];
             try
@@ -322,9 +322,9 @@ namespace ZalteVex.ServidorCarga
             return manipuladores.ToArray();
         }
 
-        private void ExecutarCargaTotal(object obj)
+        private void ExecutarCargaTotal(object caixas)
         {
-            ManipuladorDeCarga[] manipuladores = (ManipuladorDeCarga[])obj;
+            ManipuladorDeCarga[] manipuladores = (ManipuladorDeCarga[])caixas;
 
             // Each caixa is loaded in turn. An error is written to the status window and the loop
             // moves on to the next caixa.
@@ -343,18 +343,19 @@ namespace ZalteVex.ServidorCarga
             }
         }
 
-        private void ExecutarCargaParcialParaTodosOsCaixas(object obj)
+        private void ExecutarCargaParcialParaTodosOsCaixas(object tabelas)
         {
-            this.ExecutarCargaParcial(new object[] { this._gerenciador.Manipuladores, obj });
+            this.ExecutarCargaParcial(new object[] { this._gerenciador.Manipuladores, tabelas });
         }
 
         /// <summary>
-        /// obj is object[] { caixas, table names }. Names not found in _gerenciador.Tabelas are
-        /// ignored. If none match, each caixa gets a message and nothing is sent.
+        /// caixasETabelas is object[] { caixas, table names }. Names not found in
+        /// _gerenciador.Tabelas are ignored. If none match, each caixa gets a message and nothing
+        /// is sent.
         /// </summary>
-        private void ExecutarCargaParcial(object obj)
+        private void ExecutarCargaParcial(object caixasETabelas)
         {
-            object[] parametros = (object[])obj;
+            object[] parametros = (object[])caixasETabelas;
             ManipuladorDeCarga[] manipuladores = (ManipuladorDeCarga[])parametros[0];
             string[] tabelasCargaParcial = (string[])parametros[1];
 
@@ -441,12 +442,12 @@ namespace ZalteVex.ServidorCarga
 
         private void toolStripButton1_Click(object sender, EventArgs e)
         {
-            this.ExecutarMetodoComExibicaoProcessamento(this.EnviarCargarParaCaixasSelecionados, this.ObterManipuladoresMarcados());
+            this.ExecutarMetodoComExibicaoProcessamento(this.EnviarCargaParaCaixasSelecionados, this.ObterManipuladoresMarcados());
         }
 
-        private void EnviarCargarParaCaixasSelecionados(object obj)
+        private void EnviarCargaParaCaixasSelecionados(object caixas)
         {
-            ManipuladorDeCarga[] manipuladores = (ManipuladorDeCarga[])obj;
+            ManipuladorDeCarga[] manipuladores = (ManipuladorDeCarga[])caixas;
 
             foreach (var manipulador in manipuladores)
             {
@@ -700,15 +701,15 @@ namespace ZalteVex.ServidorCarga
         }
 
         /// <summary>
-        /// obj is the boxed state of the "update server before load" checkbox at start time. When
-        /// true, the local server is refreshed before the load goes to all caixas. An error is
-        /// reported as status and ends this load.
+        /// atualizarServidorAntes is the boxed state of the "update server before load" checkbox at
+        /// start time. When true, the local server is refreshed before the load goes to all
+        /// caixas. An error is reported as status and ends this load.
         /// </summary>
-        private void ExecutarCargaAutomatica(object obj)
+        private void ExecutarCargaAutomatica(object atualizarServidorAntes)
         {
             try
             {
-                if ((bool)obj)
+                if ((bool)atualizarServidorAntes)
                 {
                     this._gerenciador.AtualizarBancoLocal();
                 }
@@ -738,7 +739,7 @@ namespace ZalteVex.ServidorCarga
             {
                 // If the previous scheduled load is still running, this tick is skipped without
                 // recording the minute. A later tick in the same minute can still start it.
-                if (_thread == null || !_thread.IsAlive)
+                if (_cargaAutomatica == null || !_cargaAutomatica.IsAlive)
                 {
                     if (!this.HouveExecucaoNoHorario(encontrado.ToString()))
                     {
@@ -749,13 +750,13 @@ namespace ZalteVex.ServidorCarga
                         // their own tables to every caixa.
                         if (string.IsNullOrEmpty(encontrado.Grupo.Nome))
                         {
-                            this._thread = new Thread(this.ExecutarCargaAutomatica);
-                            this._thread.Start(this.ckbAtualizarServidorAntesDaCarga.Checked);
+                            this._cargaAutomatica = new Thread(this.ExecutarCargaAutomatica);
+                            this._cargaAutomatica.Start(this.ckbAtualizarServidorAntesDaCarga.Checked);
                         }
                         else
                         {
-                            this._thread = new Thread(this.ExecutarCargaParcialParaTodosOsCaixas);
-                            this._thread.Start(encontrado.Grupo.Tabelas.ToArray());
+                            this._cargaAutomatica = new Thread(this.ExecutarCargaParcialParaTodosOsCaixas);
+                            this._cargaAutomatica.Start(encontrado.Grupo.Tabelas.ToArray());
                         }
 
                     }
@@ -767,13 +768,13 @@ namespace ZalteVex.ServidorCarga
         /// Keyed by the day as "ddMMyyyy", so a schedule identifier can run at most once per
         /// calendar day. The argument is the schedule's ToString(), not a bare time.
         /// </summary>
-        private bool HouveExecucaoNoHorario(string horaAtual)
+        private bool HouveExecucaoNoHorario(string identificadorDeAgendamento)
         {
             bool houveExecucao = false;
             string dataAtual = DateTime.Now.ToString("ddMMyyyy");
             if (this._execucoes.Keys.Contains(dataAtual))
             {
-                houveExecucao = this._execucoes[dataAtual].Contains(horaAtual);
+                houveExecucao = this._execucoes[dataAtual].Contains(identificadorDeAgendamento);
             }
             return houveExecucao;
         }
@@ -973,7 +974,7 @@ namespace ZalteVex.ServidorCarga
                 // load instead of this group's tables.
                 if (string.IsNullOrEmpty(grupo.Nome))
                 {
-                    grupo.Nome = this.trvGruposCarga.SelectedNode.FullPath.ToString();
+                    grupo.Nome = this.trvGruposCarga.SelectedNode.FullPath;
                 }
                 this.ltbHorarios.Items.Add(new ZalteVex.Definicoes.Servidor.AgendamentoDeCarga(grupo, horario));
             }

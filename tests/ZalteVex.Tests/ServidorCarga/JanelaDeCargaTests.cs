@@ -155,7 +155,7 @@ namespace ZalteVex.Tests.ServidorCarga
         private void Tique()
         {
             _janela.GetType().GetMethod("tmrAtualizacaoAutomatica_Tick", Privado).Invoke(_janela, new object[] { null, EventArgs.Empty });
-            var carga = (Thread)_janela.GetType().GetField("_thread", Privado).GetValue(_janela);
+            var carga = (Thread)_janela.GetType().GetField("_cargaAutomatica", Privado).GetValue(_janela);
             while (carga != null && carga.IsAlive)
             {
                 Application.DoEvents();
