@@ -56,7 +56,7 @@ namespace ZalteVex.Integracao
             {
                 try
                 {
-                    new ImpotardorNotaFiscalDeLoja(esquema.PedidoNota, _persistencia).Importar();
+                    new ImportadorNotaFiscalDeLoja(esquema.PedidoNota, _persistencia).Importar();
                 }
                 catch (Exception ex)
                 {

@@ -147,7 +147,7 @@ namespace ZalteVex.Integracao
             // run at once.
             if (!_registro.Faturamento.FaturamentoLimitado)
             {
-                IniciarMonitarmentoArquivos();
+                IniciarMonitoramentoArquivos();
             }
             else 
             {
@@ -167,7 +167,7 @@ namespace ZalteVex.Integracao
         /// <summary>
         /// Inicia o monitoramento de pastas, que ira executar somente quando chegar novos arquivos
         /// </summary>
-        private void IniciarMonitarmentoArquivos()
+        private void IniciarMonitoramentoArquivos()
         {
             // The folder watcher keeps running once started, so a later activation reuses it
             // instead of adding another one.
@@ -354,7 +354,7 @@ namespace ZalteVex.Integracao
                             // Called synchronously, while this thread already holds the queue
                             // lock, so the enqueue completes before the dispatch step that
                             // follows.
-                            AdicionarPacotesAssync(pacotes);
+                            AdicionarPacotesAsync(pacotes);
                         }
                     }
                 }
@@ -582,10 +582,10 @@ namespace ZalteVex.Integracao
 
         private void AdicionarPacotes(PacoteParaProcessamento[] pacotes)
         {
-            Thread thread = new Thread(AdicionarPacotesAssync);
+            Thread thread = new Thread(AdicionarPacotesAsync);
             thread.Start(pacotes);
         }
-        private void AdicionarPacotesAssync(Object obj)
+        private void AdicionarPacotesAsync(Object obj)
         {
             lock (_pacotesParaSeremProcessados)
             {

@@ -11,9 +11,9 @@ namespace ZalteVex.Integracao.Importadores
     using Winthor = ZalteVex.Entidades.Winthor;
     public partial class ImportadorNota : ImportadorBase
     {
-        private void GerarCabelhoDaNota()
+        private void GerarCabecalhoDaNota()
         {
-            logFat.Adicionar("INICIO - GerarCabelhoDaNota");
+            logFat.Adicionar("INICIO - GerarCabecalhoDaNota");
             _nota = new Winthor.PCNFSAIDPREFAT();
 
             _nota.Rotinalanc = "ZalteVex.Faturamento.exe";
@@ -249,7 +249,7 @@ namespace ZalteVex.Integracao.Importadores
                 BaixarChequeProprio();
             }
 
-            logFat.Adicionar("FIM    - GerarCabelhoDaNota");
+            logFat.Adicionar("FIM    - GerarCabecalhoDaNota");
         }
     }
 }

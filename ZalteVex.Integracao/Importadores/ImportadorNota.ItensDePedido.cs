@@ -169,9 +169,9 @@ namespace ZalteVex.Integracao.Importadores
         /// Takes the client's open credits (PCCRECLI), oldest first, until the "CRED" installments
         /// are covered; each credit taken is marked with the sale's transaction and date.
         /// </summary>
-        private void AtualizarCreditoUtlizadoPeloCliente()
+        private void AtualizarCreditoUtilizadoPeloCliente()
         {
-            logFat.Adicionar("INICIO - AtualizarCreditoUtlizadoPeloCliente");
+            logFat.Adicionar("INICIO - AtualizarCreditoUtilizadoPeloCliente");
 
             decimal codcli = DefinicaoPedido.Pedido.Codcli.GetValueOrDefault();
             decimal valorUtilizado = DefinicaoPedido.Parcelas.Where(p => p.Codcob == "CRED").Sum(p => p.Valor.GetValueOrDefault(0));
@@ -190,7 +190,7 @@ namespace ZalteVex.Integracao.Importadores
 
             _saldoDeCreditoDoCliente = valorUtilizado < 0 ? -valorUtilizado : 0;
 
-            logFat.Adicionar("FIM    - AtualizarCreditoUtlizadoPeloCliente");
+            logFat.Adicionar("FIM    - AtualizarCreditoUtilizadoPeloCliente");
         }
 
         /// <summary>

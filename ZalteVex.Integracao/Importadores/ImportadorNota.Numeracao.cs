@@ -45,11 +45,11 @@ namespace ZalteVex.Integracao.Importadores
                     // A counter value that already exists in PCPEDC makes the import stop. The
                     // order is left without a number and the message points to the user's order
                     // numerator.
-                    PCPEDC PedicoSelecionado = Persistencia.CarregarLista<PCPEDC>(new PCPEDC(), x => x.Numped == ds.numeroPedido).FirstOrDefault();
+                    PCPEDC pedidoSelecionado = Persistencia.CarregarLista<PCPEDC>(new PCPEDC(), x => x.Numped == ds.numeroPedido).FirstOrDefault();
 
-                    if (PedicoSelecionado != null)
+                    if (pedidoSelecionado != null)
                     {
-                        if (PedicoSelecionado != null)
+                        if (pedidoSelecionado != null)
                             throw new Exception(string.Format("Já existe um pedido com o numped: {0} obtido do cadastro do Usuario: {1} **Verifique o cadastro da 517 na aba Numeradores, e ajuste o numerador Proximo número do Pedido!", ds.numeroPedido, DefinicaoPedido.Pedido.Codusur));
                     }
                     

@@ -22,21 +22,21 @@ namespace ZalteVex.Integracao.Importadores
 
             // Assumes a PCCAIXA row exists for the order's checkout number; FirstOrDefault returns
             // null otherwise and reading Codfilial throws.
-            string codFilal = this.Persistencia.CarregarLista<PCCAIXA>(new PCCAIXA(), cx => cx.Numcaixa == ((PCPEDCECF)this.DefinicaoPedido.Pedido).Numcaixa).FirstOrDefault().Codfilial;
+            string codFilial = this.Persistencia.CarregarLista<PCCAIXA>(new PCCAIXA(), cx => cx.Numcaixa == ((PCPEDCECF)this.DefinicaoPedido.Pedido).Numcaixa).FirstOrDefault().Codfilial;
             
             var pcParamsFilial = this.Persistencia.CarregarLista<PCPARAMFILIAL>(new PCPARAMFILIAL(), 
                 pcp => pcp.Nome.ToUpper().Equals("BAIXAITENSAUTOMATICO") &&
                 pcp.Valor.ToUpper().Equals("S") &&
-                (pcp.Codfilial.Equals(codFilal) || pcp.Codfilial.Equals("99")));
+                (pcp.Codfilial.Equals(codFilial) || pcp.Codfilial.Equals("99")));
 
             logFat.Adicionar("FIM   - EhParaBaixarItensListaPresente");
             // A branch parameter overrides the "99" row: the "99" row counts only when the
             // checkout's branch has no enabled row of its own. Only rows with Valor "S" are
             // loaded, so a branch row set to "N" is not seen and "99" still applies.
             return
-                pcParamsFilial.Where(pcp => pcp.Codfilial == codFilal).Count() > 0 ||
+                pcParamsFilial.Where(pcp => pcp.Codfilial == codFilial).Count() > 0 ||
                 pcParamsFilial.Where(pcp => pcp.Codfilial == "99").Count() > 0 &&
-                pcParamsFilial.Where(pcp => pcp.Codfilial == codFilal).Count() == 0;
+                pcParamsFilial.Where(pcp => pcp.Codfilial == codFilial).Count() == 0;
         }
 
         private void PreencherDadosDoClienteEComplementares(PCNFSAIDPREFAT Nota)
@@ -296,7 +296,7 @@ namespace ZalteVex.Integracao.Importadores
             // Used credit is updated once per sale, not per installment, and only if at least one
             // "CRED" installment exists.
             if (contemCredito)
-                AtualizarCreditoUtlizadoPeloCliente();
+                AtualizarCreditoUtilizadoPeloCliente();
 
             this.AtualizarCreditosGeradosParaCliente();
             this.FecharCarregamento();

@@ -94,7 +94,7 @@ namespace ZalteVex.Integracao.Importadores
         {
             // Throws if the sale's register has no PCCAIXA row, because FirstOrDefault returns
             // null before Codfilial is read.
-            string codFilal =
+            string codFilial =
                 Persistencia.CarregarLista(new PCCAIXA(),
                     cx => cx.Numcaixa.Equals(DefinicaoPedido.Pedido.Numcaixa)).FirstOrDefault().Codfilial;
             // The parameter name and value are compared upper-cased, so "s" also enables the
@@ -103,9 +103,9 @@ namespace ZalteVex.Integracao.Importadores
                     Persistencia.CarregarLista(new PCPARAMFILIAL(), pcp =>
                     pcp.Nome.ToUpper().Equals("USAESTOQUELOJAPOREMBALAGEM") &&
                     pcp.Valor.ToUpper().Equals("S") &&
-                    pcp.Codfilial.Equals(codFilal));
+                    pcp.Codfilial.Equals(codFilial));
 
-            return usaEstoqueFrenteLojaPorEmbalagem.Where(pcp => pcp.Codfilial == codFilal).Count() > 0;
+            return usaEstoqueFrenteLojaPorEmbalagem.Where(pcp => pcp.Codfilial == codFilial).Count() > 0;
         }
 
         /// <summary>

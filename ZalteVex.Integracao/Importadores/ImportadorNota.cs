@@ -289,7 +289,7 @@ namespace ZalteVex.Integracao.Importadores
                     this.GerarInformacoesDeConsumidorFinal();
                     this.GerarLogDadosPessoa();
                     this.GerarOrigemDePrecos();
-                    this.GerarCabelhoDaNota();
+                    this.GerarCabecalhoDaNota();
                     this.GerarComplementoDaNota();
                     this.AtualizaVendaFrenteLojaPorEmbalagem();
                     this.GerarInformacoesDeTributacao();

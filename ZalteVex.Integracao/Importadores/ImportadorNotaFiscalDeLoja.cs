@@ -13,13 +13,13 @@ namespace ZalteVex.Integracao.Importadores
     /// Imports one invoice: it numbers the order, then inserts every related row inside a single
     /// transaction.
     /// </summary>
-    public class ImpotardorNotaFiscalDeLoja
+    public class ImportadorNotaFiscalDeLoja
     {
         DefinicaoNotaFiscal _nota;
         IPersistencia _persistencia;
         PCCONSUM _pcconsum = new PCCONSUM();
 
-        public ImpotardorNotaFiscalDeLoja(DefinicaoNotaFiscal nota, IPersistencia persistencia)
+        public ImportadorNotaFiscalDeLoja(DefinicaoNotaFiscal nota, IPersistencia persistencia)
         {
             _nota = nota;
             _persistencia = persistencia;
