@@ -175,10 +175,10 @@ namespace ZalteVex.Integracao
             {
                 return;
             }
-            MonitoramentoDiretorio ArquivosProcessados = _monitoramentoArquivos = new MonitoramentoDiretorio("");
-            ArquivosProcessados.ArquivoRecebido += new ArquivoRecebidoEventHandler(OnArquivoRecebido);
+            MonitoramentoDiretorio monitoramento = _monitoramentoArquivos = new MonitoramentoDiretorio("");
+            monitoramento.ArquivoRecebido += new ArquivoRecebidoEventHandler(OnArquivoRecebido);
 
-            ArquivosProcessados.IniciarEventoMonitoramento();
+            monitoramento.IniciarEventoMonitoramento();
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace ZalteVex.Integracao
 
                     if (!_registro.Faturamento.ProcessamentoServico)
                     {
-                        VerificarHorarioDeVerificacao();
+                        VerificarHorarioDeReinicio();
                     }
                 }
             }
@@ -308,7 +308,7 @@ namespace ZalteVex.Integracao
         /// <summary>
         /// Verifica se chegou no horario de reiniciar o faturamento. Caso positivo reinicia a execução do servidor.
         /// </summary>
-        private void VerificarHorarioDeVerificacao()
+        private void VerificarHorarioDeReinicio()
         {
             if (!_reinicioSolicitado)
             {

@@ -184,15 +184,15 @@ namespace ZalteVex.Integracao.Importadores
 
         public static string ConverterStringParaHexadecimal(string str)
         {
-            string aux = "";
+            string hexadecimal = "";
             foreach (char car in str)
             {
                 int cod = (int)car;
                 // Each character becomes at least two lowercase hex digits of its code, e.g. "AB"
                 // gives "4142"; codes above 255 give more digits, so the output length varies.
-                aux += String.Format("{0:x2}", Convert.ToUInt32(cod.ToString()));
+                hexadecimal += String.Format("{0:x2}", Convert.ToUInt32(cod.ToString()));
             }
-            return aux;
+            return hexadecimal;
         }
 
         private void GravarDataDeUltimaCompraDoCliente()

@@ -102,8 +102,8 @@ namespace ZalteVex.Integracao.Importadores
         private void GerarMovimentacaoFilialRetira(PCMOVPREFAT movimentacao)
         {
             logFat.Adicionar("INICIO - GerarMovimentacaoFilialRetira PVMOVPREFAT");
-            PCMOV movSaida = new PCMOV();
             PCMOV movEntrada = new PCMOV();
+            PCMOV movSaida = new PCMOV();
 
 
             logFat.Adicionar("INICIO - CARREGAR LISTA PCFILIAL SAIDA");
@@ -115,37 +115,37 @@ namespace ZalteVex.Integracao.Importadores
             logFat.Adicionar("FIM    - CARREGAR LISTA PCFILIAL ENTRADA");
 
             logFat.Adicionar("INICIO - BuscarSimilaridade");
-            movEntrada.BuscarSimilaridade(movimentacao);
+            movSaida.BuscarSimilaridade(movimentacao);
             logFat.Adicionar("FIM    - BuscarSimilaridade");
 
             logFat.Adicionar("INICIO - Obter proximo numtransvenda");
-            movEntrada.Numtransvenda = ObterNumeradores.ProxNumtransvenda(Persistencia);
+            movSaida.Numtransvenda = ObterNumeradores.ProxNumtransvenda(Persistencia);
             logFat.Adicionar("FIM    - Obter proximo numtransvenda");
 
             // The transfer-out record's note number reuses its new sale transaction number, so
             // each transfer gets its own number instead of the receipt's.
-            movEntrada.Numnota = Convert.ToDecimal(movEntrada.Numtransvenda);
+            movSaida.Numnota = Convert.ToDecimal(movSaida.Numtransvenda);
 
-            movEntrada.Codoper = "ST";
-            movEntrada.Status = "B";
-            movEntrada.Qtcont = null;
-            movEntrada.Punitcont = null;
+            movSaida.Codoper = "ST";
+            movSaida.Status = "B";
+            movSaida.Qtcont = null;
+            movSaida.Punitcont = null;
 
             // The outgoing record is booked against the collecting branch, since the stock leaves
             // that branch.
-            movEntrada.Codfilialnf = movimentacao.Codfilialretira;
-            movEntrada.Codfilial = movimentacao.Codfilialretira;
+            movSaida.Codfilialnf = movimentacao.Codfilialretira;
+            movSaida.Codfilial = movimentacao.Codfilialretira;
 
             logFat.Adicionar("INICIO - ObterNumeroSequencial DFSEQ_PCMOVCOMPLE");
-            movEntrada.Numtransitem = Persistencia.ObterNumeroSequencial("DFSEQ_PCMOVCOMPLE");
+            movSaida.Numtransitem = Persistencia.ObterNumeroSequencial("DFSEQ_PCMOVCOMPLE");
             logFat.Adicionar("FIM    - ObterNumeroSequencial DFSEQ_PCMOVCOMPLE");
 
-            movEntrada.Codfiscal = null;
+            movSaida.Codfiscal = null;
             // Both records take the customer code of the selling branch and the supplier code of
             // the collecting branch. Either branch lookup can return null, and a missing one fails
             // here.
-            movEntrada.Codcli = filialEntrada.Codcli.GetValueOrDefault(0);
-            movEntrada.Codfornec = filialSaida.Codfornec;
+            movSaida.Codcli = filialEntrada.Codcli.GetValueOrDefault(0);
+            movSaida.Codfornec = filialSaida.Codfornec;
 
 
             #region Tratar Parametro Filial: Não Zerar Num. Carga Pedido Balcao
@@ -153,90 +153,6 @@ namespace ZalteVex.Integracao.Importadores
             // The car number rule is repeated for the incoming record below; keep both copies the
             // same. A car number is carried over only for a sale that already exists, either when
             // the counter-sale setting is "S" or when the existing order's origin is "T".
-            if (ZeraNumCar())
-            {
-                movEntrada.Numcar = 0;
-            }
-            else
-            {
-                if (_vendaJaExistente)
-                {
-                    if ((_pcconsum.Usanumcarvendabalcao ?? "N").ToUpper().Equals("S"))
-                    {
-                        movEntrada.Numcar = _numcar;
-                    }
-
-                    if (_pedidoExistente != null && _pedidoExistente.Origemped != null)
-                    {
-                        if (_pedidoExistente.Origemped.Equals("T"))
-                        {
-                            movEntrada.Numcar = _numcar;
-                        }
-                    }
-                }
-            }
-
-            // The record must never be inserted with a null car number; 0 is the fallback.
-            if (!movEntrada.Numcar.HasValue)
-            {
-                movEntrada.Numcar = 0;
-            }
-            #endregion
-
-            logFat.Adicionar("INICIO - INSERIR MOV FILIAL RETIRA");
-            this.Persistencia.Persistir(TipoPersistencia.Inserir, movEntrada);
-            logFat.Adicionar("FIM    - INSERIR MOV FILIAL RETIRA");
-
-            var pkgMovEstoqueSaida = new PKG_ESTOQUE.VENDAS_SAIDA();
-            if (!this.Persistencia.ProcedureValidaExiste(pkgMovEstoqueSaida))
-            {
-                throw new System.Exception("PACKAGE DE MOVIMENTAÇÃO DE ESTOQUE INVÁLIDA PKG_ESTOQUE.VENDAS_SAIDA");
-            }
-            logFat.Adicionar("INICIO - Movimentação PKG_VENDAS_SAIDA Filial Retira");
-            // The procedure picks up stock rows by transaction number, so the insert above must
-            // come first; a null number is passed as 0.
-            pkgMovEstoqueSaida.pnNUMTRANSACAO = movEntrada.Numtransvenda ?? 0;
-            pkgMovEstoqueSaida.psECANCELAMENTO = "N";
-            this.Persistencia.ExecutarProcedure(pkgMovEstoqueSaida);
-            logFat.Adicionar("FIM    - Movimentação PKG_VENDAS_SAIDA Filial Retira");
-            // A return of "0" means the procedure moved no products, so the run stops instead of
-            // leaving a transfer record with no stock change.
-            if (pkgMovEstoqueSaida.Retorno.ToString().Trim() == "0")
-            {
-                throw new Exception("Erro desconhecido ao realizar a baixa de estoque, nenhum produto foi movimentado pela PKG_ESTOQUE.VENDAS_SAIDA\n, MOTIVO : "+pkgMovEstoqueSaida.Retorno.ToString());
-            }
-
-            logFat.Adicionar("INICIO - BuscarSimilaridade");
-            movSaida.BuscarSimilaridade(movimentacao);
-            logFat.Adicionar("FIM    - BuscarSimilaridade");
-
-            logFat.Adicionar("INICIO - Obter proximo numtransvenda");
-            movSaida.Numtransent = ObterNumeradores.ProxNumtransent(Persistencia);
-            logFat.Adicionar("FIM    - Obter proximo numtransvenda");
-
-            movSaida.Numtransvenda = null;
-            // The transfer-in record's note number is its entry transaction number; the sale
-            // transaction is cleared so this row is tied only to the entry side.
-            movSaida.Numnota = Convert.ToDecimal(movSaida.Numtransent);
-
-            movSaida.Codoper = "ET";
-            movSaida.Status = "B";
-            movSaida.Qtcont = null;
-            movSaida.Punitcont = null;
-
-            // The incoming record keeps the selling branch as its own branch and marks the
-            // collecting branch field with that same code.
-            movSaida.Codfilialretira = DefinicaoPedido.Pedido.Codfilial;
-            movSaida.Codfilialnf = movimentacao.Codfilial;
-
-            movSaida.Numtransitem = Persistencia.ObterNumeroSequencial("DFSEQ_PCMOVCOMPLE");
-            movSaida.Codfiscal = null;
-            movSaida.Codcli = filialEntrada.Codcli.GetValueOrDefault(0);
-            movSaida.Codfornec = filialSaida.Codfornec;
-
-
-            #region Tratar Parametro Filial: Não Zerar Num. Carga Pedido Balcao
-
             if (ZeraNumCar())
             {
                 movSaida.Numcar = 0;
@@ -260,15 +176,99 @@ namespace ZalteVex.Integracao.Importadores
                 }
             }
 
+            // The record must never be inserted with a null car number; 0 is the fallback.
             if (!movSaida.Numcar.HasValue)
             {
                 movSaida.Numcar = 0;
+            }
+            #endregion
+
+            logFat.Adicionar("INICIO - INSERIR MOV FILIAL RETIRA");
+            this.Persistencia.Persistir(TipoPersistencia.Inserir, movSaida);
+            logFat.Adicionar("FIM    - INSERIR MOV FILIAL RETIRA");
+
+            var pkgMovEstoqueSaida = new PKG_ESTOQUE.VENDAS_SAIDA();
+            if (!this.Persistencia.ProcedureValidaExiste(pkgMovEstoqueSaida))
+            {
+                throw new System.Exception("PACKAGE DE MOVIMENTAÇÃO DE ESTOQUE INVÁLIDA PKG_ESTOQUE.VENDAS_SAIDA");
+            }
+            logFat.Adicionar("INICIO - Movimentação PKG_VENDAS_SAIDA Filial Retira");
+            // The procedure picks up stock rows by transaction number, so the insert above must
+            // come first; a null number is passed as 0.
+            pkgMovEstoqueSaida.pnNUMTRANSACAO = movSaida.Numtransvenda ?? 0;
+            pkgMovEstoqueSaida.psECANCELAMENTO = "N";
+            this.Persistencia.ExecutarProcedure(pkgMovEstoqueSaida);
+            logFat.Adicionar("FIM    - Movimentação PKG_VENDAS_SAIDA Filial Retira");
+            // A return of "0" means the procedure moved no products, so the run stops instead of
+            // leaving a transfer record with no stock change.
+            if (pkgMovEstoqueSaida.Retorno.ToString().Trim() == "0")
+            {
+                throw new Exception("Erro desconhecido ao realizar a baixa de estoque, nenhum produto foi movimentado pela PKG_ESTOQUE.VENDAS_SAIDA\n, MOTIVO : "+pkgMovEstoqueSaida.Retorno.ToString());
+            }
+
+            logFat.Adicionar("INICIO - BuscarSimilaridade");
+            movEntrada.BuscarSimilaridade(movimentacao);
+            logFat.Adicionar("FIM    - BuscarSimilaridade");
+
+            logFat.Adicionar("INICIO - Obter proximo numtransvenda");
+            movEntrada.Numtransent = ObterNumeradores.ProxNumtransent(Persistencia);
+            logFat.Adicionar("FIM    - Obter proximo numtransvenda");
+
+            movEntrada.Numtransvenda = null;
+            // The transfer-in record's note number is its entry transaction number; the sale
+            // transaction is cleared so this row is tied only to the entry side.
+            movEntrada.Numnota = Convert.ToDecimal(movEntrada.Numtransent);
+
+            movEntrada.Codoper = "ET";
+            movEntrada.Status = "B";
+            movEntrada.Qtcont = null;
+            movEntrada.Punitcont = null;
+
+            // The incoming record keeps the selling branch as its own branch and marks the
+            // collecting branch field with that same code.
+            movEntrada.Codfilialretira = DefinicaoPedido.Pedido.Codfilial;
+            movEntrada.Codfilialnf = movimentacao.Codfilial;
+
+            movEntrada.Numtransitem = Persistencia.ObterNumeroSequencial("DFSEQ_PCMOVCOMPLE");
+            movEntrada.Codfiscal = null;
+            movEntrada.Codcli = filialEntrada.Codcli.GetValueOrDefault(0);
+            movEntrada.Codfornec = filialSaida.Codfornec;
+
+
+            #region Tratar Parametro Filial: Não Zerar Num. Carga Pedido Balcao
+
+            if (ZeraNumCar())
+            {
+                movEntrada.Numcar = 0;
+            }
+            else
+            {
+                if (_vendaJaExistente)
+                {
+                    if ((_pcconsum.Usanumcarvendabalcao ?? "N").ToUpper().Equals("S"))
+                    {
+                        movEntrada.Numcar = _numcar;
+                    }
+
+                    if (_pedidoExistente != null && _pedidoExistente.Origemped != null)
+                    {
+                        if (_pedidoExistente.Origemped.Equals("T"))
+                        {
+                            movEntrada.Numcar = _numcar;
+                        }
+                    }
+                }
+            }
+
+            if (!movEntrada.Numcar.HasValue)
+            {
+                movEntrada.Numcar = 0;
             }
 
             #endregion
 
             logFat.Adicionar("INICIO - INSERIR MOV FILIAL RETIRA");
-            this.Persistencia.Persistir(TipoPersistencia.Inserir, movSaida);
+            this.Persistencia.Persistir(TipoPersistencia.Inserir, movEntrada);
             logFat.Adicionar("FIM    - INSERIR MOV FILIAL RETIRA");
 
             var pkgMovEstoqueEntrada = new PKG_ESTOQUE.VENDAS_ENTRADA();
@@ -278,7 +278,7 @@ namespace ZalteVex.Integracao.Importadores
 
             }
             logFat.Adicionar("INICIO - Movimentação PKG_VENDAS_ENTRADA Filial Retira");
-            pkgMovEstoqueEntrada.pnNUMTRANSACAO = movSaida.Numtransent ?? 0;
+            pkgMovEstoqueEntrada.pnNUMTRANSACAO = movEntrada.Numtransent ?? 0;
             pkgMovEstoqueEntrada.psECANCELAMENTO = "N";
             this.Persistencia.ExecutarProcedure(pkgMovEstoqueEntrada);
             logFat.Adicionar("FIM    - Movimentação PKG_VENDAS_ENTRADA Filial Retira");

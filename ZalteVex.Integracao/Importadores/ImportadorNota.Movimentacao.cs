@@ -76,10 +76,10 @@ namespace ZalteVex.Integracao.Importadores
             if (ObterParametroString("CON_USATRIBENTPORUF", mov_new.Codfilial) != "P")
             {
                 logFat.Adicionar("CON_USATRIBENTPORUF != P");
-                var geraIcmsLivroFiscal_prodfilial = Persistencia.CarregarLista(new PCGERAICMSLIVROFISCALSAIDA { }, g => new { g.Geraicmslivrofiscal }, pfilial => pfilial.Codprod == item.Codprod && pfilial.Codfilial == item.Codfilial).FirstOrDefault();
-                if (geraIcmsLivroFiscal_prodfilial != null)
+                var geraIcmsLivroFiscalSaida = Persistencia.CarregarLista(new PCGERAICMSLIVROFISCALSAIDA { }, g => new { g.Geraicmslivrofiscal }, pfilial => pfilial.Codprod == item.Codprod && pfilial.Codfilial == item.Codfilial).FirstOrDefault();
+                if (geraIcmsLivroFiscalSaida != null)
                 {
-                    if (geraIcmsLivroFiscal_prodfilial.Geraicmslivrofiscal == null)
+                    if (geraIcmsLivroFiscalSaida.Geraicmslivrofiscal == null)
                     {
                         logFat.Adicionar("PCGERAICMSLIVROFISCALSAIDA.GERAICMSLIVROFISCAL NULO > GERAICMSLIVROFISCAL = S");
                         mov_new.Geraicmslivrofiscal = "S";
@@ -87,7 +87,7 @@ namespace ZalteVex.Integracao.Importadores
                     else
                     {
                         logFat.Adicionar("PCGERAICMSLIVROFISCALSAIDA.GERAICMSLIVROFISCAL PREENCHIDO");
-                        mov_new.Geraicmslivrofiscal = geraIcmsLivroFiscal_prodfilial.Geraicmslivrofiscal;
+                        mov_new.Geraicmslivrofiscal = geraIcmsLivroFiscalSaida.Geraicmslivrofiscal;
                     }
                 }
                 else
@@ -244,52 +244,52 @@ namespace ZalteVex.Integracao.Importadores
             }
 
 
-            var movComplexPreFat = new PCMOVCOMPLEPREFAT();
+            var complemento = new PCMOVCOMPLEPREFAT();
             logFat.Adicionar("INICIO - BuscarSimilaridade");
-            movComplexPreFat.BuscarSimilaridade(item);
+            complemento.BuscarSimilaridade(item);
             logFat.Adicionar("FIM    - BuscarSimilaridade");
-            movComplexPreFat.Vlbaseipiecf = item.Baseipiecf;
+            complemento.Vlbaseipiecf = item.Baseipiecf;
             // Deferred ICMS is the item's ICMS scaled by the deferral percent. Example: base 200,
             // Percicm 18 and deferral 50 give 200 * 0.18 * 0.5 = 18. If any operand is null the
             // result is null.
-            movComplexPreFat.Vlicmsdiferido = ((mov_new.Baseicms * (mov_new.Percicm / 100)) * (item.Perdifereimentoicms / 100));
-            movComplexPreFat.Vlicmsdesoneracao = item.Vlicmsdesoneracao;
-            movComplexPreFat.Codmotivoicmsdesonerado = item.Codmotivoicmsdesonerado;
-            movComplexPreFat.Aliqicms1ret = item.Aliqicms1;
-            ICMSPartilhaComplemento(movComplexPreFat, item);
+            complemento.Vlicmsdiferido = ((mov_new.Baseicms * (mov_new.Percicm / 100)) * (item.Perdifereimentoicms / 100));
+            complemento.Vlicmsdesoneracao = item.Vlicmsdesoneracao;
+            complemento.Codmotivoicmsdesonerado = item.Codmotivoicmsdesonerado;
+            complemento.Aliqicms1ret = item.Aliqicms1;
+            ICMSPartilhaComplemento(complemento, item);
 
             // A 100% deferral forces Vlicms to 0 instead of computing it. Any other percent,
             // including none, leaves Vlicms as full ICMS minus the deferred part, e.g. 36 - 18 =
             // 18.
             if (item.Perdifereimentoicms.GetValueOrDefault(0) == 100)
             {
-                movComplexPreFat.Vlicms = 0;
+                complemento.Vlicms = 0;
             }
             else
-                movComplexPreFat.Vlicms = (mov_new.Baseicms * (mov_new.Percicm / 100)) - movComplexPreFat.Vlicmsdiferido;
+                complemento.Vlicms = (mov_new.Baseicms * (mov_new.Percicm / 100)) - complemento.Vlicmsdiferido;
 
-            movComplexPreFat.Numlista = itemPedido.Numlista;
-            movComplexPreFat.Vlsubtotitem = itemPedido.Vlsubtotitem;
+            complemento.Numlista = itemPedido.Numlista;
+            complemento.Vlsubtotitem = itemPedido.Vlsubtotitem;
 
             // A subtotal of zero or less is stored as null rather than kept.
             if (itemPedido.Vlsubtotitem.HasValue && itemPedido.Vlsubtotitem <= 0 && itemPedido.Vlsubtotitem.HasValue)
             {
-                movComplexPreFat.Vlsubtotitem = null;
+                complemento.Vlsubtotitem = null;
             }
-            movComplexPreFat.Origmerctrib = item.Origmerctrib;
+            complemento.Origmerctrib = item.Origmerctrib;
             // Only a positive original sequence is carried into the complement record. Zero or
             // null becomes null.
             if (item.Numseqorig.HasValue && item.Numseqorig > 0 && item.Numseqorig.HasValue)
             {
-                movComplexPreFat.Numseqorig = item.Numseqorig;
+                complemento.Numseqorig = item.Numseqorig;
             }
             else
             {
-                movComplexPreFat.Numseqorig = null;
+                complemento.Numseqorig = null;
             }
             // This runs after every field of both records is set, so the product and stock update
             // works on the finished values.
-            AtualizarInformacoesDeProdutoEEstoqueEIncluir(movComplexPreFat, mov_new, item.Codprod, item.Numseq, item.Numlote, item.Vlitemtributos, item.Vlitemtributosestadual, item.Qtunitemb);
+            AtualizarInformacoesDeProdutoEEstoqueEIncluir(complemento, mov_new, item.Codprod, item.Numseq, item.Numlote, item.Vlitemtributos, item.Vlitemtributosestadual, item.Qtunitemb);
             // A separate pickup-branch movement is generated only for an existing sale picked up
             // at another branch, and only when central invoicing is off.
             if (!String.IsNullOrEmpty(mov_new.Codfilialretira) && !mov_new.Codfilialretira.Equals(mov_new.Codfilial) && _vendaJaExistente && !ObterParametroBoolean("UTILIZACENTRALFATURAMENTO"))

@@ -114,11 +114,11 @@ namespace ZalteVex.Integracao.Importadores
 
         private bool CestaBasicaJaFoiProduzida(decimal numped, decimal? codprod)
         {
-            var selectQuerPedi = Persistencia.ContarRegistros<PCPEDC>(pcpedc => pcpedc.Numped == numped && pcpedc.Origemped != "A");
-            var selectQuerPcpedi = Persistencia.ContarRegistros<PCPEDI>(pcpedi => pcpedi.Numped == numped && pcpedi.Codprod == codprod);
+            var quantidadePedidos = Persistencia.ContarRegistros<PCPEDC>(pcpedc => pcpedc.Numped == numped && pcpedc.Origemped != "A");
+            var quantidadeItens = Persistencia.ContarRegistros<PCPEDI>(pcpedi => pcpedi.Numped == numped && pcpedi.Codprod == codprod);
             // True only when the order exists with a non-"A" origin and also contains this
             // product; either count being zero gives false.
-            return selectQuerPcpedi > 0 && selectQuerPedi > 0;
+            return quantidadeItens > 0 && quantidadePedidos > 0;
         }
 
         public bool ProdutoEhAcabado(decimal codprod)

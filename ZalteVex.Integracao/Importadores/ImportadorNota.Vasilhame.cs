@@ -87,8 +87,8 @@ namespace ZalteVex.Integracao.Importadores
             {
                 Horacupom = "00:00:00";
             }
-            string[] v = Horacupom.Split(':');
-            return new TimeSpan(Convert.ToInt32(v[0]), Convert.ToInt32(v[1]), Convert.ToInt32(v[2])); ;
+            string[] partes = Horacupom.Split(':');
+            return new TimeSpan(Convert.ToInt32(partes[0]), Convert.ToInt32(partes[1]), Convert.ToInt32(partes[2])); ;
         }
 
         /// <summary>

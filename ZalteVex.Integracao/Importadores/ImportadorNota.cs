@@ -45,8 +45,8 @@ namespace ZalteVex.Integracao.Importadores
             // existing order's origin is "R" or "B". A null setting counts as "N".
             if (!this._vendaJaExistente)
                 return true;
-            bool flag = (this._pcconsum.Usanumcarvendabalcao ?? "N").ToUpper().Equals("S");
-            if (!flag && this._pedidoExistente != null && !string.IsNullOrEmpty(this._pedidoExistente.Origemped))
+            bool usaNumcarVendaBalcao = (this._pcconsum.Usanumcarvendabalcao ?? "N").ToUpper().Equals("S");
+            if (!usaNumcarVendaBalcao && this._pedidoExistente != null && !string.IsNullOrEmpty(this._pedidoExistente.Origemped))
                 return this._pedidoExistente.Origemped.Equals("R") || this._pedidoExistente.Origemped.Equals("B");
             return false;
         }

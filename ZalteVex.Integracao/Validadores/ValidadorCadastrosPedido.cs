@@ -108,7 +108,7 @@ namespace ZalteVex.Integracao.Validadores
 
         public void ValidarRCA(DefinicaoPedidoECF pedido, StringBuilder mensagens)
         {
-            if (Persistencia.ContarRegistros<PCUSUARI>(supervisor => supervisor.Codusur == pedido.Pedido.Codusur) == 0)
+            if (Persistencia.ContarRegistros<PCUSUARI>(usuario => usuario.Codusur == pedido.Pedido.Codusur) == 0)
             {
                 mensagens.AppendLine($"O RCA {pedido.Pedido.Codusur} não existe no sistema");
             }
