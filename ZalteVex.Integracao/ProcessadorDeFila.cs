@@ -256,7 +256,7 @@ namespace ZalteVex.Integracao
             Console.WriteLine(String.Format("Quantidade Threads {0}", threadsExecucao.Count));
         }
 
-        private void ProcessarMensagem(Object mensagem, IModel channel, String fila, ulong deliveryTag)
+        private void ProcessarMensagem(String mensagem, IModel channel, String fila, ulong deliveryTag)
         {
 
             using (IPersistencia persistencia = PersistenciaOracle.NovaInstancia(_registro.BancoDeDados.ObterStringDeConexao()))
@@ -271,7 +271,7 @@ namespace ZalteVex.Integracao
                     }
 
                     StringBuilder inconsistencias = new StringBuilder();
-                    EsquemaExportacao esquema = JsonConvert.DeserializeObject<EsquemaExportacao>((String)mensagem);
+                    EsquemaExportacao esquema = JsonConvert.DeserializeObject<EsquemaExportacao>(mensagem);
                     ProcessadorDePacotes.ProcessarEsquema(esquema, _registro, inconsistencias);
 
                     // Only packages that produced inconsistencies are logged to PCLOGFATVAREJO.
@@ -286,7 +286,7 @@ namespace ZalteVex.Integracao
                             Numlog = persistencia.ObterNumeroSequencial("DFSEQ_PCLOGFATVAREJO"),
                             Numcaixa = esquema.Numcaixa,
                             Data = DateTime.Now,
-                            Arquivo = (String)mensagem,
+                            Arquivo = mensagem,
                             Detalhes = inconsistencias.ToString(),
                             Numpedecf = esquema.Pedido?.Pedido.Numpedecf,
                             Tipo = fila

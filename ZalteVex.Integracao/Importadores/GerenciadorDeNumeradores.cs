@@ -114,15 +114,15 @@ namespace ZalteVex.Integracao.Importadores
             logFat = new LogFaturamento("SEQUENCE", TipoLogFaturamento.Inicializar);
             try
             {
-                logFat.Adicionar(String.Format("INICIO - Dropar Sequence {0}", nomeDaSequence.ToString()));
+                logFat.Adicionar(String.Format("INICIO - Dropar Sequence {0}", nomeDaSequence));
                 // A failed drop is only logged, so a sequence that does not yet exist does not
                 // stop the create.
                 persistencia.ExecutarScript(String.Format("drop sequence {0}", nomeDaSequence));
-                logFat.Adicionar(String.Format("FIM    - Dropar Sequence {0}", nomeDaSequence.ToString()));
+                logFat.Adicionar(String.Format("FIM    - Dropar Sequence {0}", nomeDaSequence));
             }
             catch (Exception error_drop)
             {
-                logFat.Adicionar(String.Format("Erro ao dropar sequence: {0}", nomeDaSequence.ToString()));
+                logFat.Adicionar(String.Format("Erro ao dropar sequence: {0}", nomeDaSequence));
                 logFat.GravarExcecao(error_drop);
             }
 
@@ -132,7 +132,7 @@ namespace ZalteVex.Integracao.Importadores
 
             try
             {
-                logFat.Adicionar(String.Format("INICIO - CREATE Sequence {0}", nomeDaSequence.ToString()));
+                logFat.Adicionar(String.Format("INICIO - CREATE Sequence {0}", nomeDaSequence));
                 // Worked example: a start of 1000 gives maxvalue 1000 + 500000 - 1 = 500999.
                 script.Append("create sequence ")
                       .Append(nomeDaSequence)
@@ -145,11 +145,11 @@ namespace ZalteVex.Integracao.Importadores
 
                 persistencia.ExecutarScript(script.ToString());
 
-                logFat.Adicionar(String.Format("FIM    - CREATE Sequence {0}", nomeDaSequence.ToString()));
+                logFat.Adicionar(String.Format("FIM    - CREATE Sequence {0}", nomeDaSequence));
             }
             catch (Exception error_create)
             {
-                logFat.Adicionar(String.Format("Erro ao criar sequence: {0}", nomeDaSequence.ToString()));
+                logFat.Adicionar(String.Format("Erro ao criar sequence: {0}", nomeDaSequence));
                 logFat.GravarExcecao(error_create);
             }
 
@@ -160,13 +160,13 @@ namespace ZalteVex.Integracao.Importadores
             }
             catch (Exception error_sequence)
             {
-                logFat.Adicionar(String.Format("Erro ao consultar sequence: {0}", nomeDaSequence.ToString()));
+                logFat.Adicionar(String.Format("Erro ao consultar sequence: {0}", nomeDaSequence));
                 logFat.GravarExcecao(error_sequence);
             }
 
-            logFat.Adicionar(String.Format("INICIO - ObterNumeroSequencialDeTabela", nomeDaSequence.ToString()));
+            logFat.Adicionar(String.Format("INICIO - ObterNumeroSequencialDeTabela", nomeDaSequence));
             persistencia.ObterNumeroSequencialDeTabela(entidade, QUANTIDADE_DE_NUMERADORES, expressao);
-            logFat.Adicionar(String.Format("FIM    - ObterNumeroSequencialDeTabela", nomeDaSequence.ToString()));
+            logFat.Adicionar(String.Format("FIM    - ObterNumeroSequencialDeTabela", nomeDaSequence));
 
             logFat.Gravar();
             // Debug logging is forced on during recreation and set back to the configured value at

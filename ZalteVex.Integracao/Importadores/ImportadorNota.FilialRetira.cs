@@ -32,8 +32,8 @@ namespace ZalteVex.Integracao.Importadores
                     numeroVerbas.Contains(verba.Numverba.GetValueOrDefault(0)) &&
                     verba.Codfilial == _filial.Codigo &&
                     verba.Codprod == itemPedido.Codprod &&
-                    _dataProcessamento.Date >= (DateTime?)verba.Dtiniciovigencia &&
-                    _dataProcessamento.Date <= (DateTime?)verba.Dtfimvigencia &&
+                    _dataProcessamento.Date >= verba.Dtiniciovigencia &&
+                    _dataProcessamento.Date <= verba.Dtfimvigencia &&
                     (verba.Condvenda == null || verba.Condvenda == 1 || verba.Condvenda == 0))
                     .FirstOrDefault();
                 logFat.Adicionar("FIM    - Pesquisar PCAPLICVERBAI");

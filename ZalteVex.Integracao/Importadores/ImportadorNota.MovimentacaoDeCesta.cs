@@ -116,11 +116,11 @@ namespace ZalteVex.Integracao.Importadores
 
                     // Null costs, or no stock row, become 0 so the movement never carries a null
                     // cost.
-                    movimentacao.Custocont = estoque?.Custocont ?? (decimal)0;
-                    movimentacao.Custofin = estoque?.Custofin ?? (decimal)0;
-                    movimentacao.Custoreal = estoque?.Custoreal ?? (decimal)0;
-                    movimentacao.Custoultent = estoque?.Custoultent ?? (decimal)0;
-                    movimentacao.Custorep = estoque?.Custorep ?? (decimal)0;
+                    movimentacao.Custocont = estoque?.Custocont ?? 0;
+                    movimentacao.Custofin = estoque?.Custofin ?? 0;
+                    movimentacao.Custoreal = estoque?.Custoreal ?? 0;
+                    movimentacao.Custoultent = estoque?.Custoultent ?? 0;
+                    movimentacao.Custorep = estoque?.Custorep ?? 0;
                 }
                 else
                 {
@@ -170,8 +170,8 @@ namespace ZalteVex.Integracao.Importadores
                 movimentacao.Truncaritem = "N";
                 // A base reduction of 0 means "no reduction", so it is stored as 100 percent. For
                 // example, 0 becomes 100 and 61.11 stays 61.11.
-                movimentacao.Percbasered = item.Percbasered == 0 ? (decimal)100 : item.Percbasered;
-                movimentacao.Percbaseredst = item.Percbaseredst == 0 ? (decimal)100 : item.Percbaseredst;
+                movimentacao.Percbasered = item.Percbasered == 0 ? 100 : item.Percbasered;
+                movimentacao.Percbaseredst = item.Percbaseredst == 0 ? 100 : item.Percbaseredst;
 
                 // ST Basedo no PISCOFINS
                 movimentacao.Codsittribpiscofins = item.Codsittribpiscofins;

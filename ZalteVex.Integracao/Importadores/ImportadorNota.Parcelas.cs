@@ -22,7 +22,7 @@ namespace ZalteVex.Integracao.Importadores
 
             // Assumes a PCCAIXA row exists for the order's checkout number; FirstOrDefault returns
             // null otherwise and reading Codfilial throws.
-            string codFilial = this.Persistencia.CarregarLista<PCCAIXA>(new PCCAIXA(), cx => cx.Numcaixa == ((PCPEDCECF)this.DefinicaoPedido.Pedido).Numcaixa).FirstOrDefault().Codfilial;
+            string codFilial = this.Persistencia.CarregarLista<PCCAIXA>(new PCCAIXA(), cx => cx.Numcaixa == this.DefinicaoPedido.Pedido.Numcaixa).FirstOrDefault().Codfilial;
             
             var pcParamsFilial = this.Persistencia.CarregarLista<PCPARAMFILIAL>(new PCPARAMFILIAL(), 
                 pcp => pcp.Nome.ToUpper().Equals("BAIXAITENSAUTOMATICO") &&

@@ -158,7 +158,7 @@ namespace ZalteVex.Integracao.Importadores
                                 {
                                     f.Geraricmslivrofiscal
                                 },
-                                pTrib => ((decimal?)pTrib.Codst) == novaMovimentacao.Codst)
+                                pTrib => pTrib.Codst == novaMovimentacao.Codst)
                                 .FirstOrDefault();
 
                         if (pcTribut == null || pcTribut.Geraricmslivrofiscal == null)
@@ -182,7 +182,7 @@ namespace ZalteVex.Integracao.Importadores
                             {
                                 f.Geraricmslivrofiscal
                             },
-                            pTrib => ((decimal?)pTrib.Codst) == novaMovimentacao.Codst)
+                            pTrib => pTrib.Codst == novaMovimentacao.Codst)
                             .FirstOrDefault();
                     logFat.Adicionar("FIM    - CarregarLista PCTRIBUT");
 

@@ -37,12 +37,12 @@ namespace ZalteVex.Integracao.Importadores
             if (complemento.Numseqorig != null && complemento.Numseqorig <= 0 && complemento.Numseqorig != null)
                 complemento.Numseqorig = null;
 
-            Persistencia.Persistir(TipoPersistencia.Inserir, (IEntidade)complemento);
+            Persistencia.Persistir(TipoPersistencia.Inserir, complemento);
             logFat.Adicionar(
                 string.Format(
                     "OS DADOS DA PCMOVCOMPLEPREFAT FOI PERSISTIDO ? {0} , Numtransvenda {1}",
                     complemento != null,
-                    complemento.Numtransitem, ToString()));
+                    complemento.Numtransitem.ToString()));
             logFat.Adicionar("FIM   - GerarComplementoDoItem");
         }
 
@@ -65,7 +65,7 @@ namespace ZalteVex.Integracao.Importadores
             }
             catch (Exception e)
             {
-                RegistrarLog("ERRO => [" + DateTime.Now.ToString("dd/MM/yyyy") + "] " + "Erro ao executar a sobrecarga da função FISCAL.GET_DADOS_TRIBUTACAO_IPI." + Environment.NewLine + e.Message.ToString());
+                RegistrarLog("ERRO => [" + DateTime.Now.ToString("dd/MM/yyyy") + "] " + "Erro ao executar a sobrecarga da função FISCAL.GET_DADOS_TRIBUTACAO_IPI." + Environment.NewLine + e.Message);
             }
 
             // The output framing code is copied back through the ref parameter for the caller to

@@ -49,7 +49,7 @@ namespace ZalteVex.Integracao.Importadores
                     // New control records start with zero entries and take the item's sold
                     // container quantity as exits.
                     PCCONTROLEVASILHAMEEMB NovoControle = new PCCONTROLEVASILHAMEEMB();
-                    NovoControle.Codcontrole = Convert.ToDecimal(Persistencia.ObterNumeroSequencial("DFSEQ_PCCONTROLEVASILHAMEEMB"));
+                    NovoControle.Codcontrole = Persistencia.ObterNumeroSequencial("DFSEQ_PCCONTROLEVASILHAMEEMB");
                     NovoControle.Codfilial = DefinicaoPedido.Pedido.Codfilial;
                     NovoControle.Qtentrada = 0;
                     NovoControle.Codvasilhame = (item.Codvasilhameecf ?? 0);

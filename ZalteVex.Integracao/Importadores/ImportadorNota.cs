@@ -27,7 +27,7 @@ namespace ZalteVex.Integracao.Importadores
         Entidades.Winthor.PCNFSAIDPREFAT _nota;
         decimal? _numnota;
 
-        decimal _numcar = (decimal)0;
+        decimal _numcar = 0;
         List<PCVERBA> _ListaVerba = new List<PCVERBA>();
         decimal[] numeroVerbas;
 

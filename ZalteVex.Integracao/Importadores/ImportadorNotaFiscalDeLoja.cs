@@ -60,7 +60,7 @@ namespace ZalteVex.Integracao.Importadores
             foreach (PCMOV movimentacao in _nota.Movimentacao)
             {
                 movimentacao.Numtransvenda = _nota.Pedido.Numtransvenda;
-                movimentacao.Numped = (decimal)_nota.Pedido.Numped;
+                movimentacao.Numped = _nota.Pedido.Numped;
                 movimentacao.IdentificacaoDoRegistro = string.Empty;
 
                 _persistencia.Persistir(TipoPersistencia.Inserir, movimentacao);
@@ -107,7 +107,7 @@ namespace ZalteVex.Integracao.Importadores
 
             foreach (PCVENDACONSUMECF consumidorFinal in _nota.DefinicaoPedidoECF.ConsumidorFinal)
             {
-                consumidorFinal.Numped = (decimal)_nota.Pedido.Numped;
+                consumidorFinal.Numped = _nota.Pedido.Numped;
                 consumidorFinal.IdentificacaoDoRegistro = string.Empty;
                 _persistencia.Persistir(TipoPersistencia.Inserir, consumidorFinal);
             }
@@ -115,7 +115,7 @@ namespace ZalteVex.Integracao.Importadores
             foreach (PCPRESTECF prest in _nota.DefinicaoPedidoECF.Parcelas)
             {
                 prest.Numtransvenda = _nota.Pedido.Numtransvenda.GetValueOrDefault();
-                prest.Numped = (decimal)_nota.Pedido.Numped;
+                prest.Numped = _nota.Pedido.Numped;
                 prest.IdentificacaoDoRegistro = string.Empty;
 
                 _persistencia.Persistir(TipoPersistencia.Inserir, prest);
@@ -123,14 +123,14 @@ namespace ZalteVex.Integracao.Importadores
 
             foreach (PCPEDIECF itemPedido in _nota.DefinicaoPedidoECF.Itens)
             {
-                itemPedido.Numped = (decimal)_nota.Pedido.Numped;
+                itemPedido.Numped = _nota.Pedido.Numped;
                 itemPedido.IdentificacaoDoRegistro = string.Empty;
                 _persistencia.Persistir(TipoPersistencia.Inserir, itemPedido);
             }
 
             foreach (PCPEDIECFCESTA itemCesta in _nota.DefinicaoPedidoECF.ItensCesta)
             {
-                itemCesta.Numped = ((decimal)_nota.Pedido.Numped);
+                itemCesta.Numped = _nota.Pedido.Numped;
                 itemCesta.IdentificacaoDoRegistro = string.Empty;
 
                 _persistencia.Persistir(TipoPersistencia.Inserir, itemCesta);
