@@ -125,10 +125,8 @@ namespace ZalteVex.Integracao
             if (ChannelServices.GetChannel(clientChannel.ChannelName) == null)
                 ChannelServices.RegisterChannel(clientChannel, false);
 
-            var remotePaquage = (ProcessadorRemoto)Activator.GetObject(typeof (ProcessadorRemoto),
+            return (ProcessadorRemoto)Activator.GetObject(typeof (ProcessadorRemoto),
                         string.Format("http://{0}:9250/ProcessadorRemoto", IPAddress.Loopback.ToString()));
-            
-            return remotePaquage;
         }
 
         #endregion

@@ -36,8 +36,6 @@ namespace ZalteVex.Integracao.Importadores
                         // needs no transfer.
                         string codfilialretira = string.IsNullOrEmpty(itemPedido.Codfilialretira) ? _filial.Codigo : itemPedido.Codfilialretira;
 
-                        var _movimentacao = _movimentacoes.Where(m => m.Numped == itemPedido.Numped && m.Codoper == "ET" && m.Codprod == itemPedido.Codprod && m.Numseq == itemPedido.Numseq).FirstOrDefault();
-
                         if (codfilialretira != _filial.Codigo)
                         {
                             var transferencia = new PCTRANSFDEP()
@@ -135,8 +133,6 @@ namespace ZalteVex.Integracao.Importadores
 
             foreach (var estoque in estoques)
             {
-                var qtvenda = _movimentacoes.Where(prod => prod.Codprod == estoque.Codprod);
-
                 Persistencia.Persistir(TipoPersistencia.Alterar, estoque);
             }
         }

@@ -225,7 +225,7 @@ namespace ZalteVex.Integracao.Importadores
             // Codibge is set only when the city is found. If it is not, the field keeps its
             // default.
             var cid = Persistencia.CarregarLista<PCCIDADE>(new PCCIDADE(), c => new { c.Codibge }, x => x.Codcidade == cidade).FirstOrDefault();
-            if (cid != null || cid != null)
+            if (cid != null)
             {
                 _nota.Codibge = cid.Codibge;
             }

@@ -38,7 +38,7 @@ namespace ZalteVex.Integracao.Importadores
                     .FirstOrDefault();
                 logFat.Adicionar("FIM    - Pesquisar PCAPLICVERBAI");
 
-                if (aplicVerba != null && aplicVerba != null)
+                if (aplicVerba != null)
                 {
                     logFat.Adicionar("INICIO - AplicarRebaixaDeCMV");
                     itemPedido.Numverbarebcmv = aplicVerba.Numverba;

@@ -272,14 +272,14 @@ namespace ZalteVex.Integracao.Importadores
             complemento.Vlsubtotitem = itemPedido.Vlsubtotitem;
 
             // A subtotal of zero or less is stored as null rather than kept.
-            if (itemPedido.Vlsubtotitem.HasValue && itemPedido.Vlsubtotitem <= 0 && itemPedido.Vlsubtotitem.HasValue)
+            if (itemPedido.Vlsubtotitem.HasValue && itemPedido.Vlsubtotitem <= 0)
             {
                 complemento.Vlsubtotitem = null;
             }
             complemento.Origmerctrib = item.Origmerctrib;
             // Only a positive original sequence is carried into the complement record. Zero or
             // null becomes null.
-            if (item.Numseqorig.HasValue && item.Numseqorig > 0 && item.Numseqorig.HasValue)
+            if (item.Numseqorig.HasValue && item.Numseqorig > 0)
             {
                 complemento.Numseqorig = item.Numseqorig;
             }
@@ -299,7 +299,7 @@ namespace ZalteVex.Integracao.Importadores
             // Serial-number movement needs a product-branch record with serial control "S".
             if (prodFilial != null)
             {
-                if (prodFilial != null && prodFilial.Controlanumserie == "S")
+                if (prodFilial.Controlanumserie == "S")
                 {
                     RealizarMovimentacaoNumeroDeSerie(mov_new, item.Numserie);
                 }

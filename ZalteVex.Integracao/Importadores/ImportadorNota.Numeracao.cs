@@ -38,22 +38,19 @@ namespace ZalteVex.Integracao.Importadores
 
                 if (!_vendaJaExistente)
                 {
-                    var ds = new {
-                        numeroPedido = Persistencia.ObterNumeroSequencialDeTabela<PCUSUARI, decimal?>(usuario, usu => usu.Proxnumped)
-                    };
+                    var numeroPedido = Persistencia.ObterNumeroSequencialDeTabela<PCUSUARI, decimal?>(usuario, usu => usu.Proxnumped);
 
                     // A counter value that already exists in PCPEDC makes the import stop. The
                     // order is left without a number and the message points to the user's order
                     // numerator.
-                    PCPEDC pedidoSelecionado = Persistencia.CarregarLista<PCPEDC>(new PCPEDC(), x => x.Numped == ds.numeroPedido).FirstOrDefault();
+                    PCPEDC pedidoSelecionado = Persistencia.CarregarLista<PCPEDC>(new PCPEDC(), x => x.Numped == numeroPedido).FirstOrDefault();
 
                     if (pedidoSelecionado != null)
                     {
-                        if (pedidoSelecionado != null)
-                            throw new Exception(string.Format("Já existe um pedido com o numped: {0} obtido do cadastro do Usuario: {1} **Verifique o cadastro da 517 na aba Numeradores, e ajuste o numerador Proximo número do Pedido!", ds.numeroPedido, DefinicaoPedido.Pedido.Codusur));
+                        throw new Exception(string.Format("Já existe um pedido com o numped: {0} obtido do cadastro do Usuario: {1} **Verifique o cadastro da 517 na aba Numeradores, e ajuste o numerador Proximo número do Pedido!", numeroPedido, DefinicaoPedido.Pedido.Codusur));
                     }
                     
-                    DefinicaoPedido.Pedido.Numped = ds.numeroPedido;
+                    DefinicaoPedido.Pedido.Numped = numeroPedido;
                 }
 
                 // A null or zero Numorca means the sale did not come from a quote.
@@ -61,9 +58,7 @@ namespace ZalteVex.Integracao.Importadores
 
                 // A new transaction number is assigned on every call, including for orders that
                 // already had a Numped.
-                decimal numtransvenda = ObterNumeradores.ProxNumtransvenda(Persistencia) ;
-                
-                DefinicaoPedido.Pedido.Numtransvenda = numtransvenda;
+                DefinicaoPedido.Pedido.Numtransvenda = ObterNumeradores.ProxNumtransvenda(Persistencia);
             }
             else
             {
@@ -102,18 +97,14 @@ namespace ZalteVex.Integracao.Importadores
                 logFatEstoque.Adicionar(string.Format("THREAD ID: {0} INICIO - CARREGAR PRODUTOS A SEREM MOVIMENTADOS - NUMPEDECF: {1} ", Thread.CurrentThread.ManagedThreadId.ToString(), DefinicaoPedido.Pedido.Numpedecf));
                 logFat.Adicionar(string.Format("THREAD ID: {0} INICIO - CARREGAR PRODUTOS A SEREM MOVIMENTADOS - NUMPEDECF: {1} ", Thread.CurrentThread.ManagedThreadId.ToString(), DefinicaoPedido.Pedido.Numpedecf));
 
-                var dt = new
-                {
-                    sj = this,
-                    codigoProdutos = ObterCodigoDosProdutos(),
-                    codigoProdutosAcabados = ObterCodigoDosProdutosAcabados()
-                };
+                var codigoProdutos = ObterCodigoDosProdutos();
+                var codigoProdutosAcabados = ObterCodigoDosProdutosAcabados();
 
                 // Two PCEST sets are loaded for this branch. estExistente covers the finished
                 // products, lowered by on-demand production; estNovo covers the codes the normal
                 // write-off lowers (all of them when on-demand production is off).
-                List<PCEST> estExistente = Persistencia.CarregarLista<PCEST>(new PCEST(), est => dt.codigoProdutosAcabados.Contains(est.Codprod) && est.Codfilial == _filial.Codigo);
-                List<PCEST> estNovo = Persistencia.CarregarLista<PCEST>(new PCEST(), est => dt.codigoProdutos.Contains(est.Codprod) && est.Codfilial == _filial.Codigo);
+                List<PCEST> estExistente = Persistencia.CarregarLista<PCEST>(new PCEST(), est => codigoProdutosAcabados.Contains(est.Codprod) && est.Codfilial == _filial.Codigo);
+                List<PCEST> estNovo = Persistencia.CarregarLista<PCEST>(new PCEST(), est => codigoProdutos.Contains(est.Codprod) && est.Codfilial == _filial.Codigo);
 
                 logFatEstoque.Adicionar(string.Format("THREAD ID: {0} INICIO - BLOQUEAR REGISTROS ", Thread.CurrentThread.ManagedThreadId.ToString()));
                 logFat.Adicionar(string.Format("THREAD ID: {0} INICIO - BLOQUEAR REGISTROS ", Thread.CurrentThread.ManagedThreadId.ToString()));

@@ -47,7 +47,7 @@ namespace ZalteVex.Integracao.Importadores
             // found the note keeps its current value.
             PCATIVI atividade = this.Persistencia.CarregarLista(new PCATIVI(), atv => atv.Codativ == _cliente.Codatv1).FirstOrDefault();
 
-            if (atividade != null && atividade != null)
+            if (atividade != null)
                 Nota.Atacadista = atividade.Atacadista;
             Nota.Cliente = _cliente.Cliente;
             Nota.Cgc = _cliente.Cgcent;
@@ -82,10 +82,7 @@ namespace ZalteVex.Integracao.Importadores
 
             foreach (var item in this.DefinicaoPedido.LogDadosPessoas)
             {
-                log = new PCLOGDADOSPESSOAS();
-
-                // The new instance is replaced by the item itself, so the registration date is
-                // written into the order's own log list.
+                // The registration date is written into the order's own log list.
                 log = item;
                 log.Data_registro = agora;
 

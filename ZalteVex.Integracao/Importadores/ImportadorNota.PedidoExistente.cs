@@ -105,7 +105,7 @@ namespace ZalteVex.Integracao.Importadores
                     // quantity and prices then stay as they were.
                     itemExistente.Posicao = "F";
                     var itemECF = DefinicaoPedido.Itens.Where(i => i.Codauxiliar == itemExistente.Codauxiliar && i.Numseqepdi == itemExistente.Numseq).FirstOrDefault();
-                    if (itemECF != null && itemECF != null)
+                    if (itemECF != null)
                     {
                         itemExistente.Qt = itemECF.Qt;
                         itemExistente.Pvenda = itemECF.Pvenda;

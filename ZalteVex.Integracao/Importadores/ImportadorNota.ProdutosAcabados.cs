@@ -34,7 +34,7 @@ namespace ZalteVex.Integracao.Importadores
 
             // Non-positive sequence numbers are stored as null rather than as zero or negative
             // values.
-            if (complemento.Numseqorig != null && complemento.Numseqorig <= 0 && complemento.Numseqorig != null)
+            if (complemento.Numseqorig != null && complemento.Numseqorig <= 0)
                 complemento.Numseqorig = null;
 
             Persistencia.Persistir(TipoPersistencia.Inserir, complemento);
@@ -108,8 +108,7 @@ namespace ZalteVex.Integracao.Importadores
 
         private List<decimal> ObterCodigoDosProdutosCestaBasica()
         {
-            var produtos = _movimentacoes.Where(prod => prod.Tipomerc == "CB").Select(prod => prod.Codprod).Distinct().ToList();
-            return produtos;
+            return _movimentacoes.Where(prod => prod.Tipomerc == "CB").Select(prod => prod.Codprod).Distinct().ToList();
         }
 
         private bool CestaBasicaJaFoiProduzida(decimal numped, decimal? codprod)

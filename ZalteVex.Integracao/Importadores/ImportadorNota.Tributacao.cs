@@ -130,7 +130,7 @@ namespace ZalteVex.Integracao.Importadores
                                                    .FirstOrDefault();
 
 
-                    if (pcabastemb == null || pcabastemb == null)
+                    if (pcabastemb == null)
                     {
                         PCABASTEMB abast = new PCABASTEMB();
                         abast.Codauxiliar = item.Codauxiliar.GetValueOrDefault(0);

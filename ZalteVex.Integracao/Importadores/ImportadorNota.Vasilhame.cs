@@ -30,7 +30,7 @@ namespace ZalteVex.Integracao.Importadores
                     if ((item.Codcontrolevasilhame ?? 0) > 0)
                     {
                         PCCONTROLEVASILHAMEEMB controle = Persistencia.CarregarLista(new PCCONTROLEVASILHAMEEMB(), e => e.Codcontrole == item.Codcontrolevasilhame && e.Codauxiliar == item.Codauxiliar).FirstOrDefault();
-                        if (controle != null || controle != null)
+                        if (controle != null)
                         {
                             // Null quantities count as zero, so a record with Qtsaida 2 and an
                             // item with Qtsaidavasilhame 3 ends at 5.
@@ -61,7 +61,7 @@ namespace ZalteVex.Integracao.Importadores
                     // linked to the new control code.
                     PCPEDI PedProd = Persistencia.CarregarLista(new PCPEDI(), p => p.Numseq == item.Numseq && p.Codprod == item.Codprod && p.Numped == DefinicaoPedido.Pedido.Numped).FirstOrDefault();
 
-                    if (PedProd != null || PedProd !=null)
+                    if (PedProd != null)
                     {
                         PedProd.Codcontrolevasilhame = NovoControle.Codcontrole;
                         Persistencia.Persistir(TipoPersistencia.Alterar, PedProd);
@@ -88,7 +88,7 @@ namespace ZalteVex.Integracao.Importadores
                 Horacupom = "00:00:00";
             }
             string[] partes = Horacupom.Split(':');
-            return new TimeSpan(Convert.ToInt32(partes[0]), Convert.ToInt32(partes[1]), Convert.ToInt32(partes[2])); ;
+            return new TimeSpan(Convert.ToInt32(partes[0]), Convert.ToInt32(partes[1]), Convert.ToInt32(partes[2]));
         }
 
         /// <summary>

@@ -244,8 +244,6 @@ namespace ZalteVex.Integracao.Importadores
                         // generated before the procedure is called.
                         pFaturamento.PNUMPEDIDO = this._pedido.Numped;
 
-                        var validaTransacaoAberta = this.Persistencia.TransacaoAberta;
-
                         logFat.Adicionar($"INICIO - EXECUTA PROCEDURE FATURAMENTO");
 
                         this.Persistencia.ExecutarProcedure(pFaturamento);

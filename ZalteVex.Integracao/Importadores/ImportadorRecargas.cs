@@ -74,8 +74,7 @@ namespace ZalteVex.Integracao.Importadores
 					PCRECARGACEL existente = _persistencia.CarregarLista(new PCRECARGACEL(), rec => rec.Numpedecf == definicao.Recarga.Numpedecf && rec.Numcaixa == definicao.Recarga.Numcaixa && rec.Codfunccx == definicao.Recarga.Codfunccx && rec.Numserieequip == definicao.Recarga.Numserieequip).FirstOrDefault();
 					if (existente == null)
 					{
-						PCRECARGACEL recarga = new PCRECARGACEL();
-						recarga = definicao.Recarga;
+						PCRECARGACEL recarga = definicao.Recarga;
 						// Both numbers are drawn inside the open transaction, before any insert
 						// that uses them.
 						recarga.Numtransvenda = ObterNumeradores.ProxNumtransvenda(_persistencia);
@@ -158,7 +157,7 @@ namespace ZalteVex.Integracao.Importadores
 						// filled, so it is posted as already settled.
 						debito.Valor = (recarga.Valor ?? 0) * (-1);
 						debito.Vpago = (recarga.Valor ?? 0) * (-1);
-						debito.Dtpagto = recarga.Data ?? DateTime.Now.Date; ;
+						debito.Dtpagto = recarga.Data ?? DateTime.Now.Date;
 						_persistencia.Persistir(TipoPersistencia.Inserir, debito);
 
 						persistiu = true;

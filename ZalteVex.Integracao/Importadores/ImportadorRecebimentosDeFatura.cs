@@ -62,26 +62,25 @@ namespace ZalteVex.Integracao.Importadores
                                                               && rec.Numserieequip == definicao.Recebimento.Numserieequip).FirstOrDefault();
                         if (recExistente == null)
                         {
-                            var rec = new PCRECFATURAECF();
-                            rec = definicao.Recebimento;
+                            var rec = definicao.Recebimento;
                             rec.Numtransvenda = ObterNumeradores.ProxNumtransvenda(_persistencia);
-                            _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, rec);
+                            _persistencia.Persistir(TipoPersistencia.Inserir, rec);
 
                             var recWin = new PCRECFATURA();
                             recWin.BuscarSimilaridade(rec);
-                            _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, recWin);
+                            _persistencia.Persistir(TipoPersistencia.Inserir, recWin);
 
                             int numParcelas = 1;
                             log.RegistrarLinha("Importando Recebimento de Fatura");
                             foreach (var item in definicao.Parcelas)
                             {
-                                _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, item);
+                                _persistencia.Persistir(TipoPersistencia.Inserir, item);
 
                                 var parcelaWinthor = new PCPREST();
                                 parcelaWinthor.BuscarSimilaridade(item);
                                 parcelaWinthor.Numtransvenda = rec.Numtransvenda.GetValueOrDefault(0);
                                 parcelaWinthor.Prest = (numParcelas++).ToString();
-                                _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, parcelaWinthor);
+                                _persistencia.Persistir(TipoPersistencia.Inserir, parcelaWinthor);
                             }
 
                             var lanc = new PCLANC();
@@ -108,7 +107,7 @@ namespace ZalteVex.Integracao.Importadores
                             lanc.Vlinss = 0;
                             lanc.Vlcsrf = 0;
                             lanc.Vlirrf = 0;
-                            _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, lanc);
+                            _persistencia.Persistir(TipoPersistencia.Inserir, lanc);
 
                             var lancTit = new PCLANC();
                             lancTit.Recnum = ProxNumLanc();
@@ -136,7 +135,7 @@ namespace ZalteVex.Integracao.Importadores
                             lancTit.Vlinss = 0;
                             lancTit.Vlcsrf = 0;
                             lancTit.Vlirrf = 0;
-                            _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, lancTit);
+                            _persistencia.Persistir(TipoPersistencia.Inserir, lancTit);
 
                             importado = true;
                         }
@@ -192,26 +191,25 @@ namespace ZalteVex.Integracao.Importadores
                                                           && rec.Numserieequip == definicao.Recebimento.Numserieequip).FirstOrDefault();
                     if (recExistente == null)
                     {
-                        var rec = new PCRECFATURAECF();
-                        rec = definicao.Recebimento;
+                        var rec = definicao.Recebimento;
                         rec.Numtransvenda = ObterNumeradores.ProxNumtransvenda(_persistencia);
-                        _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, rec);
+                        _persistencia.Persistir(TipoPersistencia.Inserir, rec);
 
                         var recWin = new PCRECFATURA();
                         recWin.BuscarSimilaridade(rec);
-                        _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, recWin);
+                        _persistencia.Persistir(TipoPersistencia.Inserir, recWin);
 
                         int numParcelas = 1;
                         log.RegistrarLinha("Importando Recebimento de Fatura");
                         foreach (var item in definicao.Parcelas)
                         {
-                            _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, item);
+                            _persistencia.Persistir(TipoPersistencia.Inserir, item);
 
                             var parcelaWinthor = new PCPREST();
                             parcelaWinthor.BuscarSimilaridade(item);
                             parcelaWinthor.Numtransvenda = rec.Numtransvenda.GetValueOrDefault(0);
                             parcelaWinthor.Prest = (numParcelas++).ToString();
-                            _persistencia.Persistir(global::ZalteVex.Persistencia.TipoPersistencia.Inserir, parcelaWinthor);
+                            _persistencia.Persistir(TipoPersistencia.Inserir, parcelaWinthor);
                         }
                         importado = true;
                     }
