@@ -147,7 +147,7 @@ namespace ZalteVex.Integracao
             // run at once.
             if (!_registro.Faturamento.FaturamentoLimitado)
             {
-                IniciarMonitarmentoArquivos();
+                IniciarMonitoramentoArquivos();
             }
             else 
             {
@@ -167,7 +167,7 @@ namespace ZalteVex.Integracao
         /// <summary>
         /// Inicia o monitoramento de pastas, que ira executar somente quando chegar novos arquivos
         /// </summary>
-        private void IniciarMonitarmentoArquivos()
+        private void IniciarMonitoramentoArquivos()
         {
             // The folder watcher keeps running once started, so a later activation reuses it
             // instead of adding another one.
@@ -175,10 +175,10 @@ namespace ZalteVex.Integracao
             {
                 return;
             }
-            MonitoramentoDiretorio ArquivosProcessados = _monitoramentoArquivos = new MonitoramentoDiretorio("");
-            ArquivosProcessados.ArquivoRecebido += new ArquivoRecebidoEventHandler(OnArquivoRecebido);
+            MonitoramentoDiretorio monitoramento = _monitoramentoArquivos = new MonitoramentoDiretorio("");
+            monitoramento.ArquivoRecebido += new ArquivoRecebidoEventHandler(OnArquivoRecebido);
 
-            ArquivosProcessados.IniciarEventoMonitoramento();
+            monitoramento.IniciarEventoMonitoramento();
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace ZalteVex.Integracao
 
                     if (!_registro.Faturamento.ProcessamentoServico)
                     {
-                        VerificarHorarioDeVerificacao();
+                        VerificarHorarioDeReinicio();
                     }
                 }
             }
@@ -308,7 +308,7 @@ namespace ZalteVex.Integracao
         /// <summary>
         /// Verifica se chegou no horario de reiniciar o faturamento. Caso positivo reinicia a execução do servidor.
         /// </summary>
-        private void VerificarHorarioDeVerificacao()
+        private void VerificarHorarioDeReinicio()
         {
             if (!_reinicioSolicitado)
             {
@@ -354,7 +354,7 @@ namespace ZalteVex.Integracao
                             // Called synchronously, while this thread already holds the queue
                             // lock, so the enqueue completes before the dispatch step that
                             // follows.
-                            AdicionarPacotesAssync(pacotes);
+                            AdicionarPacotesAsync(pacotes);
                         }
                     }
                 }
@@ -582,10 +582,10 @@ namespace ZalteVex.Integracao
 
         private void AdicionarPacotes(PacoteParaProcessamento[] pacotes)
         {
-            Thread thread = new Thread(AdicionarPacotesAssync);
+            Thread thread = new Thread(AdicionarPacotesAsync);
             thread.Start(pacotes);
         }
-        private void AdicionarPacotesAssync(Object obj)
+        private void AdicionarPacotesAsync(Object obj)
         {
             lock (_pacotesParaSeremProcessados)
             {

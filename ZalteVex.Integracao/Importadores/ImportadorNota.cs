@@ -27,7 +27,7 @@ namespace ZalteVex.Integracao.Importadores
         Entidades.Winthor.PCNFSAIDPREFAT _nota;
         decimal? _numnota;
 
-        decimal _numcar = (decimal)0;
+        decimal _numcar = 0;
         List<PCVERBA> _ListaVerba = new List<PCVERBA>();
         decimal[] numeroVerbas;
 
@@ -45,8 +45,8 @@ namespace ZalteVex.Integracao.Importadores
             // existing order's origin is "R" or "B". A null setting counts as "N".
             if (!this._vendaJaExistente)
                 return true;
-            bool flag = (this._pcconsum.Usanumcarvendabalcao ?? "N").ToUpper().Equals("S");
-            if (!flag && this._pedidoExistente != null && !string.IsNullOrEmpty(this._pedidoExistente.Origemped))
+            bool usaNumcarVendaBalcao = (this._pcconsum.Usanumcarvendabalcao ?? "N").ToUpper().Equals("S");
+            if (!usaNumcarVendaBalcao && this._pedidoExistente != null && !string.IsNullOrEmpty(this._pedidoExistente.Origemped))
                 return this._pedidoExistente.Origemped.Equals("R") || this._pedidoExistente.Origemped.Equals("B");
             return false;
         }
@@ -244,8 +244,6 @@ namespace ZalteVex.Integracao.Importadores
                         // generated before the procedure is called.
                         pFaturamento.PNUMPEDIDO = this._pedido.Numped;
 
-                        var validaTransacaoAberta = this.Persistencia.TransacaoAberta;
-
                         logFat.Adicionar($"INICIO - EXECUTA PROCEDURE FATURAMENTO");
 
                         this.Persistencia.ExecutarProcedure(pFaturamento);
@@ -289,7 +287,7 @@ namespace ZalteVex.Integracao.Importadores
                     this.GerarInformacoesDeConsumidorFinal();
                     this.GerarLogDadosPessoa();
                     this.GerarOrigemDePrecos();
-                    this.GerarCabelhoDaNota();
+                    this.GerarCabecalhoDaNota();
                     this.GerarComplementoDaNota();
                     this.AtualizaVendaFrenteLojaPorEmbalagem();
                     this.GerarInformacoesDeTributacao();

@@ -11,9 +11,9 @@ namespace ZalteVex.Integracao.Importadores
     using Winthor = ZalteVex.Entidades.Winthor;
     public partial class ImportadorNota : ImportadorBase
     {
-        private void GerarCabelhoDaNota()
+        private void GerarCabecalhoDaNota()
         {
-            logFat.Adicionar("INICIO - GerarCabelhoDaNota");
+            logFat.Adicionar("INICIO - GerarCabecalhoDaNota");
             _nota = new Winthor.PCNFSAIDPREFAT();
 
             _nota.Rotinalanc = "ZalteVex.Faturamento.exe";
@@ -225,7 +225,7 @@ namespace ZalteVex.Integracao.Importadores
             // Codibge is set only when the city is found. If it is not, the field keeps its
             // default.
             var cid = Persistencia.CarregarLista<PCCIDADE>(new PCCIDADE(), c => new { c.Codibge }, x => x.Codcidade == cidade).FirstOrDefault();
-            if (cid != null || cid != null)
+            if (cid != null)
             {
                 _nota.Codibge = cid.Codibge;
             }
@@ -249,7 +249,7 @@ namespace ZalteVex.Integracao.Importadores
                 BaixarChequeProprio();
             }
 
-            logFat.Adicionar("FIM    - GerarCabelhoDaNota");
+            logFat.Adicionar("FIM    - GerarCabecalhoDaNota");
         }
     }
 }

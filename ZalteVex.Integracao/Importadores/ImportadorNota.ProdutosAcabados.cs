@@ -34,15 +34,15 @@ namespace ZalteVex.Integracao.Importadores
 
             // Non-positive sequence numbers are stored as null rather than as zero or negative
             // values.
-            if (complemento.Numseqorig != null && complemento.Numseqorig <= 0 && complemento.Numseqorig != null)
+            if (complemento.Numseqorig != null && complemento.Numseqorig <= 0)
                 complemento.Numseqorig = null;
 
-            Persistencia.Persistir(TipoPersistencia.Inserir, (IEntidade)complemento);
+            Persistencia.Persistir(TipoPersistencia.Inserir, complemento);
             logFat.Adicionar(
                 string.Format(
                     "OS DADOS DA PCMOVCOMPLEPREFAT FOI PERSISTIDO ? {0} , Numtransvenda {1}",
                     complemento != null,
-                    complemento.Numtransitem, ToString()));
+                    complemento.Numtransitem.ToString()));
             logFat.Adicionar("FIM   - GerarComplementoDoItem");
         }
 
@@ -65,7 +65,7 @@ namespace ZalteVex.Integracao.Importadores
             }
             catch (Exception e)
             {
-                RegistrarLog("ERRO => [" + DateTime.Now.ToString("dd/MM/yyyy") + "] " + "Erro ao executar a sobrecarga da função FISCAL.GET_DADOS_TRIBUTACAO_IPI." + Environment.NewLine + e.Message.ToString());
+                RegistrarLog("ERRO => [" + DateTime.Now.ToString("dd/MM/yyyy") + "] " + "Erro ao executar a sobrecarga da função FISCAL.GET_DADOS_TRIBUTACAO_IPI." + Environment.NewLine + e.Message);
             }
 
             // The output framing code is copied back through the ref parameter for the caller to
@@ -108,17 +108,16 @@ namespace ZalteVex.Integracao.Importadores
 
         private List<decimal> ObterCodigoDosProdutosCestaBasica()
         {
-            var produtos = _movimentacoes.Where(prod => prod.Tipomerc == "CB").Select(prod => prod.Codprod).Distinct().ToList();
-            return produtos;
+            return _movimentacoes.Where(prod => prod.Tipomerc == "CB").Select(prod => prod.Codprod).Distinct().ToList();
         }
 
         private bool CestaBasicaJaFoiProduzida(decimal numped, decimal? codprod)
         {
-            var selectQuerPedi = Persistencia.ContarRegistros<PCPEDC>(pcpedc => pcpedc.Numped == numped && pcpedc.Origemped != "A");
-            var selectQuerPcpedi = Persistencia.ContarRegistros<PCPEDI>(pcpedi => pcpedi.Numped == numped && pcpedi.Codprod == codprod);
+            var quantidadePedidos = Persistencia.ContarRegistros<PCPEDC>(pcpedc => pcpedc.Numped == numped && pcpedc.Origemped != "A");
+            var quantidadeItens = Persistencia.ContarRegistros<PCPEDI>(pcpedi => pcpedi.Numped == numped && pcpedi.Codprod == codprod);
             // True only when the order exists with a non-"A" origin and also contains this
             // product; either count being zero gives false.
-            return selectQuerPcpedi > 0 && selectQuerPedi > 0;
+            return quantidadeItens > 0 && quantidadePedidos > 0;
         }
 
         public bool ProdutoEhAcabado(decimal codprod)

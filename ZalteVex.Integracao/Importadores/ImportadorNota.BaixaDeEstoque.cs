@@ -36,8 +36,6 @@ namespace ZalteVex.Integracao.Importadores
                         // needs no transfer.
                         string codfilialretira = string.IsNullOrEmpty(itemPedido.Codfilialretira) ? _filial.Codigo : itemPedido.Codfilialretira;
 
-                        var _movimentacao = _movimentacoes.Where(m => m.Numped == itemPedido.Numped && m.Codoper == "ET" && m.Codprod == itemPedido.Codprod && m.Numseq == itemPedido.Numseq).FirstOrDefault();
-
                         if (codfilialretira != _filial.Codigo)
                         {
                             var transferencia = new PCTRANSFDEP()
@@ -135,8 +133,6 @@ namespace ZalteVex.Integracao.Importadores
 
             foreach (var estoque in estoques)
             {
-                var qtvenda = _movimentacoes.Where(prod => prod.Codprod == estoque.Codprod);
-
                 Persistencia.Persistir(TipoPersistencia.Alterar, estoque);
             }
         }
@@ -184,15 +180,15 @@ namespace ZalteVex.Integracao.Importadores
 
         public static string ConverterStringParaHexadecimal(string str)
         {
-            string aux = "";
+            string hexadecimal = "";
             foreach (char car in str)
             {
                 int cod = (int)car;
                 // Each character becomes at least two lowercase hex digits of its code, e.g. "AB"
                 // gives "4142"; codes above 255 give more digits, so the output length varies.
-                aux += String.Format("{0:x2}", Convert.ToUInt32(cod.ToString()));
+                hexadecimal += String.Format("{0:x2}", Convert.ToUInt32(cod.ToString()));
             }
-            return aux;
+            return hexadecimal;
         }
 
         private void GravarDataDeUltimaCompraDoCliente()
