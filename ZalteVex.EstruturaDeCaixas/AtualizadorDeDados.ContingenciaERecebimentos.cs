@@ -19,12 +19,11 @@ namespace ZalteVex.EstruturaDeCaixas
         {
             var data = (DateTime)obj;
 
-            var forsper = PersistenciaRemota;
             // Only Data, Exportado and Contingenciaservidor are projected, so the update below
             // touches just the fields it changes. The filter keeps this terminal's receipts for
             // the day with Tipoemissao "9", Posicao neither "P" nor "A", and a Protocolonfce that
             // is null or "0".
-            var listviewPedecf = forsper.CarregarLista<PCPEDCECF>(new PCPEDCECF(),
+            var pedidosContingencia = PersistenciaRemota.CarregarLista<PCPEDCECF>(new PCPEDCECF(),
                                                                                               ped => new
                                                                                               {
                                                                                                   ped.Data,
@@ -37,11 +36,11 @@ namespace ZalteVex.EstruturaDeCaixas
 
             // Each record is saved on its own, so a failure partway leaves the earlier ones
             // already flagged. An empty list makes no call.
-            foreach (var psped in listviewPedecf)
+            foreach (var pedido in pedidosContingencia)
             {
-                psped.Exportado = "A";
-                psped.Contingenciaservidor = "S";
-                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, psped);
+                pedido.Exportado = "A";
+                pedido.Contingenciaservidor = "S";
+                PersistenciaRemota.Persistir(TipoPersistencia.Alterar, pedido);
             }
         }
 
@@ -52,10 +51,9 @@ namespace ZalteVex.EstruturaDeCaixas
         {
             var data = (DateTime)obj;
 
-            var forsper = PersistenciaRemota;
             // Loaded through PersistenciaRemota with Exportado included, since that field is
             // rewritten at the end.
-            var recebimentosCaixa = forsper.CarregarLista<PCRECFATURAECF>(new PCRECFATURAECF(),
+            var recebimentosCaixa = PersistenciaRemota.CarregarLista<PCRECFATURAECF>(new PCRECFATURAECF(),
                                                                                               rec => new
                                                                                               {
                                                                                                   rec.Numpedecf,

@@ -43,7 +43,7 @@ namespace ZalteVex.EstruturaDeCaixas
                 // Cross join filtered on order number, cashier code and equipment serial keeps
                 // remote records that also exist locally; a remote record matching several local
                 // rows is yielded once per match.
-                var itemsCompatives = giftCard.SelectMany(
+                var itensCompativeis = giftCard.SelectMany(
                     itemCaixa => giftCardServidor,
                     (itemCaixa, itemServidor) => new
                     {
@@ -56,9 +56,9 @@ namespace ZalteVex.EstruturaDeCaixas
 
                 //Havendo existências de registros para este caixa e para esta
                 //data, estes deverão ser atualizados para exportação.
-                if (itemsCompatives != null && itemsCompatives.Count() > 0)
+                if (itensCompativeis != null && itensCompativeis.Count() > 0)
                 {
-                    itemsCompatives.ToList().ForEach(i =>
+                    itensCompativeis.ToList().ForEach(i =>
                     {
                         // Clearing the export date and setting the flag to "N" marks the record to
                         // be exported again.

@@ -17,13 +17,13 @@ namespace ZalteVex.EstruturaDeCaixas
         private void SincronizarPCINUTILIZACAONFCE(object obj)
         {
             var data = (DateTime)obj;
-            var valesServidor = _persistenciaLocal.CarregarLista(new PCINUTILIZACAONFCE(), comp => comp.Numnotainicial, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa).Select(ped => ped.Numnotainicial).ToArray();
+            var inutilizacoesServidor = _persistenciaLocal.CarregarLista(new PCINUTILIZACAONFCE(), comp => comp.Numnotainicial, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa).Select(ped => ped.Numnotainicial).ToArray();
             // An empty list becomes a single 0, so the remote filter always has a value to test; a
             // central row whose initial number is 0 then counts as present locally.
-            if (valesServidor == null || valesServidor.Count() == 0) valesServidor = new decimal[] { 0 };
+            if (inutilizacoesServidor == null || inutilizacoesServidor.Count() == 0) inutilizacoesServidor = new decimal[] { 0 };
             // Only Data and Exportado are loaded, so the update touches just those; rows with
             // Posicao "P" are never flagged, and a null Posicao counts as "0".
-            var listCadastrosComErro = PersistenciaRemota.CarregarLista(new PCINUTILIZACAONFCE(), comp => new { comp.Data, comp.Exportado }, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa && !valesServidor.Contains(comp.Numnotainicial) && (comp.Posicao ?? "0") != "P");
+            var listCadastrosComErro = PersistenciaRemota.CarregarLista(new PCINUTILIZACAONFCE(), comp => new { comp.Data, comp.Exportado }, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa && !inutilizacoesServidor.Contains(comp.Numnotainicial) && (comp.Posicao ?? "0") != "P");
             foreach (var cadastro in listCadastrosComErro)
             {
                 // "N" marks the central row as not exported, so it is sent again.
@@ -36,11 +36,11 @@ namespace ZalteVex.EstruturaDeCaixas
         private void SincronizarPCLOGCAIXA(object obj)
         {
             var data = (DateTime)obj;
-            var valesServidor = _persistenciaLocal.CarregarLista(new PCLOGCAIXA(), comp => comp.Numseq, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa).Select(ped => ped.Numseq.GetValueOrDefault()).ToArray();
+            var logsServidor = _persistenciaLocal.CarregarLista(new PCLOGCAIXA(), comp => comp.Numseq, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa).Select(ped => ped.Numseq.GetValueOrDefault()).ToArray();
             // Same empty-list guard; local rows with a null Numseq count as 0, as do central ones
             // on the remote filter.
-            if (valesServidor == null || valesServidor.Count() == 0) valesServidor = new decimal[] { 0 };
-            var listCadastrosComErro = PersistenciaRemota.CarregarLista(new PCLOGCAIXA(), comp => new { comp.Data, comp.Exportado }, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa && !valesServidor.Contains(comp.Numseq.GetValueOrDefault(0)));
+            if (logsServidor == null || logsServidor.Count() == 0) logsServidor = new decimal[] { 0 };
+            var listCadastrosComErro = PersistenciaRemota.CarregarLista(new PCLOGCAIXA(), comp => new { comp.Data, comp.Exportado }, comp => comp.Data == data && comp.Numcaixa == _definicao.NumeroDoCaixa && !logsServidor.Contains(comp.Numseq.GetValueOrDefault(0)));
             foreach (var cadastro in listCadastrosComErro)
             {
                 cadastro.Exportado = "N";

@@ -27,11 +27,11 @@ namespace ZalteVex.EstruturaDeCaixas
                 if (valesServidor == null || valesServidor.Length == 0)
                     valesServidor = new decimal[] {0};
 
-                var pedidosRetaguarda = PersistenciaRemota.CarregarLista(new PCVALECXECF(),
+                var valesCaixa = PersistenciaRemota.CarregarLista(new PCVALECXECF(),
                     vale => new { vale.Dtexportacao, vale.Exportado }, vale => vale.Dtlanc == day && vale.Numcaixa == _definicao.NumeroDoCaixa
                     && !valesServidor.Contains(vale.Numvale));
 
-                foreach (var item in pedidosRetaguarda)
+                foreach (var item in valesCaixa)
                 {
                     item.Exportado = "N";
                     item.Dtexportacao = null;
@@ -47,18 +47,18 @@ namespace ZalteVex.EstruturaDeCaixas
             {
                 DateTime day = (DateTime)obj;
 
-                var valesServidor = _persistenciaLocal.CarregarLista(new PCCOMPLEMENTONFCE(),
+                var complementosServidor = _persistenciaLocal.CarregarLista(new PCCOMPLEMENTONFCE(),
                     comp => comp.Numpedecf, comp => comp.Data == day && comp.Numcaixa == _definicao.NumeroDoCaixa && comp.Codstatus == 100)
                     .Select(ped => ped.Numpedecf).ToArray();
 
-                if (valesServidor == null || valesServidor.Length == 0)
-                    valesServidor = new decimal?[] { 0 };
+                if (complementosServidor == null || complementosServidor.Length == 0)
+                    complementosServidor = new decimal?[] { 0 };
 
-                var pedidosRetaguarda = PersistenciaRemota.CarregarLista(new PCCOMPLEMENTONFCE(),
+                var complementosCaixa = PersistenciaRemota.CarregarLista(new PCCOMPLEMENTONFCE(),
                     comp => new {comp.Data, comp.Exportado}, comp => comp.Data == day && comp.Numcaixa == _definicao.NumeroDoCaixa
-                    && !valesServidor.Contains(comp.Numpedecf));
+                    && !complementosServidor.Contains(comp.Numpedecf));
 
-                foreach (var item in pedidosRetaguarda)
+                foreach (var item in complementosCaixa)
                 {
                     // Unlike vouchers, the export date is left as it is here.
                     item.Exportado = "N";

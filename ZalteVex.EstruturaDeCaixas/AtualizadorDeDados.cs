@@ -43,7 +43,7 @@ namespace ZalteVex.EstruturaDeCaixas
         {
             get
             {
-                string x = _definicao.Filial.Tipo + _definicao.Filial.NomeDoServico
+                string dadosDaConsulta = _definicao.Filial.Tipo + _definicao.Filial.NomeDoServico
                     + _definicao.Filial.Usuario + _definicao.Filial.ObterSenhaInformada() + _definicao.Filial.Endereco
                     + _definicao.Ip + _definicao.NomeServicoDoBanco + _definicao.UsuarioBanco + _definicao.SenhaBanco;
 
@@ -51,9 +51,9 @@ namespace ZalteVex.EstruturaDeCaixas
                 // connection settings changes, compared as one concatenated string, so edits to
                 // the register definition take effect on the next access without creating a new
                 // updater.
-                if (_persistenciaRemota == null || x != _dadosDaUltimaConsulta)
+                if (_persistenciaRemota == null || dadosDaConsulta != _dadosDaUltimaConsulta)
                 {
-                    _dadosDaUltimaConsulta = x;
+                    _dadosDaUltimaConsulta = dadosDaConsulta;
                     _persistenciaRemota = _definicao.ObterConexaoDoCaixa();
                 }
                 return _persistenciaRemota;

@@ -106,7 +106,7 @@ namespace ZalteVex.EstruturaDeCaixas
         
         private void InserirRegrasInexistentesDeFiliais(IPersistencia persistencia)
         {
-            List<PCSERVIDORDELOJA> listContaFiliais = new List<PCSERVIDORDELOJA>();
+            List<PCSERVIDORDELOJA> novasFiliais = new List<PCSERVIDORDELOJA>();
             // Store codes are deduplicated so two terminals of one new store insert a single rule.
             // Empty or null codes are skipped below.
             foreach (string codigoDaFilial in (from item in this._caixasZalteVex
@@ -123,13 +123,13 @@ namespace ZalteVex.EstruturaDeCaixas
                     novaFilial.Percentualcritico = new decimal?(new decimal(100));
                     novaFilial.Tipodeservidor = "N";
                     persistencia.Persistir(TipoPersistencia.Inserir, novaFilial);
-                    listContaFiliais.Add(novaFilial);
+                    novasFiliais.Add(novaFilial);
                 }
             }
 
             // Appending the inserted rows keeps the in-memory list in step with the database
             // without reloading it.
-            _filiaisServidores = _filiaisServidores.Concat(listContaFiliais).ToArray();
+            _filiaisServidores = _filiaisServidores.Concat(novasFiliais).ToArray();
         }
 
         private void IncluirCaixasInexistenteNoFaturamento(IPersistencia persistencia)
@@ -140,11 +140,11 @@ namespace ZalteVex.EstruturaDeCaixas
                                       where (from cx in this._caixasFaturamento select cx.Numcaixa).Contains(caixa.Numcaixa) == false && string.IsNullOrEmpty(caixa.Codfilial) == false
                                       select caixa).ToList();
             List<PCCAIXASFATURAMENTOAUTOSERV> novasCaixas = new List<PCCAIXASFATURAMENTOAUTOSERV>();
-            foreach (PCCAIXA caixa2 in caixasInexistentes)
+            foreach (PCCAIXA caixa in caixasInexistentes)
             {
                 var item = new PCCAIXASFATURAMENTOAUTOSERV();
-                item.Numcaixa = caixa2.Numcaixa;
-                item.Descricao = "CAIXA " + caixa2.Numcaixa;
+                item.Numcaixa = caixa.Numcaixa;
+                item.Descricao = "CAIXA " + caixa.Numcaixa;
                 // New entries start inactive, so they are not in DefinicaoCaixasFaturamento until
                 // set to "S".
                 item.Ativo = "N";
