@@ -31,7 +31,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
         public AtualizadorDeCaixa(Registro registro)
         {
-            if (registro == null || registro is null)
+            if (registro == null)
             {
                 _registro = Registro.GetInstance();
             }
@@ -90,7 +90,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
 
         private void AbrirArquivoEsquemaDeCarga()
         {
-            // The load schema file ships with 011 and is copied beside the program by the build.
+            // The load schema file ships with this library and is copied beside the program by the build.
             // If it is absent, no schema is loaded and the manager keeps whatever tables it already has.
             string caminhoDoEsquema = Path.Combine(_registro.DiretorioDeInstalacao, "carga_total.xml");
             if (File.Exists(caminhoDoEsquema))
