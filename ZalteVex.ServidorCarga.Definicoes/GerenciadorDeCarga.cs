@@ -189,9 +189,9 @@ namespace ZalteVex.ServidorCarga.Definicoes
         /// </summary>
         private ManipuladorDeCarga CriarManipuladorDeCarga(OracleDataReader leitor)
         {
-            String descricaoSaibaDeteste = @"(description=(address=(protocol=tcp)(host={0})(port=1521))(connect_data=(service_name={1})))";
+            String descritorDeConexao = @"(description=(address=(protocol=tcp)(host={0})(port=1521))(connect_data=(service_name={1})))";
 
-            var man = new ManipuladorDeCarga(false, String.Format(descricaoSaibaDeteste,
+            var man = new ManipuladorDeCarga(false, String.Format(descritorDeConexao,
                 leitor["ENDERECO"].ToString(),
                 leitor["NOMESERVICOBANCO"].ToString()),
                 leitor["USUARIOBANCO"].ToString(),

@@ -82,7 +82,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
                 finally
                 {
                     // In finally, so objects are recompiled even when the load fails.
-                    RecompilarObjectosInvalidos(conexao, objetosValidosDoBanco);
+                    RecompilarObjetosInvalidos(conexao, objetosValidosDoBanco);
                 }
             }
         }
@@ -92,7 +92,7 @@ namespace ZalteVex.ServidorCarga.Definicoes
         /// included. Each compile error is ignored and the next object is tried. The percent is
         /// floor(i/total*100): for 4 objects it gives 0, 25, 50, 75, never 100.
         /// </summary>
-        private void RecompilarObjectosInvalidos(OracleConnection conexao, List<String> objetosValidosDoBanco)
+        private void RecompilarObjetosInvalidos(OracleConnection conexao, List<String> objetosValidosDoBanco)
         {
             List<String[]> objetosInvalidos = new List<String[]>();
             DoStatusModificado(Environment.NewLine + Environment.NewLine + "Executando lenvantamento de objetos inválidos" + Environment.NewLine, 0);
