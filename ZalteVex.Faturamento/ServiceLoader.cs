@@ -30,7 +30,6 @@ namespace ZalteVex.Faturamento
             }
             catch (Exception ex)
             {
-                string msg = ex.Message;
                 System.Diagnostics.EventLog.WriteEntry("ZalteVex.Faturamento.exe", "Erro ao finalizar o serviço: " + ex.Message, System.Diagnostics.EventLogEntryType.Error);
             }
         }

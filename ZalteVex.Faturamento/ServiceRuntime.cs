@@ -118,9 +118,9 @@ namespace ZalteVex.Faturamento
         {
             PacoteParaProcessamento pacote = (PacoteParaProcessamento)obj;
 
-            string nomeMMF = ProcessadorRemoto.Instancia.IncluirPacoteParaProcessamentoRemoto(pacote);
+            string chaveUnica = ProcessadorRemoto.Instancia.IncluirPacoteParaProcessamentoRemoto(pacote);
 
-            string parametro = $"/faturarremotamente={nomeMMF}";
+            string parametro = $"/faturarremotamente={chaveUnica}";
 
             switch (_registro.Faturamento.TipoDeProcessamento)
             {
@@ -132,9 +132,9 @@ namespace ZalteVex.Faturamento
                     break;
             }
 
-            pacote.EsquemaProcessado(ProcessadorRemoto.Instancia.ObterInconsistencias(nomeMMF));
+            pacote.EsquemaProcessado(ProcessadorRemoto.Instancia.ObterInconsistencias(chaveUnica));
 
-            ProcessadorRemoto.Instancia.RemoverPacoteProcessado(nomeMMF);
+            ProcessadorRemoto.Instancia.RemoverPacoteProcessado(chaveUnica);
 
             GC.Collect();
         }
@@ -201,15 +201,15 @@ namespace ZalteVex.Faturamento
         {
             int mensagem = Convert.ToInt32(comando);
 
-            if (mensagem == 1029)
+            if (mensagem == Registro.WM_ATIVAR)
             {
                 AtivarFaturamento();
             }
-            else if (mensagem == 1030)
+            else if (mensagem == Registro.WM_DESATIVAR)
             {
                 DesativarFaturamento();
             }
-            else if (mensagem == 1031)
+            else if (mensagem == Registro.WM_FECHAR)
             {
                 FecharFaturamento();
             }
@@ -305,19 +305,19 @@ namespace ZalteVex.Faturamento
 
                     versaoValida = "";
 
-                    var versao2 = pcversaobd.Versao.Trim().Split('.');
+                    var partesDaVersao = pcversaobd.Versao.Trim().Split('.');
 
-                    if(Convert.ToDecimal(versao2[0]) > 29)
+                    if(Convert.ToDecimal(partesDaVersao[0]) > 29)
                     {
                         return true;
                     }
 
-                    if (Convert.ToDecimal(versao2[0]) == 29)
+                    if (Convert.ToDecimal(partesDaVersao[0]) == 29)
                     {
-                        switch (Convert.ToInt32(versao2[1]))
+                        switch (Convert.ToInt32(partesDaVersao[1]))
                         {
                             case 0:
-                                if ((Convert.ToDecimal(versao2[2]) == 140 && Convert.ToDecimal(versao2[3]) >= 5) || (Convert.ToDecimal(versao2[2]) > 140))
+                                if ((Convert.ToDecimal(partesDaVersao[2]) == 140 && Convert.ToDecimal(partesDaVersao[3]) >= 5) || (Convert.ToDecimal(partesDaVersao[2]) > 140))
                                 {
                                     return true;
                                 }
@@ -326,7 +326,7 @@ namespace ZalteVex.Faturamento
                                 
                                 break;
                             case 6:
-                                if ((Convert.ToDecimal(versao2[2]) == 08 && Convert.ToDecimal(versao2[3]) >= 4) || (Convert.ToDecimal(versao2[2]) > 08))
+                                if ((Convert.ToDecimal(partesDaVersao[2]) == 08 && Convert.ToDecimal(partesDaVersao[3]) >= 4) || (Convert.ToDecimal(partesDaVersao[2]) > 08))
                                 {
                                     return true;
                                 }
@@ -335,7 +335,7 @@ namespace ZalteVex.Faturamento
                                 
                                 break;
                             case 7:
-                                if ((Convert.ToDecimal(versao2[2]) == 0 && Convert.ToDecimal(versao2[3]) >= 106) || (Convert.ToDecimal(versao2[2]) > 0))
+                                if ((Convert.ToDecimal(partesDaVersao[2]) == 0 && Convert.ToDecimal(partesDaVersao[3]) >= 106) || (Convert.ToDecimal(partesDaVersao[2]) > 0))
                                 {
                                     return true;
                                 }
@@ -459,7 +459,7 @@ namespace ZalteVex.Faturamento
                                         string mensagem;
                                         while ((mensagem = reader.ReadLine()) != null)
                                         {
-                                            DoMensageRecebida(mensagem);
+                                            DoMensagemRecebida(mensagem);
                                         }
                                     }
                                 }
@@ -476,7 +476,7 @@ namespace ZalteVex.Faturamento
             }
             public event EventHandler MensagemRecebida;
 
-            private void DoMensageRecebida(string mensagem)
+            private void DoMensagemRecebida(string mensagem)
             {
                 MensagemRecebida?.Invoke(mensagem, null);
             }
