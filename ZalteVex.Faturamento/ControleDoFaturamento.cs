@@ -198,12 +198,12 @@ namespace ZalteVex.Faturamento
 
         private static void ExecutarPorAppDomain(string parametro)
         {
-            var configDomainThread = new AppDomainSetup();
-            configDomainThread.ApplicationBase = Directory.GetCurrentDirectory();
+            var configDominio = new AppDomainSetup();
+            configDominio.ApplicationBase = Directory.GetCurrentDirectory();
 
             // The domain is built on the current directory and unloaded after ExecuteAssembly
             // returns, so each package gets a fresh domain.
-            var dominio = AppDomain.CreateDomain("ControladorInicio", AppDomain.CurrentDomain.Evidence, configDomainThread);
+            var dominio = AppDomain.CreateDomain("ControladorInicio", AppDomain.CurrentDomain.Evidence, configDominio);
 
             dominio.ExecuteAssembly(typeof(ControleDoFaturamento).Assembly.ManifestModule.FullyQualifiedName,
                                                             AppDomain.CurrentDomain.Evidence, new string[] { parametro });
@@ -278,11 +278,11 @@ namespace ZalteVex.Faturamento
 
             // 1029 activates billing, 1030 deactivates it and 1031 closes the program. Any other
             // number is ignored.
-            if (conversaoComando == 1029)
+            if (conversaoComando == Registro.WM_ATIVAR)
                 AtivarFaturamento();
-            else if (conversaoComando == 1030)
+            else if (conversaoComando == Registro.WM_DESATIVAR)
                 DesativarFaturamento();
-            else if (conversaoComando == 1031)
+            else if (conversaoComando == Registro.WM_FECHAR)
                 FecharFaturamento();
 
         }
@@ -414,22 +414,19 @@ namespace ZalteVex.Faturamento
                 {
                     var nr = new XmlNodeReader(doc);
                     var serializer = new XmlSerializer(typeof(DadosDependecias));
-                    var responseX = serializer.Deserialize(nr);
-                    var versaoAtualRotinas = ((DadosDependecias)responseX);
+                    var dadosDependencias = (DadosDependecias)serializer.Deserialize(nr);
                     bool blVersao = true;
                     string info = "";
-                    foreach (var item in versaoAtualRotinas.Dependecias)
+                    foreach (var item in dadosDependencias.Dependecias)
                     {
                         // Versions are ordered as text, so First() and Last() are the lowest and
                         // highest only while every part has the same number of digits. For
                         // example, "2.10.0" sorts before "2.9.0".
                         var versoes = item.Versoes.OrderBy(p => p.ToString());
 
-                        var PedRotina = new PCVERSAOBD();
-
                         // The routine name is matched with Contains, so any installed row whose
                         // name includes it qualifies, and only the first match is checked.
-                        var rotinaBanco = conexao.CarregarLista(PedRotina, ped => ped.Rotina.Contains(item.NomeRotina) && ped.Opcao == item.Opcao).FirstOrDefault();
+                        var rotinaBanco = conexao.CarregarLista(new PCVERSAOBD(), ped => ped.Rotina.Contains(item.NomeRotina) && ped.Opcao == item.Opcao).FirstOrDefault();
 
 
                         // No matching row means the routine is treated as not installed, and the
@@ -453,7 +450,7 @@ namespace ZalteVex.Faturamento
                             var versaoAtualArray = rotinaBanco.Versao.Trim().Split('.');
                             var versaoMinArray = versoes.First().Trim().Split('.');
                             var versaoMaxArray = versoes.Last().Trim().Split('.');
-                            int util = -1;
+                            int menorAnterior = -1;
                             // A major part below the lowest listed version is reported against
                             // that lowest version, and the loop below still runs for the same
                             // item.
@@ -469,21 +466,21 @@ namespace ZalteVex.Faturamento
                             // Only listed versions with the same major part as the installed one
                             // are compared. The comparison goes minor, then third part, then a
                             // fourth part only when both strings have one.
-                            foreach (var versaoINI in versoes)
+                            foreach (var versaoListada in versoes)
                             {
-                                var versaoArray = versaoINI.Trim().Split('.');
+                                var versaoArray = versaoListada.Trim().Split('.');
                                 if (Convert.ToInt32(versaoAtualArray[0]) == Convert.ToInt32(versaoArray[0]))
                                 {
-                                    if ((Convert.ToInt32(versaoAtualArray[1]) < Convert.ToInt32(versaoArray[1])) && (util < Convert.ToInt32(versaoAtualArray[1])))
+                                    if ((Convert.ToInt32(versaoAtualArray[1]) < Convert.ToInt32(versaoArray[1])) && (menorAnterior < Convert.ToInt32(versaoAtualArray[1])))
                                     {
-                                        util = Convert.ToInt32(versaoArray[1]);
+                                        menorAnterior = Convert.ToInt32(versaoArray[1]);
                                         blVersao = false;
 
                                         if (info != "")
                                         {
                                             info += "\n\n";
                                         }
-                                        info += string.Format("Atualizar a rotina {0} para versão ou superior a {1} rodando a opção {2} \nDescrição: {3} ", item.NomeRotina, versaoINI, item.Opcao, item.Descricao);
+                                        info += string.Format("Atualizar a rotina {0} para versão ou superior a {1} rodando a opção {2} \nDescrição: {3} ", item.NomeRotina, versaoListada, item.Opcao, item.Descricao);
                                     }
                                     else if (Convert.ToInt32(versaoAtualArray[1]) == Convert.ToInt32(versaoArray[1]))
                                     {
@@ -494,7 +491,7 @@ namespace ZalteVex.Faturamento
                                             {
                                                 info += "\n\n";
                                             }
-                                            info += string.Format("Atualizar a rotina {0} para versão ou superior a {1} rodando a opção {2} \nDescrição: {3} ", item.NomeRotina, versaoINI, item.Opcao, item.Descricao);
+                                            info += string.Format("Atualizar a rotina {0} para versão ou superior a {1} rodando a opção {2} \nDescrição: {3} ", item.NomeRotina, versaoListada, item.Opcao, item.Descricao);
                                         }
                                         else if (Convert.ToInt32(versaoAtualArray[2]) == Convert.ToInt32(versaoArray[2]))
                                         {
@@ -507,15 +504,15 @@ namespace ZalteVex.Faturamento
                                                     {
                                                         info += "\n\n";
                                                     }
-                                                    info += string.Format("Atualizar a rotina {0} para versão ou superior a {1} rodando a opção {2} \nDescrição: {3} ", item.NomeRotina, versaoINI, item.Opcao, item.Descricao);
+                                                    info += string.Format("Atualizar a rotina {0} para versão ou superior a {1} rodando a opção {2} \nDescrição: {3} ", item.NomeRotina, versaoListada, item.Opcao, item.Descricao);
                                                 }
                                             }
                                         }
                                     }
-                                    // util keeps the minor part of the last listed version with a
+                                    // menorAnterior keeps the minor part of the last listed version with a
                                     // matching major, and it gates the minor-part check on the
                                     // next one.
-                                    util = Convert.ToInt32(versaoArray[1]);
+                                    menorAnterior = Convert.ToInt32(versaoArray[1]);
                                 }
                             }
                         }
@@ -604,13 +601,13 @@ namespace ZalteVex.Faturamento
 
         /// <summary>
         /// There is one shared timer. When false, it is disabled and does not repeat. When true, it
-        /// fires every v ms, and removing the handler before adding it keeps a single subscription
+        /// fires every intervalo ms, and removing the handler before adding it keeps a single subscription
         /// across repeated calls.
         /// </summary>
-        private void EmitirAlerta(int v, bool ativarAlerta)
+        private void EmitirAlerta(int intervalo, bool ativarAlerta)
         {
             System.Timers.Timer timer = IniciarAlerta();
-            timer.Interval = v;
+            timer.Interval = intervalo;
             timer.Enabled = ativarAlerta;
             timer.AutoReset = ativarAlerta;
             if (ativarAlerta)
@@ -682,19 +679,19 @@ namespace ZalteVex.Faturamento
                     {
                         try
                         {
-                            using (var pipeClient = new NamedPipeServerStream("FaturamentoVarejo"))
+                            using (var pipeServidor = new NamedPipeServerStream("FaturamentoVarejo"))
                             {
-                                pipeClient.WaitForConnection();
+                                pipeServidor.WaitForConnection();
                                 // A connection made while the finished flag is set is a shutdown
                                 // wake-up, so it is not read.
                                 if (!_processamentoFinalizado)
                                 {
-                                    using (var sr = new StreamReader(pipeClient))
+                                    using (var sr = new StreamReader(pipeServidor))
                                     {
                                         string message;
                                         while ((message = sr.ReadLine()) != null)
                                         {
-                                            DoMensageRecebida(message);
+                                            DoMensagemRecebida(message);
                                         }
                                     }
                                 }
@@ -715,7 +712,7 @@ namespace ZalteVex.Faturamento
 
             }
 
-            private void DoMensageRecebida(string mensagem)
+            private void DoMensagemRecebida(string mensagem)
             {
                 if (MensagemRecebida != null)
                     MensagemRecebida(mensagem, null);
