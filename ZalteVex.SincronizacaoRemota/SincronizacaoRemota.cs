@@ -11,7 +11,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Data;
 using System.IO;
-using ZalteVex.FaturamentoRemoto.Dominio;
+using ZalteVex.SincronizacaoRemota.Dominio;
 using ZalteVex.Integracao;
 using ZalteVex.Utilidades;
 

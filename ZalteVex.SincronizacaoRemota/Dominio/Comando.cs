@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ZalteVex.FaturamentoRemoto.Dominio
+namespace ZalteVex.SincronizacaoRemota.Dominio
 {
     /// <summary>
     /// Request line read by the sync server on port 2081: the action, the sales date, and which

@@ -1,4 +1,4 @@
-namespace ZalteVex.FaturamentoRemoto.Dominio
+namespace ZalteVex.SincronizacaoRemota.Dominio
 {
     /// <summary>
     /// Answer of the sync server for one checkout: sales on the checkout (Remoto) and in the

@@ -1,4 +1,4 @@
-namespace ZalteVex.FaturamentoRemoto.Dominio
+namespace ZalteVex.SincronizacaoRemota.Dominio
 {
     /// <summary>
     /// Sincronizar copies the checkouts' sales into the central database before answering their

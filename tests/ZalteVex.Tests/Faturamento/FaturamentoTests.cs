@@ -18,7 +18,7 @@ using ZalteVex.Definicoes.Servidor;
 using ZalteVex.Entidades.Caixa;
 using ZalteVex.Entidades.Winthor;
 using ZalteVex.Faturamento;
-using ZalteVex.FaturamentoRemoto.Dominio;
+using ZalteVex.SincronizacaoRemota.Dominio;
 using ZalteVex.Integracao;
 using ZalteVex.Persistencia;
 using ZalteVex.Persistencia.Oracle;
