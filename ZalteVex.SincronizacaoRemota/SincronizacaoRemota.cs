@@ -46,15 +46,15 @@ namespace ZalteVex.SincronizacaoRemota
             {
                 NetworkStream streamCliente = new NetworkStream(socketCliente);
                 StreamReader readerStream = new StreamReader(streamCliente);
-                string data = string.Empty;
+                string linha = string.Empty;
 
                 try
                 {
                     if (!readerStream.EndOfStream)
                     {
-                        data = readerStream.ReadLine();
+                        linha = readerStream.ReadLine();
 
-                        if (data.ToUpper().Contains("STATUS"))
+                        if (linha.ToUpper().Contains("STATUS"))
                         {
                             var status = ProcessadorDePacotes.Instancia.Ativo;
                             var writerStatus = new StreamWriter(streamCliente);
@@ -65,13 +65,13 @@ namespace ZalteVex.SincronizacaoRemota
                             return;
                         }
 
-                        var comandoSolicitado = Serializador.Deserializar<Comando>(data);
+                        var comandoSolicitado = Serializador.Deserializar<Comando>(linha);
 
                         List<StatusCaixa> statusCaixa;
 
                         if (comandoSolicitado.Acao == TipoComando.ConsultaVenda)
                         {
-                            if (comandoSolicitado.iListaCaixasSincronizar == null || comandoSolicitado.iListaCaixasSincronizar == null || comandoSolicitado.iListaCaixasSincronizar.Count().Equals(0))
+                            if (comandoSolicitado.iListaCaixasSincronizar == null || comandoSolicitado.iListaCaixasSincronizar.Count().Equals(0))
                             {                             
                                 //Obtém o status atual dos caixas através da consulta de vendas.
                                 statusCaixa = ObterStatusCaixas(comandoSolicitado.Data, comandoSolicitado.Codfilial, comandoSolicitado.Numcaixa);
@@ -84,7 +84,7 @@ namespace ZalteVex.SincronizacaoRemota
                         }
                         else
                         {
-                            if (comandoSolicitado.iListaCaixasSincronizar != null && comandoSolicitado.iListaCaixasSincronizar != null)
+                            if (comandoSolicitado.iListaCaixasSincronizar != null)
                             {
                                 statusCaixa = SincronizarEObterStatusListaDeCaixas(comandoSolicitado.Data, comandoSolicitado.iListaCaixasSincronizar);
                             }
@@ -116,7 +116,7 @@ namespace ZalteVex.SincronizacaoRemota
 
         public List<StatusCaixa> SincronizarEObterStatusCaixas(DateTime Data)
         {
-            BuscarInformacoesDosCaixa();
+            BuscarInformacoesDosCaixas();
             Thread thrSincronizar = new Thread(new ParameterizedThreadStart(SincronizarDataAsync));
             thrSincronizar.Start(Data.Date);
             thrSincronizar.Join();
@@ -134,7 +134,7 @@ namespace ZalteVex.SincronizacaoRemota
 
         public List<StatusCaixa> SincronizarEObterStatusCaixas()
         {
-            BuscarInformacoesDosCaixa();
+            BuscarInformacoesDosCaixas();
             Thread thrSincronizar = new Thread(new ParameterizedThreadStart(SincronizarDataAsync));
             thrSincronizar.Start(DateTime.Now.Date);
             thrSincronizar.Join();
@@ -196,14 +196,14 @@ namespace ZalteVex.SincronizacaoRemota
             {
                 if (_caixas == null)
                 {
-                    BuscarInformacoesDosCaixa();
+                    BuscarInformacoesDosCaixas();
                 }
             }
         }
 
         public List<StatusCaixa> ObterStatusCaixas(DateTime Data)
         {
-            BuscarInformacoesDosCaixa();
+            BuscarInformacoesDosCaixas();
             Thread thrSincronizar = new Thread(new ParameterizedThreadStart(ObterStatusDeVendasDosCaixas));
             thrSincronizar.Start(Data.Date);
             thrSincronizar.Join();
@@ -212,7 +212,7 @@ namespace ZalteVex.SincronizacaoRemota
 
         public List<StatusCaixa> ObterStatusCaixas(DateTime Data, string Codfilial, decimal? Numcaixa)
         {
-            BuscarInformacoesDosCaixa(Codfilial, Numcaixa);
+            BuscarInformacoesDosCaixas(Codfilial, Numcaixa);
             Thread thrSincronizar = new Thread(new ParameterizedThreadStart(ObterStatusDeVendasDosCaixas));
             thrSincronizar.Start(Data.Date);
             thrSincronizar.Join();
@@ -265,13 +265,13 @@ namespace ZalteVex.SincronizacaoRemota
             {
                 if (_caixas == null)
                 {
-                    BuscarInformacoesDosCaixa();
+                    BuscarInformacoesDosCaixas();
                 }
             }
 
         }
 
-        private void BuscarInformacoesDosCaixa()
+        private void BuscarInformacoesDosCaixas()
         {
             try
             {
@@ -293,7 +293,7 @@ namespace ZalteVex.SincronizacaoRemota
             catch { throw; }
         }
 
-        private void BuscarInformacoesDosCaixa(string codfilial, decimal? numcaixa)
+        private void BuscarInformacoesDosCaixas(string codfilial, decimal? numcaixa)
         {
             try
             {
