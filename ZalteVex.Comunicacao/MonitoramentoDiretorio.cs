@@ -146,7 +146,7 @@ namespace ZalteVex.Comunicacao
             {
                 if (ValidarDiretorioEvento(e.FullPath) && File.Exists(e.FullPath))
                 {
-                    enfileirearArquivoParaProcessamento(e.FullPath);
+                    enfileirarArquivoParaProcessamento(e.FullPath);
                     processarFilaDeArquivos();
                 }
             };
@@ -163,7 +163,7 @@ namespace ZalteVex.Comunicacao
                 foreach (var arquivo in arquivosPreExistentes)
                 {
 
-                enfileirearArquivoParaProcessamento(arquivo);
+                enfileirarArquivoParaProcessamento(arquivo);
                     processarFilaDeArquivos();
             }
             }
@@ -176,7 +176,7 @@ namespace ZalteVex.Comunicacao
         /// A path is only added if it is not already queued, so repeated events for one file give
         /// one entry. The queue's lock waits for a pass that is processing it.
         /// </summary>
-        private void enfileirearArquivoParaProcessamento(string fullPath)
+        private void enfileirarArquivoParaProcessamento(string fullPath)
         {
             lock (filaArquivosProcessamento)
             {
@@ -293,7 +293,7 @@ namespace ZalteVex.Comunicacao
                     // starts the retry loop.
                     if (queueTag == "0")
                     {
-                        InlcuirFilaProcessamento(fullPath);
+                        IncluirFilaProcessamento(fullPath);
                         return;
                     }
                     else
@@ -304,7 +304,7 @@ namespace ZalteVex.Comunicacao
                 }
                 else
                 {
-                    InlcuirFilaProcessamento(fullPath);
+                    IncluirFilaProcessamento(fullPath);
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace ZalteVex.Comunicacao
         /// <summary>
         /// Raises ArquivoRecebido with the new path only after the move succeeds.
         /// </summary>
-        private void InlcuirFilaProcessamento(string fullPath)
+        private void IncluirFilaProcessamento(string fullPath)
         {
             var fileDestination = Path.Combine(this._diretorioDeProcessamento, Path.GetFileName(fullPath));
             File.Move(fullPath, fileDestination);

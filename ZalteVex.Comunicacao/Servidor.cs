@@ -22,7 +22,7 @@ namespace ZalteVex.Comunicacao
         private int _idCliente = 1000;
 
         private Thread _threadProcessamento;
-        private bool _emExcucao;
+        private bool _emExecucao;
         private SendOrPostCallback _metodoClienteConectado;
         private SendOrPostCallback _metodoClienteDesconectado;
         private AsyncOperation _operacao;
@@ -40,7 +40,7 @@ namespace ZalteVex.Comunicacao
         /// </summary>
         public void Finalizar()
         {
-            if (this._emExcucao)
+            if (this._emExecucao)
             {
                 this._encerramentoSolicitado = true;
                 while (_threadProcessamento.IsAlive)
@@ -54,7 +54,7 @@ namespace ZalteVex.Comunicacao
 
         public void Iniciar()
         {
-            if (!this._emExcucao)
+            if (!this._emExecucao)
             {
                 this._threadProcessamento = new Thread(this.MetodoIniciar);
                 // Captures the caller's synchronization context, so connect and disconnect events
@@ -71,7 +71,7 @@ namespace ZalteVex.Comunicacao
         {
             // Set on the worker thread. Until that thread runs, a second Iniciar call can still
             // see false.
-            _emExcucao = true;
+            _emExecucao = true;
             TcpListener tcpListener = null;
             Exception erro = null;
             {
@@ -109,7 +109,7 @@ namespace ZalteVex.Comunicacao
 
         private void DoFinalizado(Exception erro)
         {
-            this._emExcucao = false;
+            this._emExecucao = false;
             if (Finalizado != null)
             {
                 Finalizado(this, new RunWorkerCompletedEventArgs(this, erro, false));
@@ -180,9 +180,9 @@ namespace ZalteVex.Comunicacao
 
 
 
-        public bool EmExcucao
+        public bool EmExecucao
         {
-            get { return _emExcucao; }
+            get { return _emExecucao; }
         }
 
         /// <summary>

@@ -16,11 +16,11 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
         
         public ProcessadorEnvioArquivo()
         {
-            _envioArquivoManualResetEnvent = new ManualResetEvent(false);
+            _envioArquivoManualResetEvent = new ManualResetEvent(false);
             DiretorioDeArquivos = Directory.GetCurrentDirectory();
         }
 
-        private ManualResetEvent _envioArquivoManualResetEnvent;
+        private ManualResetEvent _envioArquivoManualResetEvent;
         private IdentificacaoDoArquivo _arquivoEmTrafego;
         private string _nomeDoArquivo;
         private Exception _erroEnvio;
@@ -125,7 +125,7 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
             }
             finally
             {
-                _envioArquivoManualResetEnvent.Set();
+                _envioArquivoManualResetEvent.Set();
             }
         }
 
@@ -241,7 +241,7 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
         {
             _erroEnvio = erro;
             LiberarSolicitacaoArquivo();
-            _envioArquivoManualResetEnvent.Set();
+            _envioArquivoManualResetEvent.Set();
         }
 
         private void ErroSerializacao(PacoteEnvioArquivo pacote)
@@ -282,8 +282,8 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
                     if (_arquivoEmTrafego.Hash == pacote.Arquivo.Hash)
                     {
                         _ultimaSolicitacao = null;
-                        int TamanhoDoFragmento = Math.Min(pacote.Arquivo.TamanhoDoArquivo - pacote.Arquivo.TamanhoTotalTrafegado, _cliente.Configuracao.TamanhoDoPacote);
-                        byte[] fragmentoDoArquivo = new byte[TamanhoDoFragmento];
+                        int tamanhoDoFragmento = Math.Min(pacote.Arquivo.TamanhoDoArquivo - pacote.Arquivo.TamanhoTotalTrafegado, _cliente.Configuracao.TamanhoDoPacote);
+                        byte[] fragmentoDoArquivo = new byte[tamanhoDoFragmento];
 
                         pacote.Arquivo.TamanhoDoFragmento = _arquivoEmTrafego.Arquivo.Read(fragmentoDoArquivo, 0, fragmentoDoArquivo.Length);
                         pacote.Arquivo.Conteudo = fragmentoDoArquivo;
@@ -346,10 +346,10 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
 
         public void EnviarArquivo(string nomeDoArquivo)
         {
-            _envioArquivoManualResetEnvent.Reset();
+            _envioArquivoManualResetEvent.Reset();
             _erroEnvio = null;
             this.EnviarArquivoAsync(nomeDoArquivo);
-            _envioArquivoManualResetEnvent.WaitOne();
+            _envioArquivoManualResetEvent.WaitOne();
 
             if (_erroEnvio != null)
                 throw new IOException("Arquivo não enviado: " + _erroEnvio.Message, _erroEnvio);
@@ -372,7 +372,7 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
         #region Solicitar Arquivo
         ManualResetEvent _solicitarArquivoManualResetEvent;
 
-        private System.Int32 _tempoEspera = 100;
+        private int _tempoEspera = 100;
 
         public void SolicitarArquivo(string arquivo)
         {
@@ -413,9 +413,9 @@ namespace ZalteVex.Comunicacao.EnvioArquivo
                 _solicitarArquivoManualResetEvent.Set();
             }
 
-            if (_envioArquivoManualResetEnvent != null)
+            if (_envioArquivoManualResetEvent != null)
             {
-                _envioArquivoManualResetEnvent.Set();
+                _envioArquivoManualResetEvent.Set();
             }
 
             GC.SuppressFinalize(this);

@@ -222,7 +222,7 @@ namespace ZalteVex.Tests.CentralGerenciamento
             ProcessadorAgente.Endereco = endereco;
             var agente = new ServidorProcessador<ProcessadorAgente>(endereco, 9899);
             agente.Iniciar();
-            Aguardar(() => agente.EmExcucao);
+            Aguardar(() => agente.EmExecucao);
             return agente;
         }
 
