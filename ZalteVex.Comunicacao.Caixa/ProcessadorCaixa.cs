@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace ZalteVex.Comunicacao.Caixa
 {
-    public delegate void AtualizaBinariosEventHandler(object sender, AtualizarBinariosEnventArgs e);
+    public delegate void AtualizaBinariosEventHandler(object sender, AtualizarBinariosEventArgs e);
 
     /// <summary>
     /// Exchanges the list of local binaries with the point of sale and raises AtualizarBinarios for
@@ -15,7 +15,7 @@ namespace ZalteVex.Comunicacao.Caixa
     public class ProcessadorCaixa : IProcessadorDeMensagens, IDisposable
     {
         private Cliente _cliente;
-        private ManualResetEvent _agurdarAtualizacao = new ManualResetEvent(false);
+        private ManualResetEvent _aguardarAtualizacao = new ManualResetEvent(false);
         private bool _configuracoesEnviadas;
         private string _diretorioBinarios;
 
@@ -50,9 +50,9 @@ namespace ZalteVex.Comunicacao.Caixa
                 EnviarComando(ProtocoloCaixa.InformacoesDeBinarios, InformacoesLocais);
                 _configuracoesEnviadas = true;
 
-                if (_agurdarAtualizacao != null)
+                if (_aguardarAtualizacao != null)
                 {
-                    _agurdarAtualizacao.Set();
+                    _aguardarAtualizacao.Set();
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace ZalteVex.Comunicacao.Caixa
                     ExecutarAtualizacaoArquivos(arquivosAtualizar);
                 }
 
-                _agurdarAtualizacao.Set();
+                _aguardarAtualizacao.Set();
             }
             EnviarConfiguracoes();
 
@@ -116,7 +116,7 @@ namespace ZalteVex.Comunicacao.Caixa
             if (AtualizarBinarios != null)
             {
                 // Only the file name before ';' is passed to handlers, not the hash.
-                var eventArgs = new AtualizarBinariosEnventArgs(arquivos.Select(c => c.Split(';')[0]).ToArray());
+                var eventArgs = new AtualizarBinariosEventArgs(arquivos.Select(c => c.Split(';')[0]).ToArray());
                 AtualizarBinarios(this, eventArgs);
             }
         }
@@ -171,7 +171,7 @@ namespace ZalteVex.Comunicacao.Caixa
             // Blocks until the list has been sent or the instance is disposed.
             if (!_configuracoesEnviadas)
             {
-                _agurdarAtualizacao.WaitOne();
+                _aguardarAtualizacao.WaitOne();
             }
         }
 
@@ -180,9 +180,9 @@ namespace ZalteVex.Comunicacao.Caixa
         {
             // Releases any waiting thread so that disposing never leaves AguardarProcessamento
             // stuck.
-            if (_agurdarAtualizacao != null)
+            if (_aguardarAtualizacao != null)
             {
-                _agurdarAtualizacao.Set();
+                _aguardarAtualizacao.Set();
             }
             GC.SuppressFinalize(this);
         }

@@ -5,9 +5,9 @@ namespace ZalteVex.Comunicacao.Caixa
     /// <summary>
     /// Carries the file names, without hash, of remote binaries that differ from the local ones.
     /// </summary>
-    public class AtualizarBinariosEnventArgs : EventArgs
+    public class AtualizarBinariosEventArgs : EventArgs
     {
-        public AtualizarBinariosEnventArgs(string[] arquivos)
+        public AtualizarBinariosEventArgs(string[] arquivos)
         {
             Arquivos = arquivos;
         }
