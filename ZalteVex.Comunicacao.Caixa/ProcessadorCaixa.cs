@@ -26,11 +26,11 @@ namespace ZalteVex.Comunicacao.Caixa
 
         private void AplicarConfiguracoes()
         {
-            var arquivosBinarios = new string[] { ".exe", ".dll" };
+            var extensoesBinarios = new string[] { ".exe", ".dll" };
             // Only .exe and .dll files at the top level of the directory are listed, matched
             // case-insensitively.
             var binarios = Directory.GetFiles(_diretorioBinarios)
-                .Where(c => arquivosBinarios.Contains(Path.GetExtension(c).ToLower())).ToArray();
+                .Where(c => extensoesBinarios.Contains(Path.GetExtension(c).ToLower())).ToArray();
 
             // Each entry is "name;md5", so a file counts as different if either its name or its
             // hash differs.

@@ -38,13 +38,13 @@ namespace ZalteVex.Comunicacao.Caixa.Coletor
 
                 if (_instancia != null)
                 {
-                    _instancia.ArquivoGerado -= value_Arquivo;
+                    _instancia.ArquivoGerado -= instancia_ArquivoGerado;
                 }
 
                 // Uses the first public constructor of T, so parametrosConstrutor must match it in
                 // order and type.
-                _instancia = (IColetorDeDados)((T)typeof(T).GetConstructors()[0].Invoke(parametrosConstrutor));
-                _instancia.ArquivoGerado += value_Arquivo;
+                _instancia = (T)typeof(T).GetConstructors()[0].Invoke(parametrosConstrutor);
+                _instancia.ArquivoGerado += instancia_ArquivoGerado;
                 // Files queued by the previous collector are dropped here; the new collector is
                 // asked to report pending files again just below.
                 _listaDeArquivos.Clear();
@@ -139,7 +139,7 @@ namespace ZalteVex.Comunicacao.Caixa.Coletor
         /// <summary>
         /// Runs on the collector's thread; e.Arquivos must not be null or AddRange throws.
         /// </summary>
-        private static void value_Arquivo(object sender, DadosColetadosEventArgs e)
+        private static void instancia_ArquivoGerado(object sender, DadosColetadosEventArgs e)
         {
             lock (_listaDeArquivos)
             {
