@@ -4,7 +4,7 @@ set -eo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build ZalteVex.sln -nologo -v q -clp:ErrorsOnly
-# RabbitMQ broker for the billing queues (007/009) on 127.0.0.1:5672, and the Oracle stand-ins
+# RabbitMQ broker for the billing queues (ZalteVex.Faturamento, ZalteVex.Integracao) on 127.0.0.1:5672, and the Oracle stand-ins
 # (stubs/oracle, fresh data each run): the central ERP database at 127.0.0.1:1521 (user ZALTEVEX,
 # password zaltevex, and a store server's, user LOJA, password LOJA) and checkouts' at 127.0.0.2:1521 and
 # 127.0.0.3:1521 (user CAIXA, password CAIXA). All stopped at exit.
@@ -19,7 +19,7 @@ stubs/oracle/oracle.sh start 127.0.0.2 CAIXA CAIXA
 stubs/oracle/oracle.sh start 127.0.0.3 CAIXA CAIXA
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
-# Under a virtual X display: the window tests (008) open forms.
+# Under a virtual X display: the window tests (ZalteVex.GerenciadorDownload) open forms.
 xvfb-run -a mono "$runner" tests/ZalteVex.Tests/bin/ZalteVex.Tests.dll -noshadow -parallel none | tee tests/ZalteVex.Tests/bin/resultado.txt
 rc=$?
 set -e

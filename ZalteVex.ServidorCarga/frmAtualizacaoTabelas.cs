@@ -35,7 +35,7 @@ namespace ZalteVex.ServidorCarga
 
         /// <summary>
         /// The server's own database holds the ERP tables and the checkout tables it receives; a
-        /// checkout database the checkout tables and PCORCAVENDAC, which 001 and 012 read there.
+        /// checkout database the checkout tables and PCORCAVENDAC, which ZalteVex.CentralGerenciamento and ZalteVex.SincronizacaoRemota read there.
         /// All start ticked.
         /// </summary>
         public void ListarTabelas(bool bancoDoServidor)

@@ -1,4 +1,4 @@
-// Stand-in for the checkout agent: answers one connection of 001, each message as it arrives.
+// Stand-in for the checkout agent: answers one connection of ZalteVex.CentralGerenciamento, each message as it arrives.
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,6 +1,6 @@
-// Stand-in for the checkout agent (the service on each checkout that 001 talks to on TCP 9899):
+// Stand-in for the checkout agent (the service on each checkout that ZalteVex.CentralGerenciamento talks to on TCP 9899):
 // no checkout runs here, so this small program listens on the checkout's loopback address and
-// answers the commands as 001 reads them. Built on 002's Servidor.
+// answers the commands as ZalteVex.CentralGerenciamento reads them. Built on ZalteVex.Comunicacao's Servidor.
 //
 //   ZalteVex.AgenteCaixa.exe IP [USUARIO SENHA]    (user/password of the checkout database,
 //                                                   default CAIXA/CAIXA)

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Stand-in for the store's queue server: starts Debian's rabbitmq-server as a local broker for
-# the billing queues (007/009) on 127.0.0.1:5672, user guest/guest, run as user rabbitmq with its
+# the billing queues (ZalteVex.Faturamento, ZalteVex.Integracao) on 127.0.0.1:5672, user guest/guest, run as user rabbitmq with its
 # own data, log and feature-flags files under a work folder.
 #   rabbitmq.sh start [WORKDIR]   (default /tmp/zaltevex-rabbitmq)
 #   rabbitmq.sh stop  [WORKDIR]

@@ -13,8 +13,8 @@ using ZalteVex.Tests.Persistencia;
 namespace ZalteVex.Tests.BancoDeDados
 {
     /// <summary>
-    /// 005's load engine on a checkout's database: the stand-in the test command starts at
-    /// 127.0.0.2:1521 (user CAIXA), reached with the descriptor 011 builds for a checkout.
+    /// ZalteVex.Definicoes's load engine on a checkout's database: the stand-in the test command starts at
+    /// 127.0.0.2:1521 (user CAIXA), reached with the descriptor ZalteVex.ServidorCarga.Definicoes builds for a checkout.
     /// </summary>
     public class AtualizadorDeDadosTests : IDisposable
     {

@@ -16,7 +16,7 @@ using static ZalteVex.Tests.CentralGerenciamento.TelaDeGerenciamento;
 namespace ZalteVex.Tests.CentralGerenciamento
 {
     /// <summary>
-    /// The jobs of the Central de Gerenciamento (001), worked through its window as a user would.
+    /// The jobs of the Central de Gerenciamento (ZalteVex.CentralGerenciamento), worked through its window as a user would.
     /// </summary>
     public class CentralGerenciamentoTests
     {

@@ -10,7 +10,7 @@ using ZalteVex.Comunicacao.EnvioArquivo;
 namespace ZalteVex.Tests.Comunicacao
 {
     /// <summary>
-    /// Shared by the 002/003 tests: a free loopback port, a started server, a fresh folder and a
+    /// Shared by the ZalteVex.Comunicacao and ZalteVex.Comunicacao.Caixa tests: a free loopback port, a started server, a fresh folder and a
     /// wait with a deadline.
     /// </summary>
     public static class Rede

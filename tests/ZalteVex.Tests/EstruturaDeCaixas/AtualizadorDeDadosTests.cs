@@ -13,7 +13,7 @@ using ZalteVex.Tests.ServidorCarga;
 namespace ZalteVex.Tests.EstruturaDeCaixas
 {
     /// <summary>
-    /// The comparison 001 shows per checkout: the day's rows on the checkout (remote) against the
+    /// The comparison ZalteVex.CentralGerenciamento shows per checkout: the day's rows on the checkout (remote) against the
     /// central database (local), and the re-send of what the central lacks.
     /// </summary>
     public class AtualizadorDeDadosTests

@@ -13,13 +13,13 @@ using ZalteVex.Utilidades;
 namespace ZalteVex.Tests.ServidorCarga
 {
     /// <summary>
-    /// 011's public calls, as a host of AtualizadorDeCaixa would make them.
+    /// ZalteVex.ServidorCarga.Definicoes's public calls, as a host of AtualizadorDeCaixa would make them.
     /// </summary>
     public class AtualizadorDeCaixaTests
     {
         /// <summary>
         /// A host installed beside the build's output, with the load schema (carga_total.xml)
-        /// that 011 ships.
+        /// that ZalteVex.ServidorCarga.Definicoes ships.
         /// </summary>
         private static AtualizadorDeCaixa NovoAtualizador(Registro registro)
         {

@@ -22,7 +22,7 @@ namespace ZalteVex.Tests.ServidorCarga
         internal const string CaixaUm = "127.0.0.2";
         internal const string CaixaDois = "127.0.0.3";
 
-        /// <summary>A checkout's database, reached the way 011 reaches it.</summary>
+        /// <summary>A checkout's database, reached the way ZalteVex.ServidorCarga.Definicoes reaches it.</summary>
         internal static string Caixa(string endereco)
         {
             return "Data source=(description=(address=(protocol=tcp)(host=" + endereco + ")(port=1521))(connect_data=(service_name=XE)));User id=CAIXA;Password=CAIXA";
@@ -67,7 +67,7 @@ namespace ZalteVex.Tests.ServidorCarga
             }
         }
 
-        /// <summary>The tables 010's "Atualizar Estruturas do Banco" makes on a checkout.</summary>
+        /// <summary>The tables ZalteVex.ServidorCarga's "Atualizar Estruturas do Banco" makes on a checkout.</summary>
         internal static Type[] TabelasDoCaixa()
         {
             using (var atualizacao = new ZalteVex.ServidorCarga.frmAtualizacaoTabelas())
