@@ -217,7 +217,7 @@ namespace ZalteVex.Integracao
                 // the consumer from taking the next delivery until a slot frees up, so
                 // QuantidadeThreads bounds the parallel work per queue.
                 // The worker acknowledges the message once its work is done, so a message whose
-                // processing fails or is cut off is delivered again.
+                // processing fails or is cut off is delivered again, unless its JSON cannot be read.
                 ProcessarPacoteAsync(mensagem, _ThreadsExecucao[fila], fila, channel, ea.DeliveryTag);
 
                 // Spins until the running count for this queue drops below the configured limit.
@@ -306,10 +306,11 @@ namespace ZalteVex.Integracao
                     // Also runs when the failure happened before IniciarTransacao, for example on
                     // JSON that cannot be deserialized.
                     persistencia.CancelarTransacao();
-                    // Back to the queue to be delivered again; a closed channel has already put it back.
+                    // Back to the queue to be delivered again, unless its JSON cannot be read, which no
+                    // later delivery can pass; a closed channel has already put it back.
                     if (channel.IsOpen)
                     {
-                        channel.BasicNack(deliveryTag: deliveryTag, multiple: false, requeue: true);
+                        channel.BasicNack(deliveryTag: deliveryTag, multiple: false, requeue: !(ex is JsonException));
                     }
                 }
                 finally

@@ -295,6 +295,43 @@ namespace ZalteVex.Tests.Faturamento
         }
 
         [Fact]
+        public void Fila_MensagemIlegivelSaiDaFilaDepoisDeUmaFalhaEAValidaEFaturada()
+        {
+            // Where ProcessadorDeFila writes the line of a message that fails.
+            var log = Path.GetDirectoryName(typeof(ProcessadorDeFila).Assembly.Location) + @"\log_instrumentado.txt";
+            var tamanhoAntes = File.Exists(log) ? File.ReadAllText(log).Length : 0;
+            using (var central = _faturamento.PrepararCentral())
+            {
+                central.Persistir(TipoPersistencia.Inserir, new PCCADGIFTCARD { Numgiftcard = "123" });
+                _faturamento.Ativar(fila: true);
+                try
+                {
+                    using (var conexao = Fabrica().CreateConnection())
+                    using (var canal = conexao.CreateModel())
+                    {
+                        Publicar(conexao, "giftcard", GiftCard(15, "123"));
+                        canal.BasicPublish("", "giftcard", null, Encoding.UTF8.GetBytes("{oops"));
+                        Aguardar(() => CentralDeTeste.Contar<PCVENDAGIFTCARDECF>(central) == 1 && File.Exists(log) && File.ReadAllText(log).Length > tamanhoAntes, 30);
+                    }
+                }
+                finally
+                {
+                    // Deactivating closes the channel, which puts back whatever was not acknowledged.
+                    _faturamento.Ativar(fila: false);
+                }
+
+                using (var conexao = Fabrica().CreateConnection())
+                using (var canal = conexao.CreateModel())
+                {
+                    Assert.Equal(0u, canal.MessageCount("giftcard"));
+                }
+                var falhas = File.ReadAllText(log).Substring(tamanhoAntes).Split(new[] { "Falha ao importar venda" }, StringSplitOptions.None).Length - 1;
+                Assert.Equal(1, falhas);
+                Assert.Equal(15m, central.CarregarLista(new PCVENDAGIFTCARDECF()).Single().Numpedecf);
+            }
+        }
+
+        [Fact]
         public void Fila_DesativarEsperaOOrcamentoEmAndamento()
         {
             using (var central = _faturamento.PrepararCentral())
