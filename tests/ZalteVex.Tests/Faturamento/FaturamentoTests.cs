@@ -304,25 +304,21 @@ namespace ZalteVex.Tests.Faturamento
             {
                 central.Persistir(TipoPersistencia.Inserir, new PCCADGIFTCARD { Numgiftcard = "123" });
                 _faturamento.Ativar(fila: true);
-                try
+                using (var conexao = Fabrica().CreateConnection())
+                using (var canal = conexao.CreateModel())
                 {
-                    using (var conexao = Fabrica().CreateConnection())
-                    using (var canal = conexao.CreateModel())
+                    try
                     {
                         Publicar(conexao, "giftcard", GiftCard(15, "123"));
                         canal.BasicPublish("", "giftcard", null, Encoding.UTF8.GetBytes("{oops"));
                         Aguardar(() => CentralDeTeste.Contar<PCVENDAGIFTCARDECF>(central) == 1 && File.Exists(log) && File.ReadAllText(log).Length > tamanhoAntes, 30);
                     }
-                }
-                finally
-                {
-                    // Deactivating closes the channel, which puts back whatever was not acknowledged.
-                    _faturamento.Ativar(fila: false);
-                }
+                    finally
+                    {
+                        // Deactivating closes the billing's channel, which puts back whatever it did not acknowledge.
+                        _faturamento.Ativar(fila: false);
+                    }
 
-                using (var conexao = Fabrica().CreateConnection())
-                using (var canal = conexao.CreateModel())
-                {
                     Assert.Equal(0u, canal.MessageCount("giftcard"));
                 }
                 var falhas = File.ReadAllText(log).Substring(tamanhoAntes).Split(new[] { "Falha ao importar venda" }, StringSplitOptions.None).Length - 1;
